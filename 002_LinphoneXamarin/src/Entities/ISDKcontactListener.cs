@@ -1,0 +1,10 @@
+namespace LinphoneXamarin.Entities
+{
+    public interface ISDKContactListener
+    {
+        /// <summary>
+        /// Signals arrival only; the contacts themselves are not passed.
+        /// </summary>
+        void onSDKContactArrived();
+    }
+}

@@ -1,0 +1,10 @@
+namespace LinphoneXamarin.Entities
+{
+    public interface SubscribeEventListener
+    {
+        /// <summary>
+        /// isOn gives the new subscription state.
+        /// </summary>
+        void onSubscribeStatechanged(bool isOn);
+    }
+}
