@@ -37,9 +37,9 @@ namespace LinphoneXamarin
               "uwp=<UWP_APP_SECRET>",
             typeof(Analytics), typeof(Crashes));
 
-            LoginInfo cardential = MyFileSystem.Instance.loadLoginCardential(CardentialState.Aeonix);
+            LoginInfo cardential = MyFileSystem.Instance.loadLoginCardential(CardentialState.Fenleren);
             // Listeners are attached before register() below so its callbacks reach this instance.
-            AeonixInfoService.Instance.myInfoProccessListener = this;
+            FenlerenInfoService.Instance.myInfoProccessListener = this;
 
             LoginService.Instance.loginRegistrationListener = this;
 
@@ -49,11 +49,11 @@ namespace LinphoneXamarin
             {
                 loadData();
 
-                // Registration is restarted only if it has not already reached AfterAeonix.
-                if (LoginService.Instance.registrationProcess.CurrentState != MyRegistrationState.AfterAeonix)
+                // Registration is restarted only if it has not already reached AfterFenleren.
+                if (LoginService.Instance.registrationProcess.CurrentState != MyRegistrationState.AfterFenleren)
                 {
                     addLog("doing ReRegister");
-                    LoginService.Instance.register(RegisterCommands.StartAeonix);
+                    LoginService.Instance.register(RegisterCommands.StartFenleren);
                 }
 
                 addLog("launch action: " + SharedData.Instance.launchAction.ToString());
@@ -110,10 +110,10 @@ namespace LinphoneXamarin
                     if (uri.Segments != null && uri!=null && uri.Segments.Length > 0)
                     {
                         addLog("Should call to " + tel[0]);
-                        // Until registration reaches AfterAeonix the number is parked in
+                        // Until registration reaches AfterFenleren the number is parked in
                         // pendingCallTo and LaunchAction.CALLTO, and onLoginSuccsses dials it.
                         // Afterwards the user is asked right away.
-                        if (LoginService.Instance.registrationProcess.CurrentState != MyRegistrationState.AfterAeonix)
+                        if (LoginService.Instance.registrationProcess.CurrentState != MyRegistrationState.AfterFenleren)
                         {
                             SharedData.Instance.launchAction = LaunchAction.CALLTO;
                             pendingCallTo = tel[0];
@@ -132,7 +132,7 @@ namespace LinphoneXamarin
                 // handling below.
                 return;
             }
-            LoginInfo cardential = MyFileSystem.Instance.loadLoginCardential(CardentialState.Aeonix);
+            LoginInfo cardential = MyFileSystem.Instance.loadLoginCardential(CardentialState.Fenleren);
             if (cardential != null)
             {
                 addLog("allready logged in, ignore link");
@@ -266,7 +266,7 @@ namespace LinphoneXamarin
                 LinphoneBase.Instance.linphoneCore.MicGainDb = settings.micGain;
                 LinphoneBase.Instance.setNatSettings(true);
                 app.isCollaborateAllowed = MyFileSystem.Instance.loadIsCollaborateAllowed();
-                if (settings.displayMode != DISPLAY_MODE.SYSTEM)
+                if (settings.displayMode != DISPLAY_MODE.DEFAULT)
                 {
                     if (settings.displayMode == DISPLAY_MODE.DARK)
                         Xamarin.Forms.Application.Current.UserAppTheme = OSAppTheme.Dark;
@@ -293,7 +293,7 @@ namespace LinphoneXamarin
 
         protected override void OnSleep()
         {
-            // Only Aeonix and PhoneBook contacts are written; other contact types are not
+            // Only Fenleren and PhoneBook contacts are written; other contact types are not
             // persisted. The list is saved before myContact is copied, so a failure copying
             // myContact still leaves the list saved.
             addLog("OnSleep()");
@@ -305,7 +305,7 @@ namespace LinphoneXamarin
                 List<Contact> cList = cs.allContacts;
                 foreach (Contact contact in cList)
                 {
-                    if (contact.type == ContactType.Aeonix || contact.type == ContactType.PhoneBook)
+                    if (contact.type == ContactType.Fenleren || contact.type == ContactType.PhoneBook)
                     {
                         BaseContact baseContact = new BaseContact();
                         baseContact.imageSignature = contact.imageSignature;
@@ -369,7 +369,7 @@ namespace LinphoneXamarin
                 cls.doDestroy("destroy app because Login Failed");
             }
             else if (loginError == LoginError.ForcedStop) {
-                MyFileSystem.Instance.saveLoginCardential(null, CardentialState.Aeonix);
+                MyFileSystem.Instance.saveLoginCardential(null, CardentialState.Fenleren);
                 ContactService.Instance.resetMyContact();
                 var page = new NavigationPage(new Login());
                 MainPage = page;
@@ -382,10 +382,10 @@ namespace LinphoneXamarin
                 {
                     addLog("onLoginFailed will ReRegister in 10 seconds");
                     System.Threading.Thread.Sleep(10000);
-                    if (MyFileSystem.Instance.loadLoginCardential(CardentialState.Aeonix) != null)
+                    if (MyFileSystem.Instance.loadLoginCardential(CardentialState.Fenleren) != null)
                     {
                         addLog("doing ReRegister");
-                        LoginService.Instance.register(RegisterCommands.StartAeonix);
+                        LoginService.Instance.register(RegisterCommands.StartFenleren);
                     }
                 });
                 t1.Start();
@@ -438,7 +438,7 @@ namespace LinphoneXamarin
                         }
                         break;
                 }
-            AeonixInfoService.Instance.subscribetr87();
+            FenlerenInfoService.Instance.subscribetr87();
         }
 
         private void confirmCallTo(string number)
@@ -525,7 +525,7 @@ namespace LinphoneXamarin
                 }
                 if(isPresenceRequired)
                 {
-                    AeonixInfoService.Instance.getSnapShotDeviceRequest();
+                    FenlerenInfoService.Instance.getSnapShotDeviceRequest();
                     return;
                 }
             }
@@ -568,7 +568,7 @@ namespace LinphoneXamarin
             if (settings.IsSyncContacts)
             {
                 addLog("Fire updateExternalContacts()");
-                AeonixInfoService.Instance.updateExternalContacts(settings.shouldUploadAllcontacts);
+                FenlerenInfoService.Instance.updateExternalContacts(settings.shouldUploadAllcontacts);
             }
             else
             {

@@ -14,9 +14,9 @@ namespace LinphoneXamarin.Util
             var myVal = (FeatureButtonStatus)value;
             switch (myVal)
             {
-                case FeatureButtonStatus.Active:
+                case FeatureButtonStatus.Idle:
                     return Color.White;
-                // Every non-Active status gets a transparent border, so the button keeps its size
+                // Every non-Idle status gets a transparent border, so the button keeps its size
                 // without a visible outline.
                 default:
                     return Color.Transparent;

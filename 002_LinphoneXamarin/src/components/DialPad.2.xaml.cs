@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LinphoneXamarin.Droid.Service;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
-using LinphoneXamarin.Resx;
 using LinphoneXamarin.Entities;
 using LinphoneXamarin.components.userControllers;
 
@@ -22,18 +18,6 @@ namespace LinphoneXamarin.components {
         static Button zeroBtn;
 
         static Button dialPadBtn;
-
-        public DialPad() {
-            InitializeComponent();
-            inumber.TextChanged += onDialEntryClicked;
-            inumber.Completed += OnEnterPressed;
-            clearBtn.Effects.Add(new userControllers.LongPressedEffect(){});
-            clearBtn.SetBinding(LongPressedEffect.CommandProperty, ".");
-            clearBtn.SetBinding(LongPressedEffect.CommandParameterProperty, ".");
-            zeroBtn.SetBinding(LongPressedEffect.CommandProperty, ".");
-            zeroBtn.SetBinding(LongPressedEffect.CommandParameterProperty, ".");
-            zeroBtn.Effects.Add(new userControllers.LongPressedEffect(){});
-        }
 
         void InitializeComponent() {
             var plainButton = new Style(typeof(Button));
@@ -307,79 +291,6 @@ namespace LinphoneXamarin.components {
         public static void Show() {
             dialPadBtn.IsVisible = false;
             stack_layout.IsVisible = true;
-        }
-
-        /// <summary>
-        /// Hides the whole page layout, including the call bar holding dialPadBtn, so the pad is
-        /// reopened only through Show.
-        /// </summary>
-        void onBackClicked(object sender, EventArgs e) {
-            dialPadBtn.IsVisible = true;
-            stack_layout.IsVisible = false;
-        }
-
-        void OnVideoCallClicked(object sender, EventArgs e) {
-            CallsModel.MakeVideoCall(inumber.Text);
-        }
-
-        void OnCallClicked(object sender, EventArgs e) {
-            CallsModel.Call(inumber.Text);
-        }
-
-        /// <summary>
-        /// Pressing Enter in the entry places a voice call, the same as the call button.
-        /// </summary>
-        private void OnEnterPressed(object o, EventArgs e){
-            OnCallClicked(o, null);
-        }
-
-        void onDialPadBtn (object sender, EventArgs e) {
-            Show();
-        }
-
-        /// <summary>
-        /// A null old or new text is ignored. A shorter text counts as a deletion and reruns the
-        /// search on the whole text; anything else is passed to the search as an append.
-        /// </summary>
-        void onDialEntryClicked (object sender, TextChangedEventArgs e) {
-            if (e.OldTextValue == null || e.NewTextValue == null) return;
-            string dialText = e.NewTextValue;
-            if (dialText.Length < e.OldTextValue.Length) { // remove
-                number.Text = search.search(dialText);
-                return;
-            }
-            // append
-            number.Text = search.append(e.NewTextValue);
-        }
-
-        /// <summary>
-        /// The button's own text is what gets dialed, so the label given to DialButton must be the
-        /// digit or symbol itself.
-        /// </summary>
-        void onDialPadClicked(object sender, EventArgs e) {
-            var button = sender as Button;
-            var buttonText = button.Text;
-            inumber.Text += buttonText;
-        }
-
-        /// <summary>
-        /// A null or empty number is left as is; otherwise only the last character is removed, and
-        /// the TextChanged handler refreshes the search as a deletion.
-        /// </summary>
-        void clear(object sender, EventArgs e) {
-            if(inumber.Text == null || inumber.Text.Length <= 0)
-                return;
-            inumber.Text = inumber.Text.Substring(0, inumber.Text.Length - 1);
-        }
-
-        /// <summary>
-        /// Appends the label's whole text, so tapping "+" under zero adds "+", while "ABC" adds all
-        /// three letters.
-        /// </summary>
-        void onLabelClicked(object sender, EventArgs e) {
-            var label = sender as Label;
-            var labelText = label.Text;
-            inumber.Text += labelText;
         }
     }
 }

@@ -5,12 +5,8 @@ using Xamarin.Forms.Xaml;
 using LinphoneXamarin.Util;
 using LinphoneXamarin.Services;
 using LinphoneXamarin.Entities;
-using LinphoneXamarin.Pages;
 using System.Text;
-using LinphoneXamarin.DD;
-using Plugin.Messaging;
 using Plugin.Vibrate;
-using LinphoneXamarin.Pages.registration;
 using LinphoneXamarin;
 using LinphoneXamarin.components.userControllers;
 

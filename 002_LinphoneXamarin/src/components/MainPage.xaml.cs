@@ -587,16 +587,6 @@ namespace LinphoneXamarin.components
             CrossVibrate.Current.Vibration();
         }
 
-        /// <summary>
-        /// Only two values exist. The default branch of componentVisibiltyHandler runs only for a
-        /// value cast from another number.
-        /// </summary>
-        enum ActionBarComponent
-        {
-            Default = 0,
-            Conference = 2
-        }
-
         private void componentVisibiltyHandler(ActionBarComponent actionBarComponent)
         {
             // Visibility changes are posted to the main thread because callers can arrive from

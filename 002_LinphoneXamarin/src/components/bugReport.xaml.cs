@@ -33,7 +33,7 @@ namespace LinphoneXamarin.components
 			base.OnAppearing();
 			MyFileSystem fs = MyFileSystem.Instance;
 			LoginInfo ti87 = fs.loadLoginCardential(CardentialState.TR87),
-				aeonix = fs.loadLoginCardential(CardentialState.Aeonix);
+				aeonix = fs.loadLoginCardential(CardentialState.Fenleren);
 			// With no Aeonix login, only version and device lines are gathered. If Aeonix exists
 			// but TR87 has no SIP addresses, neither branch runs and description keeps its earlier
 			// value.
@@ -62,7 +62,7 @@ namespace LinphoneXamarin.components
 						"Login sip Address: " + ti87.sipAdresses.ElementAt(0).ip + ":" + ti87.sipAdresses.ElementAt(0).port.ToString() + "\n" +
 						"EP sip Address: " + aeonix.sipAdresses.ElementAt(aeonix.favoriteSipAdressIndex).ip + ":" + aeonix.sipAdresses.ElementAt(aeonix.favoriteSipAdressIndex).port.ToString()
 						+ "\n" +
-						"Aeonix version: " + aeonix.aeonixVersion;
+						"Aeonix version: " + aeonix.fenlerenVersion;
 
 				}
 				catch (Exception ex)

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LinphoneXamarin.Services;
 using LinphoneXamarin.Entities;
-using LinphoneXamarin.Views;
 using Object = System.Object;
 using LinphoneXamarin.Util;
 

@@ -50,10 +50,10 @@ namespace LinphoneXamarin.components.userControllers
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
-			// The flags are tested bitwise, so any contact type that carries Friend, Unknown or
-			// Linphone shows the star, and others such as Group hide it. This runs only when the
+			// The flags are tested bitwise, so any contact type that carries Fenleren, Unknown or
+			// External shows the star, and others such as Group hide it. This runs only when the
 			// cell appears, so a later change to contactType takes effect on the next appearance.
-			this.favBtn.IsVisible = (this.contactType & (ContactType.Friend | ContactType.Unknown | ContactType.Linphone)) != 0;
+			this.favBtn.IsVisible = (this.contactType & (ContactType.Fenleren | ContactType.Unknown | ContactType.External)) != 0;
 		}
 
 		public static void Execute(ICommand command, object val)

@@ -68,24 +68,24 @@ namespace LinphoneXamarin.components.userControllers
        }
         private void onContactInfoPressed(string userName)
         {
-            Page contactDetailPage = new LinphoneXamarin.components.userControllers.contactDetail(userName, null);
+            Page contactDetailPage = new LinphoneXamarin.components.contactDetail(userName, null);
             Navigation.PushAsync(contactDetailPage, false);
         }
         private void onMessagePressed(string[] names)
         {
-            Page messagePage = new LinphoneXamarin.components.userControllers.Messages(names[0], names[1], ChatType.IM);
+            Page messagePage = new LinphoneXamarin.components.Messages(names[0], names[1], ChatType.IM);
             Navigation.PushAsync(messagePage, false);
         }
         private void onSMSPressed(string[] names)
         {
             // The title is the name followed by the number in brackets, e.g. "Ann(123)"; the
             // WhatsApp title below puts a space before the bracket.
-            Page messagePage = new LinphoneXamarin.components.userControllers.Messages(names[0], names[1] + "(" + names[0] + ")", ChatType.SMS);
+            Page messagePage = new LinphoneXamarin.components.Messages(names[0], names[1] + "(" + names[0] + ")", ChatType.SMS);
             Navigation.PushAsync(messagePage, false);
         }
         private void onWhatsappPressed(string[] names)
         {
-            Page messagePage = new LinphoneXamarin.components.userControllers.Messages(names[0], names[1] + " (" + names[0] + ")", ChatType.WHATSAPP);
+            Page messagePage = new LinphoneXamarin.components.Messages(names[0], names[1] + " (" + names[0] + ")", ChatType.WHATSAPP);
             Navigation.PushAsync(messagePage, false);
         }
         private void onlongPressed(string val)
@@ -226,7 +226,7 @@ namespace LinphoneXamarin.components.userControllers
         {
             if (phoneNumber.Length > 0)
             {
-                Page messagePage = new LinphoneXamarin.components.userControllers.Messages(phoneNumber.ToString(), phoneNumber.ToString(), ChatType.SMS);
+                Page messagePage = new LinphoneXamarin.components.Messages(phoneNumber.ToString(), phoneNumber.ToString(), ChatType.SMS);
                 Navigation.PushAsync(messagePage);
                
             }
@@ -236,7 +236,7 @@ namespace LinphoneXamarin.components.userControllers
         {
             if (phoneNumber.Length > 0)
             {
-                Page messagePage = new LinphoneXamarin.components.userControllers.Messages(phoneNumber.ToString(), phoneNumber.ToString(), ChatType.WHATSAPP);
+                Page messagePage = new LinphoneXamarin.components.Messages(phoneNumber.ToString(), phoneNumber.ToString(), ChatType.WHATSAPP);
                 Navigation.PushAsync(messagePage);
             }
         }

@@ -86,7 +86,7 @@ namespace LinphoneXamarin.components.userControllers
 
             // Registers this view as the listener on both services; a later instance replaces this
             // one.
-            AeonixInfoService.Instance.calllogListener = this;
+            FenlerenInfoService.Instance.calllogListener = this;
             ImgService.Instance.calllogListener = this;
             callLogService = CallLogService.Instance;
             searchFieldNotEmptyCommand = new Command<bool>(onSearchFieldChanged);
@@ -261,7 +261,7 @@ namespace LinphoneXamarin.components.userControllers
             loadingLbl.IsVisible = true;
             // Requests page chunkNumber; the result arrives later through onCallLogListChanged or
             // onCallLogRequestError, not through this call.
-            AeonixInfoService.Instance.getCallLogs(chunkNumber, false);
+            FenlerenInfoService.Instance.getCallLogs(chunkNumber, false);
             // Blocks further paging until the response re-enables it, so repeated appearances of
             // the last item don't request the same page twice.
             isMoreDataEnabled = false;
