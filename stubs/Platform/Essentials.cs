@@ -1,0 +1,161 @@
+// Stand-in for Xamarin.Essentials (the members the app uses). The NuGet package throws on .NET; here the
+// phone's services print what a phone would show (browser, mail composer, share sheet, map), the clipboard
+// keeps its text, the network comes from PHONE_NETWORK (wifi | cellular) and version tracking is kept in a
+// file in the app's data folder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Android.App;
+using Bundle = Android.OS.Bundle;
+using StandIn;
+
+namespace Xamarin.Essentials
+{
+    public static class Platform
+    {
+        internal static Assembly AppAssembly;
+
+        public static void Init(Activity activity, Bundle bundle) { AppAssembly = activity.GetType().Assembly; }
+    }
+
+    public static class MainThread
+    {
+        public static bool IsMainThread => MainLoop.IsMainThread;
+
+        public static void BeginInvokeOnMainThread(Action action)
+        {
+            if (IsMainThread) action();
+            else MainLoop.Post(action);
+        }
+    }
+
+    public enum ConnectionProfile { Unknown, Bluetooth, Cellular, Ethernet, WiFi }
+
+    public static class Connectivity
+    {
+        public static IEnumerable<ConnectionProfile> ConnectionProfiles =>
+            Environment.GetEnvironmentVariable("PHONE_NETWORK") == "cellular"
+                ? new[] { ConnectionProfile.Cellular }
+                : new[] { ConnectionProfile.WiFi };
+    }
+
+    public static class FileSystem
+    {
+        public static string CacheDirectory => Directory.CreateDirectory(Path.Combine(Phone.DataDir, "cache")).FullName;
+    }
+
+    // Records in "version_tracking.json" every version and build that was launched; the current one is
+    // recorded on first use, as Essentials does.
+    public static class VersionTracking
+    {
+        static readonly Lazy<bool[]> firstLaunch = new Lazy<bool[]>(Track);
+
+        public static bool IsFirstLaunchForCurrentVersion => firstLaunch.Value[0];
+        public static bool IsFirstLaunchForCurrentBuild => firstLaunch.Value[1];
+
+        static bool[] Track()
+        {
+            Assembly app = Platform.AppAssembly ?? Assembly.GetEntryAssembly();
+            string version = app.GetName().Version.ToString();
+            string build = app.GetCustomAttribute<AssemblyFileVersionAttribute>()?.Version ?? version;
+            string file = Path.Combine(Phone.DataDir, "version_tracking.json");
+            var seen = File.Exists(file)
+                ? JsonSerializer.Deserialize<Dictionary<string, List<string>>>(File.ReadAllText(file))
+                : new Dictionary<string, List<string>> { ["versions"] = new List<string>(), ["builds"] = new List<string>() };
+            bool[] first = { !seen["versions"].Contains(version), !seen["builds"].Contains(build) };
+            if (first[0]) seen["versions"].Add(version);
+            if (first[1]) seen["builds"].Add(build);
+            File.WriteAllText(file, JsonSerializer.Serialize(seen));
+            return first;
+        }
+    }
+
+    public enum BrowserLaunchMode { SystemPreferred, External }
+
+    public static class Browser
+    {
+        public static Task OpenAsync(Uri uri, BrowserLaunchMode launchMode)
+        {
+            Phone.Print("[browser] " + uri);
+            return Task.CompletedTask;
+        }
+    }
+
+    public static class Clipboard
+    {
+        static string text;
+
+        public static Task SetTextAsync(string value)
+        {
+            text = value;
+            Phone.Print("[clipboard] " + value);
+            return Task.CompletedTask;
+        }
+
+        public static Task<string> GetTextAsync() => Task.FromResult(text);
+    }
+
+    public enum EmailBodyFormat { PlainText, Html }
+
+    public class EmailAttachment
+    {
+        public EmailAttachment(string fullPath, string contentType) { FullPath = fullPath; ContentType = contentType; }
+        public string FullPath { get; }
+        public string ContentType { get; }
+    }
+
+    public class EmailMessage
+    {
+        public string Subject { get; set; }
+        public string Body { get; set; }
+        public EmailBodyFormat BodyFormat { get; set; }
+        public List<string> To { get; set; } = new List<string>();
+        public List<EmailAttachment> Attachments { get; set; } = new List<EmailAttachment>();
+    }
+
+    public static class Email
+    {
+        public static Task ComposeAsync(EmailMessage message)
+        {
+            Phone.Print("[mail] to=" + string.Join(",", message.To ?? new List<string>()) + " subject=" + message.Subject
+                + " body=" + message.Body + " attachments=" + string.Join(",", (message.Attachments ?? new List<EmailAttachment>()).Select(a => a.FullPath)));
+            return Task.CompletedTask;
+        }
+    }
+
+    public class ShareTextRequest
+    {
+        public string Title { get; set; }
+        public string Text { get; set; }
+        public string Uri { get; set; }
+    }
+
+    public static class Share
+    {
+        public static Task RequestAsync(ShareTextRequest request)
+        {
+            Phone.Print("[share] title=" + request.Title + " text=" + request.Text + " uri=" + request.Uri);
+            return Task.CompletedTask;
+        }
+    }
+
+    public class Location
+    {
+        public Location(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; }
+        public double Latitude { get; }
+        public double Longitude { get; }
+    }
+
+    public static class Map
+    {
+        public static Task OpenAsync(Location location)
+        {
+            Phone.Print(FormattableString.Invariant($"[map] {location.Latitude},{location.Longitude}"));
+            return Task.CompletedTask;
+        }
+    }
+}
