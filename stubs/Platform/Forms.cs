@@ -190,10 +190,13 @@ namespace Xamarin.Forms.Platform.Android
             application?.SendOnAppLinkRequestReceived(new Uri(intent.DataString));
         }
 
-        // As the renderers do when a page is attached to or detached from the window.
+        // As the renderers do: a shown page and the pages around it are on the platform (so their alerts
+        // are shown), and it appears when it is attached to the window and disappears when detached.
         void UpdateShownPage()
         {
             Page shown = Screen.ShownPage;
+            for (Element element = shown; element is Page page; element = element.Parent)
+                page.IsPlatformEnabled = true;
             if (shown == appeared) return;
             Page previous = appeared;
             appeared = shown;
