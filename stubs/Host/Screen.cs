@@ -140,8 +140,7 @@ namespace Host
             for (int g = 0; g < templated.Count; g++)
             {
                 var group = templated.GetGroup(g);
-                if (group.HeaderContent != null)
-                    WalkCell(group.HeaderContent, null, indent, items);
+                WalkCell(templated[g], null, indent, items);
                 for (int i = 0; i < group.Count; i++)
                     WalkCell(group[i], new Row { List = list, Group = g, Index = i }, indent + "  ", items);
             }
