@@ -1,0 +1,142 @@
+// Stand-in for the VoIP library's Call: each operation is one JSON line to the PBX stand-in, which
+// answers with the call's next states (see Core.cs). No media: audio and video are flags.
+using System;
+using Newtonsoft.Json.Linq;
+
+namespace Linphone
+{
+    public class Call
+    {
+        readonly Core core;
+        internal Link link;
+        internal string leg;
+        DateTime? connectedAt, endedAt;
+        bool declined, updateAnswered;
+
+        internal Call(Core core, CallDir dir, Address remote)
+        {
+            this.core = core; Dir = dir; RemoteAddress = remote;
+            CallLog = new CallLog(this, dir);
+            State = dir == CallDir.Outgoing ? CallState.OutgoingInit : CallState.Idle;
+        }
+
+        public CallState State { get; internal set; }
+        public CallDir Dir { get; }
+        public Address RemoteAddress { get; private set; }
+        public CallLog CallLog { get; }
+        public CallParams Params { get; internal set; } = new CallParams();
+        public CallParams RemoteParams { get; } = new CallParams();
+        public CallParams CurrentParams { get; } = new CallParams();
+        public Reason Reason { get; internal set; }
+        public int Duration => connectedAt == null ? 0 : (int)((endedAt ?? DateTime.Now) - connectedAt.Value).TotalSeconds;
+        public bool MicrophoneMuted { get; set; }
+
+        internal JObject msg(string type) => Core.Msg(type, "call", leg);
+
+        void send(string type, string key = null, JToken value = null)
+        {
+            var m = msg(type);
+            if (key != null) m[key] = value;
+            link?.Send(m);
+        }
+
+        internal CallStatus status() => connectedAt != null ? CallStatus.Success
+            : declined || Reason == Reason.Declined ? CallStatus.Declined
+            : Dir == CallDir.Incoming ? CallStatus.Missed : CallStatus.Aborted;
+
+        /// <summary>A "call" line from the PBX: the call's next state, with what changed.</summary>
+        internal void onState(JObject m)
+        {
+            var s = Enum.Parse<CallState>((string)m["state"]);
+            if (m["remote"] != null) RemoteAddress = Address.Parse((string)m["remote"]);
+            if (m["id"] != null) CallLog.CallId = (string)m["id"];
+            if (m["reason"] != null) Reason = Enum.Parse<Reason>((string)m["reason"]);
+            if (m["headers"] != null) RemoteParams.Headers = Core.headersOf(m["headers"]);
+            if (m["video"] != null)
+            {
+                bool video = (bool)m["video"];
+                if (s == CallState.IncomingReceived || s == CallState.UpdatedByRemote) RemoteParams.VideoEnabled = video;
+                else CurrentParams.VideoEnabled = RemoteParams.VideoEnabled = video;
+            }
+            if (s == CallState.Connected) connectedAt ??= DateTime.Now;
+            if (s == CallState.End || s == CallState.Error) end(s);
+            else if (s == CallState.UpdatedByRemote)
+            {
+                updateAnswered = false;
+                core.callState(this, s, "Call updated by remote", () => AcceptUpdate(null));
+            }
+            else core.callState(this, s, s.ToString());
+        }
+
+        internal void end(CallState s)
+        {
+            if (endedAt != null) return;
+            endedAt = DateTime.Now;
+            core.callState(this, s, s == CallState.Error ? "Call failed: " + Reason : "Call ended");
+            core.callState(this, CallState.Released, "Call released");
+        }
+
+        public void Accept() => AcceptWithParams(null);
+
+        public void AcceptWithParams(CallParams p)
+        {
+            if (State != CallState.IncomingReceived) return;
+            Params = p?.Copy() ?? new CallParams();
+            var m = msg("accept");
+            m["video"] = Params.VideoEnabled && RemoteParams.VideoEnabled;
+            m["headers"] = JObject.FromObject(Params.Headers);
+            link?.Send(m);
+        }
+
+        public void Decline(Reason reason) { declined = true; send("decline", "reason", reason.ToString()); }
+
+        public void Terminate()
+        {
+            if (State == CallState.IncomingReceived) Decline(Reason.Declined); else send("bye");
+        }
+
+        public void Pause()
+        {
+            if (State != CallState.StreamsRunning && State != CallState.PausedByRemote) return;
+            core.callState(this, CallState.Pausing, "Pausing call");
+            send("hold");
+        }
+
+        public void Resume()
+        {
+            if (State != CallState.Paused) return;
+            core.callState(this, CallState.Resuming, "Resuming call");
+            send("resume");
+        }
+
+        public void SendDtmf(char dtmf) => send("dtmf", "digit", dtmf.ToString());
+        public void TransferTo(Address referTo) => send("refer", "to", referTo.Username);
+        public void TransferToAnother(Call dest) => send("refer", "replaces", dest.leg);
+
+        /// <summary>Re-INVITE: the other side gets UpdatedByRemote; both end in StreamsRunning with the agreed video.</summary>
+        public void Update(CallParams p)
+        {
+            Params = p?.Copy() ?? Params;
+            core.callState(this, CallState.Updating, "Updating call");
+            send("update", "video", Params.VideoEnabled);
+        }
+
+        /// <summary>Answers a re-INVITE; called by the engine itself after the UpdatedByRemote callback if the app did not.</summary>
+        public void AcceptUpdate(CallParams p)
+        {
+            if (State != CallState.UpdatedByRemote || updateAnswered) return;
+            updateAnswered = true;
+            send("updateok", "video", p?.VideoEnabled ?? RemoteParams.VideoEnabled);
+        }
+
+        public InfoMessage CreateInfoMessage() => new InfoMessage();
+
+        public void SendInfoMessage(InfoMessage info)
+        {
+            var m = msg("info");
+            m["type"] = info.Content?.Type; m["subtype"] = info.Content?.Subtype; m["body"] = info.Content?.Utf8Text;
+            m["headers"] = JObject.FromObject(info.Headers);
+            link?.Send(m);
+        }
+    }
+}
