@@ -17,7 +17,11 @@ namespace Host
             {
                 string value = i + 1 < args.Length ? args[i + 1] : throw new ArgumentException(args[i] + " needs a value");
                 if (args[i] == "--launch") intent.PutExtra(MainActivity.LAUNCH_ACTION_EXTRA, value);
-                else if (args[i] == "--link") intent.SetData(Android.Net.Uri.Parse(value)).Action = Intent.ActionView;
+                else if (args[i] == "--link")
+                {
+                    intent.Action = Intent.ActionView;
+                    intent.SetData(Android.Net.Uri.Parse(value));
+                }
                 else throw new ArgumentException("unknown argument " + args[i]);
             }
             Console.WriteLine("[launcher] data folder " + Phone.DataDir);
