@@ -595,10 +595,9 @@ namespace LinphoneXamarin.components
             {
                 switch (actionBarComponent)
                 {
-                    case ActionBarComponent.Default:
-                        // Default flips the dial pad each time it runs and always sets the control
-                        // grid to the opposite. Because setActionsStatus calls this on every list
-                        // update, the visible set alternates between calls.
+                    case ActionBarComponent.DialPad:
+                        // DialPad flips the dial pad and sets the control grid to the opposite, so
+                        // a second press brings the controls back.
                         dialPad.IsVisible = !dialPad.IsVisible;
                         controlGrid.IsVisible = !dialPad.IsVisible;
                         break;
