@@ -11,7 +11,7 @@ namespace Linphone
         internal Link link;
         internal string leg;
         DateTime? connectedAt, endedAt;
-        bool declined, updateAnswered;
+        bool declined, updateAnswered, updateDeferred;
 
         internal Call(Core core, CallDir dir, Address remote)
         {
@@ -62,8 +62,8 @@ namespace Linphone
             if (s == CallState.End || s == CallState.Error) end(s);
             else if (s == CallState.UpdatedByRemote)
             {
-                updateAnswered = false;
-                core.callState(this, s, "Call updated by remote", () => AcceptUpdate(null));
+                updateAnswered = updateDeferred = false;
+                core.callState(this, s, "Call updated by remote", () => { if (!updateDeferred) AcceptUpdate(null); });
             }
             else core.callState(this, s, s.ToString());
         }
@@ -121,7 +121,10 @@ namespace Linphone
             send("update", "video", Params.VideoEnabled);
         }
 
-        /// <summary>Answers a re-INVITE; called by the engine itself after the UpdatedByRemote callback if the app did not.</summary>
+        /// <summary>Keeps a re-INVITE waiting (UpdatedByRemote) until the app calls AcceptUpdate.</summary>
+        public void DeferUpdate() => updateDeferred = true;
+
+        /// <summary>Answers a re-INVITE; called by the engine itself after the UpdatedByRemote callback unless deferred.</summary>
         public void AcceptUpdate(CallParams p)
         {
             if (State != CallState.UpdatedByRemote || updateAnswered) return;

@@ -35,6 +35,7 @@ namespace LinphoneXamarin.Services
         public bool _shouldUpdateIOSCall;
         private CallsListener callsListener;
         private Core core;
+        private readonly Dictionary<MyCall, Call> engineCalls = new Dictionary<MyCall, Call>();
 
         private CallService()
         {
@@ -107,7 +108,7 @@ namespace LinphoneXamarin.Services
         public void answerCall(bool video)
         {
             MyCall ringing = myCalls.Find(c => c.state == CallState.IncomingReceived || c.state == CallState.IncomingEarlyMedia);
-            Call call = ringing == null ? null : findCall(ringing.callid);
+            Call call = callOf(ringing);
             if (call == null)
                 return;
             if (!_shouldUpdateIOSCall)
@@ -121,23 +122,25 @@ namespace LinphoneXamarin.Services
 
         public void terminateCall()
         {
-            if (myCalls.Count > 0)
-                terminateCallByCallID(myCalls[0].callid);
+            terminate(myCalls.FirstOrDefault());
+        }
+
+        public void terminateCallByCallID(string callId)
+        {
+            terminate(myCalls.Find(c => c.callid == callId));
         }
 
         /// <summary>
-        /// Declines a ringing call and hangs up any other.
+        /// Hangs up the call, or declines it while it rings in.
         /// </summary>
-        public void terminateCallByCallID(string callId)
+        private void terminate(MyCall myCall)
         {
-            addLog("terminateCallByCallID " + callId);
-            Call call = findCall(callId);
+            if (myCall == null)
+                return;
+            addLog("terminate " + myCall.callid);
+            Call call = callOf(myCall);
             if (call == null)
-            {
-                MyCall stale = myCalls.Find(c => c.callid == callId);
-                if (stale != null)
-                    removeCall(stale, null);
-            }
+                removeCall(myCall, null);
             else if (call.State == CallState.IncomingReceived || call.State == CallState.IncomingEarlyMedia)
                 call.Decline(Reason.Declined);
             else
@@ -146,7 +149,7 @@ namespace LinphoneXamarin.Services
 
         public void toggleHold()
         {
-            Call call = myCalls.Count > 0 ? findCall(myCalls[0].callid) : null;
+            Call call = callOf(myCalls.FirstOrDefault());
             if (call == null)
                 return;
             if (call.State == CallState.Paused)
@@ -162,7 +165,7 @@ namespace LinphoneXamarin.Services
 
         public void onMuteToggle()
         {
-            Call call = myCalls.Count > 0 ? findCall(myCalls[0].callid) : null;
+            Call call = callOf(myCalls.FirstOrDefault());
             if (call == null)
                 return;
             call.MicrophoneMuted = !call.MicrophoneMuted;
@@ -172,7 +175,7 @@ namespace LinphoneXamarin.Services
 
         public void SendDtmf(string digits)
         {
-            Call call = myCalls.Count > 0 ? findCall(myCalls[0].callid) : null;
+            Call call = callOf(myCalls.FirstOrDefault());
             if (call == null)
                 return;
             foreach (char digit in digits)
@@ -187,8 +190,8 @@ namespace LinphoneXamarin.Services
         public void transfer(MyCall myCall)
         {
             MyCall destination = myCalls.Find(c => c != myCall && c.isCurrentCall) ?? myCalls.Find(c => c != myCall);
-            Call transferred = findCall(myCall.callid);
-            Call target = destination == null ? null : findCall(destination.callid);
+            Call transferred = callOf(myCall);
+            Call target = callOf(destination);
             if (transferred == null || target == null)
                 return;
             addLog($"transfer {myCall.alias} to {destination.alias}");
@@ -228,7 +231,7 @@ namespace LinphoneXamarin.Services
                 return;
             MyCall conference = myCalls[0];
             List<string> callIds = myCalls.Select(c => c.callid).ToList();
-            Call call = findCall(conference.callid);
+            Call call = callOf(conference);
             if (call != null && call.State == CallState.Paused)
                 call.Resume();
             JObject fields = new JObject { ["callId"] = conference.callid, ["callIds"] = new JArray(callIds) };
@@ -268,7 +271,7 @@ namespace LinphoneXamarin.Services
         public void OnVideoClicked(bool video)
         {
             MyCall myCall = myCalls.FirstOrDefault();
-            Call call = myCall == null ? null : findCall(myCall.callid);
+            Call call = callOf(myCall);
             if (call == null)
                 return;
             CallParams callParams = core.CreateCallParams(call);
@@ -288,8 +291,10 @@ namespace LinphoneXamarin.Services
         {
             if (call.RemoteAddress?.Username == "tr87")
                 return;
-            addLog($"call {call.CallLog.CallId} to {call.RemoteAddress?.Username}: {state} {message}");
+            addLog($"call {call.CallLog.CallId} with {call.RemoteAddress?.Username}: {state} {message}");
             MyCall myCall = findMyCall(call);
+            if (myCall != null)
+                myCall.callid = call.CallLog.CallId ?? myCall.callid;
             if (state == CallState.Error || state == CallState.End || state == CallState.Released)
             {
                 if (myCall != null)
@@ -328,6 +333,7 @@ namespace LinphoneXamarin.Services
                 case CallState.UpdatedByRemote:
                     if (call.RemoteParams.VideoEnabled && !myCall.isVideo)
                     {
+                        call.DeferUpdate();
                         myCall.isRemotePendingVideo = true;
                         ((App)Application.Current).displayRemoteVideoRequest();
                     }
@@ -370,6 +376,7 @@ namespace LinphoneXamarin.Services
         private void removeCall(MyCall myCall, string reason)
         {
             myCalls.Remove(myCall);
+            engineCalls.Remove(myCall);
             refresh();
             forEachListener(l => l.onCallReleased());
             notifyCallsChanged();
@@ -419,13 +426,14 @@ namespace LinphoneXamarin.Services
                 state = call.State
             };
             myCalls.Insert(0, myCall);
+            engineCalls[myCall] = call;
             refresh();
             return myCall;
         }
 
         private void switchTo(MyCall myCall)
         {
-            Call call = findCall(myCall.callid);
+            Call call = callOf(myCall);
             if (call == null)
                 return;
             holdCurrentCall(call);
@@ -447,18 +455,26 @@ namespace LinphoneXamarin.Services
         /// </summary>
         private void holdCurrentCall(Call except)
         {
-            Call current = core.CurrentCall;
-            if (current != null && current.RemoteAddress?.Username != "tr87"
-                && (except == null || current.CallLog.CallId != except.CallLog.CallId)
+            Call current = currentCall();
+            if (current != null && current != except
                 && (current.State == CallState.StreamsRunning || current.State == CallState.PausedByRemote))
                 current.Pause();
         }
 
+        /// <summary>
+        /// The call the user is talking in (or placing): the first one neither ringing in nor held.
+        /// </summary>
+        private Call currentCall()
+        {
+            return myCalls.Select(callOf).FirstOrDefault(c => c != null && c.State != CallState.IncomingReceived
+                && c.State != CallState.IncomingEarlyMedia && c.State != CallState.Paused && c.State != CallState.Pausing);
+        }
+
         private void refresh()
         {
-            string current = core.CurrentCall?.CallLog.CallId;
+            Call current = currentCall();
             foreach (MyCall myCall in myCalls)
-                myCall.isCurrentCall = myCall.callid == current;
+                myCall.isCurrentCall = current != null && callOf(myCall) == current;
         }
 
         private void notifyCallsChanged()
@@ -475,14 +491,14 @@ namespace LinphoneXamarin.Services
                 action(componentCallsListener2);
         }
 
-        private Call findCall(string callId)
+        private Call callOf(MyCall myCall)
         {
-            return core.Calls.FirstOrDefault(c => c.CallLog.CallId == callId);
+            return myCall != null && engineCalls.TryGetValue(myCall, out Call call) ? call : null;
         }
 
         private MyCall findMyCall(Call call)
         {
-            return myCalls.Find(c => c.callid == call.CallLog.CallId);
+            return engineCalls.FirstOrDefault(e => e.Value == call).Key;
         }
 
         private void addLog(string message)

@@ -1,0 +1,86 @@
+// Stand-in for the PBX's conference service (calls area). INFO "conference" {callId, callIds} joins the
+// user's calls into one conference: the user keeps the leg of callId (its id is the conference id), the
+// user's other legs end, and every other party stays connected to the conference bridge. The answer lists
+// the participants; a participant leaving is told to the user by NOTIFY {"type":"CONFERENCE","callId","alias"},
+// and the conference ends with its last participant. A user entry with "conference": false is refused.
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace Pbx
+{
+    public partial class PbxServer
+    {
+        class Conference
+        {
+            public string User;
+            public PbxCall Host;
+            public readonly List<PbxCall> Joined = new List<PbxCall>();
+        }
+
+        readonly List<Conference> conferences = new List<Conference>();
+
+        partial void RegisterCalls()
+        {
+            OnInfo("conference", conference);
+            CallEnded += conferenceCallEnded;
+        }
+
+        JObject conference(Session s, JObject req)
+        {
+            if ((bool?)s.User["conference"] == false) return new JObject { ["err"] = "NOT_SUPPORTED" };
+            var legs = req["callIds"].Select(id => calls.FirstOrDefault(c => c.Id == (string)id))
+                .Select(c => c?.A.S == s ? c.A : c?.B?.S == s ? c.B : null).ToList();
+            var host = legs.FirstOrDefault(l => l?.Call.Id == (string)req["callId"]);
+            if (host == null || legs.Count < 2 || legs.Any(l => l == null || !l.Call.Answered)) return new JObject { ["err"] = "NO_DATA" };
+            var conf = new Conference { User = s.UserName, Host = host.Call };
+            foreach (var leg in legs)
+            {
+                var party = leg.Other;
+                var bridge = new Leg { Party = "conference", Name = "Conference" };
+                if (leg == host)
+                {
+                    if (host.Call.A == party) host.Call.A = bridge; else host.Call.B = bridge;
+                    bridge.Call = host.Call;
+                }
+                else end(leg.Call, leg, "None", party);
+                var joined = new PbxCall { Id = "c" + ++callSeq, A = party, B = new Leg { Party = "conference", Name = "Conference" },
+                    To = "conference", Video = leg.Call.Video, Answered = true, AnsweredAt = leg.Call.AnsweredAt };
+                joined.B.Call = party.Call = joined;
+                party.Held = false;
+                calls.Add(joined);
+                conf.Joined.Add(joined);
+                tell(party, "StreamsRunning", new JObject { ["remote"] = joined.B.Address(port) });
+            }
+            host.Held = false;
+            tell(host, "StreamsRunning");
+            conferences.Add(conf);
+            var participants = conf.Joined.Select(c => c.A.Party).ToList();
+            Log($"CONFERENCE {conf.Host.Id} of {s.UserName} with {string.Join(", ", participants)}");
+            return new JObject { ["participants"] = new JArray(participants) };
+        }
+
+        /// <summary>The user leaving ends the conference; a participant leaving is told, and the last one ends it.</summary>
+        void conferenceCallEnded(CallRecord record)
+        {
+            var conf = conferences.FirstOrDefault(c => c.Host.Id == record.Id);
+            if (conf != null)
+            {
+                conferences.Remove(conf);
+                foreach (var c in conf.Joined.ToList()) end(c, c.B, "None");
+                return;
+            }
+            conf = conferences.FirstOrDefault(c => c.Joined.Any(j => j.Id == record.Id));
+            if (conf == null) return;
+            var left = conf.Joined.First(j => j.Id == record.Id);
+            conf.Joined.Remove(left);
+            Log($"CONFERENCE {conf.Host.Id}: {left.A.Party} left");
+            Notify(conf.User, new JObject { ["type"] = "CONFERENCE", ["callId"] = conf.Host.Id, ["alias"] = left.A.Party });
+            if (conf.Joined.Count == 0)
+            {
+                conferences.Remove(conf);
+                end(conf.Host, conf.Host.A.S == null ? conf.Host.A : conf.Host.B, "None");
+            }
+        }
+    }
+}
