@@ -158,7 +158,7 @@ namespace Android.Content.PM
 
 namespace Android.Net
 {
-    public class Uri : Java.Lang.Object
+    public partial class Uri : Java.Lang.Object
     {
         readonly string text;
         Uri(string text) { this.text = text; }
@@ -291,12 +291,12 @@ namespace Android.Telecom
 {
     public class PhoneAccountHandle : Java.Lang.Object { }
 
-    public class ConnectionRequest : Java.Lang.Object
+    public partial class ConnectionRequest : Java.Lang.Object
     {
         public Bundle Extras { get; set; }
     }
 
-    public class Connection : Java.Lang.Object { }
+    public partial class Connection : Java.Lang.Object { }
 
     public abstract class ConnectionService : Android.App.Service
     {
