@@ -15,7 +15,7 @@ namespace LinphoneXamarin.components.userControllers
 		ContactService contactService;
 		CallService callService;
 
-		public static readonly BindableProperty ContactInfoCommandProperty = BindableProperty.Create(nameof(ContactInfoCommand), typeof(ICommand), typeof(ContactCell), null, BindingMode.OneWay);
+		public static readonly BindableProperty ContactInfoCommandProperty = BindableProperty.Create(nameof(ContactInfoCommand), typeof(ICommand), typeof(CallLogCell), null, BindingMode.OneWay);
 
 		
 		public ICommand ContactInfoCommand
@@ -74,7 +74,7 @@ namespace LinphoneXamarin.components.userControllers
 		}
 
 		public static readonly BindableProperty contactTypeProperty =
-			 BindableProperty.Create("contactType", typeof(ContactType), typeof(ContactCell), ContactType.Unknown);
+			 BindableProperty.Create("contactType", typeof(ContactType), typeof(CallLogCell), ContactType.Unknown);
 		public ContactType contactType
 		{
 			get { ContactType val = (ContactType)GetValue(contactTypeProperty); return val; }
@@ -90,7 +90,7 @@ namespace LinphoneXamarin.components.userControllers
 		}
 
 		public static readonly BindableProperty hasImageProperty =
-			 BindableProperty.Create("hasImage", typeof(bool), typeof(ContactCell), true);
+			 BindableProperty.Create("hasImage", typeof(bool), typeof(CallLogCell), true);
 		public bool hasImage
 		{
 			get { return (bool)GetValue(hasImageProperty); }
@@ -106,7 +106,7 @@ namespace LinphoneXamarin.components.userControllers
 		}
 
 		public static readonly BindableProperty isRecordedProperty =
-				BindableProperty.Create("isRecorded", typeof(bool), typeof(ContactCell), false);
+				BindableProperty.Create("isRecorded", typeof(bool), typeof(CallLogCell), false);
 
 		public bool isRecorded
 		{
@@ -121,7 +121,7 @@ namespace LinphoneXamarin.components.userControllers
 		}
 
 		public static readonly BindableProperty imageProperty =
-				BindableProperty.Create("image", typeof(string), typeof(ContactCell), "");
+				BindableProperty.Create("image", typeof(ImageSource), typeof(CallLogCell), null);
 
 
 		public static readonly BindableProperty displayNameProperty =

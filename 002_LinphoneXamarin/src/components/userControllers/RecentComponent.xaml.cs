@@ -158,14 +158,13 @@ namespace LinphoneXamarin.components.userControllers
             noRecentContainer.IsVisible = allCallsLog.Count == 0;
             if (isMissedCall)
             {
-                allCallsLog = allCallsLog.FindAll(c =>
+                allCallsLog = allCallsLog.ConvertAll(c => c.copy()).FindAll(c =>
                 {
                     var mc = c.callsInfo.FindAll(i => { return i.callDirection == CallDirection.Missed; });
                     if (mc != null && mc.Count > 0)
                     {
-                        // This overwrites callsInfo on the shared log object from the service, so
-                        // the non-missed calls are dropped from that entry until the service list
-                        // is replaced.
+                        // This overwrites callsInfo on a copy of the service's log object, so the
+                        // service's entry keeps its other calls for the unfiltered list.
                         c.callsInfo = mc;
                         return true;
                     }

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using LinphoneXamarin.Entities;
+using LinphoneXamarin.Util;
+using Newtonsoft.Json.Linq;
+
+namespace LinphoneXamarin.Services
+{
+    /// <summary>
+    /// The call-log side of the info service: pages of the user's call log asked of the PBX, and
+    /// the PBX's "CALL_LOG" event for a call it has just recorded.
+    /// </summary>
+    public partial class FenlerenInfoService
+    {
+        public CalllogListener calllogListener;
+
+        partial void registerCallLogsHandlers()
+        {
+            eventHandlers["CALL_LOG"] = onCallLogEvent;
+            infoProcessSteps.Add(() => getCallLogs(0, true));
+        }
+
+        /// <summary>
+        /// Asks for page chunk (0 is the newest); the answer reaches calllogListener. A page past
+        /// the last one is answered NO_DATA. isInfoProcess: this is the after-login step, which
+        /// continues when the answer is in.
+        /// </summary>
+        public void getCallLogs(int chunk, bool isInfoProcess)
+        {
+            MyFileSystem.Instance.writeDebug("getCallLogs chunk " + chunk, "CallLogs");
+            sendInfoRequest("callLogs", new JObject { ["chunk"] = chunk }, response =>
+            {
+                string err = (string)response["err"];
+                if (err == null)
+                {
+                    List<MyCallLog> callLogs = new List<MyCallLog>();
+                    foreach (JObject entry in (JArray)response["callLogs"])
+                    {
+                        callLogs.Add(toCallLog(entry));
+                    }
+                    CallLogService.Instance.setCallLogs(chunk, callLogs);
+                    calllogListener?.onCallLogListChanged();
+                }
+                else
+                {
+                    MyFileSystem.Instance.writeDebug("getCallLogs chunk " + chunk + ": " + err, "CallLogs");
+                    calllogListener?.onCallLogRequestError((InfoErr)Enum.Parse(typeof(InfoErr), err));
+                }
+                if (isInfoProcess)
+                {
+                    infoProcess(MyInfoProcessCommands.Continue);
+                }
+            });
+        }
+
+        private void onCallLogEvent(JObject body)
+        {
+            CallLogService.Instance.addCallLog(toCallLog((JObject)body["callLog"]));
+            calllogListener?.onCallLogListChanged();
+        }
+
+        private MyCallLog toCallLog(JObject entry)
+        {
+            MyCallLog callLog = entry.ToObject<MyCallLog>();
+            return callLog;
+        }
+    }
+}
