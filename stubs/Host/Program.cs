@@ -54,8 +54,10 @@ namespace Host
                         Console.WriteLine("error: " + e.Message.Replace("\n", " "));
                     }
                 });
-                if (verb == "quit") return 0;
+                if (verb == "quit") break;
             }
+            // Ends the app's threads too, as the phone ends its process.
+            Environment.Exit(0);
             return 0;
         }
 
