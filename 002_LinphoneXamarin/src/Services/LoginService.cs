@@ -120,7 +120,9 @@ namespace LinphoneXamarin.Services
         private void start(MyRegistrationState state, CardentialState cardentialState)
         {
             clear();
-            isSavedAccount = registrationProcess.CurrentState != MyRegistrationState.DisconnectingTR87;
+            // The PBX account just taken from "loginInfo" is not a saved one yet.
+            isSavedAccount = cardentialState == CardentialState.Fenleren
+                && registrationProcess.CurrentState != MyRegistrationState.DisconnectingTR87;
             account = MyFileSystem.Instance.loadLoginCardential(cardentialState);
             if (account == null || !new AppLinkHelper().isValid(account))
             {
@@ -204,8 +206,7 @@ namespace LinphoneXamarin.Services
                 case Reason.Forbidden:
                 case Reason.NotFound:
                     // Saved PBX credentials that the PBX no longer takes are dropped.
-                    return isSavedAccount && registrationProcess.CurrentState == MyRegistrationState.ConnectingFenleren
-                        ? LoginError.ForcedStop : LoginError.InvalidCardentials;
+                    return isSavedAccount ? LoginError.ForcedStop : LoginError.InvalidCardentials;
                 case Reason.NoResponse:
                 case Reason.IOError:
                     return LoginError.TimeOut;
