@@ -1,7 +1,7 @@
 // Stand-in for the company PBX (speed dials and collaboration): each user's speed-dial grid and
 // feature-button statuses (users[].speedDials), the schedule list (top-level "schedules"), feature
 // commands, the personal collaboration link, collaboration offers between the parties of a call
-// (users[].isCollaborateAllowed) and the collaboration server's HTTP join endpoint.
+// (users[].collaborationAllowed, as at login) and the collaboration server's HTTP join endpoint.
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -69,7 +69,7 @@ namespace Pbx
         }
 
         /// <summary>Null when the user may collaborate, else the NOT_SUPPORTED answer.</summary>
-        JObject collabAllowed(Session s) => (bool?)s.User["isCollaborateAllowed"] == true ? null : new JObject { ["err"] = "NOT_SUPPORTED" };
+        JObject collabAllowed(Session s) => (bool?)s.User["collaborationAllowed"] ?? true ? null : new JObject { ["err"] = "NOT_SUPPORTED" };
 
         /// <summary>Offers collaboration to a user's app; a party with no app cannot take it.</summary>
         void offer(string from, string to)

@@ -35,6 +35,10 @@ namespace LinphoneXamarin.components.userControllers
             TapGestureRecognizer openTapGesture = new TapGestureRecognizer();
             openTapGesture.Command = new Command(() => { OnOpenTapped(); });
             openLbl.GestureRecognizers.Add(openTapGesture);
+
+            TapGestureRecognizer mailTapGesture = new TapGestureRecognizer();
+            mailTapGesture.Command = new Command(() => { actionTapped(UrlAction.MAIL); });
+            mailLbl.GestureRecognizers.Add(mailTapGesture);
         }
 
         public SpeedDial urlSpeedDial { get; set; }
