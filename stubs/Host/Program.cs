@@ -1,7 +1,7 @@
 // Stand-in for the phone's OS around the app: starts MainActivity (see Launcher), runs the main thread and
 // takes commands on standard input, one per line; each command ends with a line "ok" or "error: <text>".
 //   show | tap <text|x:Name> | type <x:Name> <text> | enter <x:Name> | pick <x:Name> <item> | answer <button>
-//   back | link <uri> | sleep | resume | broadcast <intent action> | wait <ms> | quit
+//   drag <text|x:Name> <x> <y> (lets go at that screen point) | back | link <uri> | sleep | resume | broadcast <intent action> | wait <ms> | quit
 // The Host exits (code 0) on quit, at the end of standard input and when the activity is finished.
 using System;
 using System.Linq;
@@ -73,6 +73,10 @@ namespace Host
                 case "enter": screen.Enter(rest); break;
                 case "pick": screen.Pick(first, second); break;
                 case "answer": Dialogs.Answer(rest); break;
+                case "drag":
+                    string[] words = rest.Split(' ');
+                    screen.Drag(string.Join(" ", words[..^2]), double.Parse(words[^2]), double.Parse(words[^1]));
+                    break;
                 case "back": activity.OnBackPressed(); break;
                 case "link": activity.PerformNewIntent(new Intent(Intent.ActionView, Android.Net.Uri.Parse(rest))); break;
                 case "sleep": activity.PerformStop(); break;

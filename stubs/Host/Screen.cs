@@ -68,6 +68,21 @@ namespace Host
             throw new InvalidOperationException(target + " does not take a touch");
         }
 
+        // A drag: holds the view that takes a pan (found outwards as for a touch) and lets go at the screen point.
+        public void Drag(string target, double x, double y)
+        {
+            for (Element element = Find(target); element != null && !(element is Page); element = element.Parent)
+                if (element is View view && view.GestureRecognizers.OfType<PanGestureRecognizer>().FirstOrDefault() is IPanGestureController pan)
+                {
+                    for (VisualElement v = view; v != null; v = v.Parent as VisualElement) { x -= v.X; y -= v.Y; }
+                    pan.SendPanStarted(view, 1);
+                    pan.SendPan(view, x, y, 1);
+                    pan.SendPanCompleted(view, 1);
+                    return;
+                }
+            throw new InvalidOperationException(target + " does not take a drag");
+        }
+
         public void Type(string target, string text)
         {
             if (!(Find(target) is InputView input)) throw new InvalidOperationException(target + " is not a text field");
