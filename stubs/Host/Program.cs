@@ -1,6 +1,6 @@
 // Stand-in for the phone's OS around the app: starts MainActivity (see Launcher), runs the main thread and
 // takes commands on standard input, one per line; each command ends with a line "ok" or "error: <text>".
-//   show | tap <text|x:Name> | type <x:Name> <text> | enter <x:Name> | pick <x:Name> <item> | answer <button>
+//   show | tap <text|x:Name> | longpress <text|x:Name> | type <x:Name> <text> | enter <x:Name> | pick <x:Name> <item> | answer <button>
 //   back | link <uri> | sleep | resume | broadcast <intent action> | wait <ms> | quit
 // The Host exits (code 0) on quit, at the end of standard input and when the activity is finished.
 using System;
@@ -69,6 +69,7 @@ namespace Host
             {
                 case "show": screen.Show(); break;
                 case "tap": screen.Tap(rest); break;
+                case "longpress": screen.LongPress(rest); break;
                 case "type": screen.Type(first, second); break;
                 case "enter": screen.Enter(rest); break;
                 case "pick": screen.Pick(first, second); break;

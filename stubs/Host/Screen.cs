@@ -68,6 +68,13 @@ namespace Host
             throw new InvalidOperationException(target + " does not take a touch");
         }
 
+        // A long press: the app's LongPressedEffect on the element or the nearest view around it that has one.
+        public void LongPress(string target)
+        {
+            if (!LinphoneXamarin.components.userControllers.LongPressedEffect.Invoke(Find(target)))
+                throw new InvalidOperationException(target + " takes no long press");
+        }
+
         public void Type(string target, string text)
         {
             if (!(Find(target) is InputView input)) throw new InvalidOperationException(target + " is not a text field");

@@ -75,6 +75,8 @@ namespace Pbx
         int order;
 
         public Directory Dir { get; }
+        /// <summary>An area's answer (a ChatMessageState name) to a message it takes instead of the relay; null relays it.</summary>
+        public Func<Session, JObject, string> MessageHook;
         public event Action<CallRecord> CallEnded;
 
         partial void RegisterLogin();
@@ -196,7 +198,8 @@ namespace Pbx
                     foreach (var y in conn.Sessions.Values) y.Subs.Remove((string)m["sub"]);
                     break;
                 case "message":
-                    string state = s?.Registered == true ? relay(user, (string)m["to"], (string)m["text"], m["headers"], (string)m["id"]) : "NotDelivered";
+                    string state = s?.Registered != true ? "NotDelivered"
+                        : MessageHook?.Invoke(s, m) ?? relay(user, (string)m["to"], (string)m["text"], m["headers"], (string)m["id"]);
                     conn.Send(new JObject { ["t"] = "msgstate", ["id"] = m["id"], ["state"] = state });
                     break;
                 case "invite": invite(conn, s, m); break;
