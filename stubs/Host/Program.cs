@@ -1,7 +1,7 @@
 // Stand-in for the phone's OS around the app: starts MainActivity (see Launcher), runs the main thread and
 // takes commands on standard input, one per line; each command ends with a line "ok" or "error: <text>".
-//   show | tap <text|x:Name> | type <x:Name> <text> | enter <x:Name> | pick <x:Name> <item> | answer <button>
-//   back | link <uri> | sleep | resume | broadcast <intent action> | wait <ms> | quit
+//   show | tap <text|x:Name> | press <text|x:Name> (long press) | type <x:Name> <text> | enter <x:Name> | pick <x:Name> <item> | answer <button>
+//   back | link <uri> | sleep | resume | broadcast <intent action> | telecom <request> (see Telecom) | wait <ms> | quit
 // The Host exits (code 0) on quit, at the end of standard input and when the activity is finished.
 using System;
 using System.Linq;
@@ -67,6 +67,7 @@ namespace Host
             {
                 case "show": screen.Show(); break;
                 case "tap": screen.Tap(rest); break;
+                case "press": screen.Press(rest); break;
                 case "type": screen.Type(first, second); break;
                 case "enter": screen.Enter(rest); break;
                 case "pick": screen.Pick(first, second); break;
@@ -76,6 +77,7 @@ namespace Host
                 case "sleep": activity.PerformStop(); break;
                 case "resume": activity.PerformResume(); break;
                 case "broadcast": Broadcast(activity, rest); break;
+                case "telecom": Telecom.Run(first, second); break;
                 case "wait":
                     if (!int.TryParse(rest, out _)) throw new ArgumentException("wait <ms>");
                     break;

@@ -68,6 +68,13 @@ namespace Host
             throw new InvalidOperationException(target + " does not take a touch");
         }
 
+        // A long press: the app's LongPressedEffect runs the command of the element or of its nearest parent with one.
+        public void Press(string target)
+        {
+            if (!LinphoneXamarin.components.userControllers.LongPressedEffect.Invoke(Find(target)))
+                throw new InvalidOperationException(target + " takes no long press");
+        }
+
         public void Type(string target, string text)
         {
             if (!(Find(target) is InputView input)) throw new InvalidOperationException(target + " is not a text field");
@@ -188,7 +195,7 @@ namespace Host
             switch (element)
             {
                 case Label label: return label.FormattedText?.ToString() ?? label.Text;
-                case Button button: return button.Text;
+                case Button button: return button.Text ?? SourceOf(button.ImageSource);
                 case InputView input: return string.IsNullOrEmpty(input.Text) ? Hint(input.Placeholder) : input.Text;
                 case Picker picker: return picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : Hint(picker.Title);
                 case Switch toggle: return toggle.IsToggled ? "on" : "off";

@@ -17,7 +17,7 @@ namespace LinphoneXamarin.Android
         private static TelecomCallManager instance = null;
         private static readonly object padlock = new object();
 
-        private readonly Dictionary<string, CallConnection> connections = new Dictionary<string, CallConnection>();
+        private readonly List<CallConnection> connections = new List<CallConnection>();
 
         private TelecomCallManager()
         {
@@ -51,13 +51,13 @@ namespace LinphoneXamarin.Android
                 callService.callAsync(request.Address?.SchemeSpecificPart, "", false, "", true);
                 myCall = callService.myCalls.Count > calls ? callService.myCalls[0] : null;
             }
-            CallConnection connection = new CallConnection(myCall?.callid);
+            CallConnection connection = new CallConnection(myCall);
             if (myCall == null)
             {
                 connection.end(DisconnectCause.Error);
                 return connection;
             }
-            connections[myCall.callid] = connection;
+            connections.Add(connection);
             if (myCall.state == CallState.IncomingReceived)
                 connection.SetRinging();
             else
@@ -67,7 +67,8 @@ namespace LinphoneXamarin.Android
 
         private void onCallStateChanged(Core core, Call call, CallState state, string message)
         {
-            if (!connections.TryGetValue(call.CallLog.CallId, out CallConnection connection))
+            CallConnection connection = connections.Find(c => c.myCall.callid == call.CallLog.CallId);
+            if (connection == null)
                 return;
             if (state == CallState.StreamsRunning)
                 connection.SetActive();
@@ -75,19 +76,19 @@ namespace LinphoneXamarin.Android
                 connection.SetOnHold();
             else if (state == CallState.End || state == CallState.Error)
             {
-                connections.Remove(call.CallLog.CallId);
+                connections.Remove(connection);
                 connection.end(connection.cause);
             }
         }
 
         private class CallConnection : Connection
         {
-            private readonly string callId;
+            internal readonly MyCall myCall;
             internal int cause = DisconnectCause.Remote;
 
-            public CallConnection(string callId)
+            public CallConnection(MyCall myCall)
             {
-                this.callId = callId;
+                this.myCall = myCall;
             }
 
             public override void OnAnswer()
@@ -98,13 +99,13 @@ namespace LinphoneXamarin.Android
             public override void OnReject()
             {
                 cause = DisconnectCause.Rejected;
-                CallService.Instance.terminateCallByCallID(callId);
+                CallService.Instance.terminateCallByCallID(myCall.callid);
             }
 
             public override void OnDisconnect()
             {
                 cause = DisconnectCause.Local;
-                CallService.Instance.terminateCallByCallID(callId);
+                CallService.Instance.terminateCallByCallID(myCall.callid);
             }
 
             internal void end(int cause)

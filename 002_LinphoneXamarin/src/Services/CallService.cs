@@ -294,7 +294,11 @@ namespace LinphoneXamarin.Services
             addLog($"call {call.CallLog.CallId} with {call.RemoteAddress?.Username}: {state} {message}");
             MyCall myCall = findMyCall(call);
             if (myCall != null)
+            {
                 myCall.callid = call.CallLog.CallId ?? myCall.callid;
+                if (myCall.name == myCall.alias && !String.IsNullOrEmpty(call.RemoteAddress.DisplayName))
+                    myCall.name = call.RemoteAddress.DisplayName;
+            }
             if (state == CallState.Error || state == CallState.End || state == CallState.Released)
             {
                 if (myCall != null)

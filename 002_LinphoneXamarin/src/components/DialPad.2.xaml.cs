@@ -89,8 +89,7 @@ namespace LinphoneXamarin.components {
             clearBtn.Clicked += clear;
             AbsoluteLayout.SetLayoutBounds(clearBtn, new Rectangle(0.99, 0.9, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
             AbsoluteLayout.SetLayoutFlags(clearBtn, AbsoluteLayoutFlags.PositionProportional);
-            clearBtn.SetBinding(LongPressedEffect.CommandProperty, new Binding());
-            clearBtn.SetBinding(LongPressedEffect.CommandParameterProperty, new Binding("."));
+            clearBtn.SetBinding(LongPressedEffect.CommandProperty, new Binding("."));
             clearBtn.Effects.Add(new userControllers.LongPressedEffect());
             header.Children.Add(clearBtn);
 
@@ -146,8 +145,7 @@ namespace LinphoneXamarin.components {
             controlGrid.Children.Add(DialButton("*", 3, 0, plainButton));
 
             zeroBtn = DialButton("0", 3, 1, plainButton);
-            zeroBtn.SetBinding(LongPressedEffect.CommandProperty, new Binding());
-            zeroBtn.SetBinding(LongPressedEffect.CommandParameterProperty, new Binding("."));
+            zeroBtn.SetBinding(LongPressedEffect.CommandProperty, new Binding("."));
             zeroBtn.Effects.Add(new userControllers.LongPressedEffect());
             controlGrid.Children.Add(zeroBtn);
 
