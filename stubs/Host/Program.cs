@@ -1,6 +1,7 @@
 // Stand-in for the phone's OS around the app: starts MainActivity (see Launcher), runs the main thread and
 // takes commands on standard input, one per line; each command ends with a line "ok" or "error: <text>".
 //   show | tap <text|x:Name> | type <x:Name> <text> | enter <x:Name> | pick <x:Name> <item> | answer <button>
+//   pull <x:Name> (pull a list down to refresh it)
 //   back | link <uri> | sleep | resume | broadcast <intent action> | wait <ms> | quit
 // The Host exits (code 0) on quit, at the end of standard input and when the activity is finished.
 using System;
@@ -70,6 +71,7 @@ namespace Host
                 case "type": screen.Type(first, second); break;
                 case "enter": screen.Enter(rest); break;
                 case "pick": screen.Pick(first, second); break;
+                case "pull": screen.Pull(rest); break;
                 case "answer": Dialogs.Answer(rest); break;
                 case "back": activity.OnBackPressed(); break;
                 case "link": activity.PerformNewIntent(new Intent(Intent.ActionView, Android.Net.Uri.Parse(rest))); break;

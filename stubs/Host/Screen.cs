@@ -85,6 +85,13 @@ namespace Host
             }
         }
 
+        // A pull down on a list that allows it, as the list's renderer reports it.
+        public void Pull(string target)
+        {
+            if (!(Find(target) is ListView list) || !list.IsPullToRefreshEnabled) throw new InvalidOperationException(target + " does not refresh");
+            ((IListViewController)list).SendRefreshing();
+        }
+
         public void Pick(string target, string choice)
         {
             if (!(Find(target) is Picker picker)) throw new InvalidOperationException(target + " is not a picker");

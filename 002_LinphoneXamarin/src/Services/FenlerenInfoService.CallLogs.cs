@@ -59,9 +59,19 @@ namespace LinphoneXamarin.Services
             calllogListener?.onCallLogListChanged();
         }
 
+        /// <summary>
+        /// An entry of the PBX's call log; its contact (none for a number the directory lacks)
+        /// joins the known contacts, so presence, favourite and photo follow them.
+        /// </summary>
         private MyCallLog toCallLog(JObject entry)
         {
+            JToken contact = entry["contact"];
+            entry.Remove("contact");
             MyCallLog callLog = entry.ToObject<MyCallLog>();
+            if (contact is JObject)
+            {
+                callLog.contact = ContactService.Instance.updateContact(contact.ToObject<BaseContact>());
+            }
             return callLog;
         }
     }

@@ -75,13 +75,15 @@ namespace Pbx
                 if (entry == null || peer != lastPeer || day != lastDay)
                 {
                     JObject peerUser = Dir.FindUser(peer) ?? Dir.FindByNumber(peer);
+                    JObject contact = peerUser != null ? contactOf(peerUser, Dir.FindUser(user)) : groupOf(peer, Dir.FindUser(user));
                     entry = new JObject
                     {
                         ["contactUserName"] = (string)peerUser?["userName"] ?? peer,
-                        ["displayName"] = (string)peerUser?["displayName"] ?? peer,
-                        ["alias"] = (string)peerUser?["number"] ?? peer,
+                        ["displayName"] = (string)contact?["displayName"] ?? Dir.NameOf(peer) ?? peer,
+                        ["alias"] = (string)contact?["primaryAlias"] ?? peer,
                         ["isRecorded"] = false,
                         ["callsInfo"] = new JArray(),
+                        ["contact"] = contact,
                     };
                     entries.Add(entry);
                     lastPeer = peer;
