@@ -68,8 +68,8 @@ namespace Host
             throw new InvalidOperationException(target + " does not take a touch");
         }
 
-        // A long press: the app's LongPressedEffect on the element or the nearest view around it that has one.
-        public void LongPress(string target)
+        // A long press: the app's LongPressedEffect runs the command of the element or of its nearest parent with one.
+        public void Press(string target)
         {
             if (!LinphoneXamarin.components.userControllers.LongPressedEffect.Invoke(Find(target)))
                 throw new InvalidOperationException(target + " takes no long press");
@@ -90,6 +90,13 @@ namespace Host
                 case SearchBar searchBar: searchBar.OnSearchButtonPressed(); break;
                 default: throw new InvalidOperationException(target + " is not a text field");
             }
+        }
+
+        // A pull down on a list that allows it, as the list's renderer reports it.
+        public void Pull(string target)
+        {
+            if (!(Find(target) is ListView list) || !list.IsPullToRefreshEnabled) throw new InvalidOperationException(target + " does not refresh");
+            ((IListViewController)list).SendRefreshing();
         }
 
         public void Pick(string target, string choice)
@@ -195,7 +202,7 @@ namespace Host
             switch (element)
             {
                 case Label label: return label.FormattedText?.ToString() ?? label.Text;
-                case Button button: return button.Text;
+                case Button button: return button.Text ?? SourceOf(button.ImageSource);
                 case InputView input: return string.IsNullOrEmpty(input.Text) ? Hint(input.Placeholder) : input.Text;
                 case Picker picker: return picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : Hint(picker.Title);
                 case Switch toggle: return toggle.IsToggled ? "on" : "off";
