@@ -10,8 +10,9 @@ namespace LinphoneXamarin.components.userControllers
 {
     /// <summary>
     /// One contact row: photo or initials with the presence dot, name, alias, presence and the
-    /// favourite star. Tapping the name offers what the given commands allow (call, video, message,
-    /// SMS, WhatsApp, contact info); the star toggles the favourite on the PBX.
+    /// favourite star. Tapping the name offers what the given commands (and, for SMS and WhatsApp, the
+    /// account) allow: call, video, message, SMS, WhatsApp, contact info. The star toggles the
+    /// favourite on the PBX.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContactCell : ViewCell
@@ -92,8 +93,8 @@ namespace LinphoneXamarin.components.userControllers
                 ("Call", CallCommand, new[] { primaryAlias, userName ?? "", "False", displayName }),
                 ("Video Call", isUser ? CallCommand : null, new[] { primaryAlias, userName, "True", displayName }),
                 ("Message", isUser ? MessageCommand : null, new[] { primaryAlias, displayName }),
-                ("SMS", SMSCommand, new[] { primaryAlias, displayName }),
-                ("WhatsApp", WhatsappCommand, new[] { primaryAlias, displayName }),
+                ("SMS", SharedData.Instance.smsSendAllowed ? SMSCommand : null, new[] { primaryAlias, displayName }),
+                ("WhatsApp", SharedData.Instance.whatsappAllowed ? WhatsappCommand : null, new[] { primaryAlias, displayName }),
                 ("Contact Info", ContactInfoCommand, string.IsNullOrEmpty(userName) ? primaryAlias : userName),
             }.Where(a => a.Item2 != null).ToList();
             string choice = await Application.Current.MainPage.DisplayActionSheet(displayName, "Cancel", null, actions.Select(a => a.Item1).ToArray());
