@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using LinphoneXamarin.Entities;
 using LinphoneXamarin.Services;
-using LinphoneXamarin.Util;
-using LinphoneXamarin.components.userControllers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
