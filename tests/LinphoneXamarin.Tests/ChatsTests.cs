@@ -79,12 +79,20 @@ namespace LinphoneXamarin.Tests
         }
 
         [Fact]
-        public void DeletingAChatAsksFirst()
+        public void DeletingAMessageOrAChatAsksFirst()
         {
             using var pbx = new PbxProcess();
             using var alice = login(pbx, "1001");
+            pbx.Send("message 1002 1001 Typo");
             pbx.Send("message 1002 1001 Old news");
             alice.WaitFor("Old news");
+            alice.Send("tap Bob Baker");
+            alice.WaitFor("Typo");
+            alice.Send("press Typo");
+            alice.Send("tap deleteBtn");
+            alice.Send("answer Yes");
+            Assert.DoesNotContain("Typo", alice.WaitFor("Old news"));
+            alice.Send("back");
             alice.Send("tap " + DeleteLabel);
             alice.WaitFor("Are you sure you want to delete this chat?");
             alice.Send("answer No");
