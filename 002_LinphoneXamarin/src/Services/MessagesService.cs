@@ -17,12 +17,12 @@ namespace LinphoneXamarin.Services
     /// </summary>
     public sealed class MessagesService
     {
-        public const string CHAT_TYPE_HEADER = "X-Chat-Type";
+        private const string CHAT_TYPE_HEADER = "X-Chat-Type";
         /// <summary>
         /// "media": the text is the name of a file the PBX serves; "location": the text holds the
         /// coordinates.
         /// </summary>
-        public const string CONTENT_HEADER = "X-Message-Content";
+        private const string CONTENT_HEADER = "X-Message-Content";
 
         private static MessagesService instance = null;
         private static readonly object padlock = new object();
