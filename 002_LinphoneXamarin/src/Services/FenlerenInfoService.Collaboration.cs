@@ -17,7 +17,6 @@ namespace LinphoneXamarin.Services
     public partial class FenlerenInfoService
     {
         public ICollabAlertListener collabAlertListener;
-        public UIMessageListener uIInfoListener2;
 
         partial void registerCollaborationHandlers()
         {
