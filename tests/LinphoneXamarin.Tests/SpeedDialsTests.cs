@@ -93,14 +93,14 @@ namespace LinphoneXamarin.Tests
             host.Send("pick numberPicker Night");
             host.Send("tap Save");
             pbx.WaitFor("SPEEDDIALS 1001: 0 Force Schedule Night");
-            host.Send("drag Force Schedule Night 100 100");
+            host.Send("press Force Schedule Night");
             host.Send("tap Edit");
             host.Send("pick typePicker Speed Dial");
             host.Send("type numberEntry 2000");
             host.Send("type lbl Echo");
             host.Send("tap Save");
             pbx.WaitFor("SPEEDDIALS 1001: 0 Echo");
-            host.Send("drag Echo 100 100");
+            host.Send("press Echo");
             host.Send("tap Edit");
             host.Send("tap Delete");
             host.WaitFor("Do you want to delete this speed dial?");

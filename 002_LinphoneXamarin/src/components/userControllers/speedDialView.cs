@@ -7,8 +7,8 @@ namespace LinphoneXamarin.components.userControllers
 {
     /// <summary>
     /// One speed dial as a tile: its label (and, in the grid, its type), coloured by the PBX's
-    /// feature-button status. A tap runs shortPress(position). Unless DragMode is None, holding it
-    /// starts a drag (a pan): the tile enters edit mode, which shows its edit button
+    /// feature-button status. A tap runs shortPress(position). Unless DragMode is None, a long press
+    /// or the start of a drag (a pan) puts the tile in edit mode, which shows its edit button
     /// (edit(position)); moving reports the touch point to dragInProgress and letting go reports it
     /// to dragEnd, as a speedDialPage.DragObj with the screen point and the start position.
     /// </summary>
@@ -40,6 +40,8 @@ namespace LinphoneXamarin.components.userControllers
             text.Children.Add(editBtn);
             frame = new Frame { Content = text, Padding = 4, Margin = 3, CornerRadius = 10, HasShadow = false };
             frame.GestureRecognizers.Add(new TapGestureRecognizer { Command = shortPress, CommandParameter = position });
+            frame.Effects.Add(new LongPressedEffect());
+            LongPressedEffect.SetCommand(frame, new Command(() => Edit = DragMode != DragMode.None));
             var pan = new PanGestureRecognizer();
             pan.PanUpdated += onPanUpdated;
             frame.GestureRecognizers.Add(pan);
