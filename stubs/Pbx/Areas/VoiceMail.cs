@@ -13,9 +13,12 @@ namespace Pbx
     {
         /// <summary>Users whose mailbox answers BUSY.</summary>
         readonly HashSet<string> vmBusyUsers = new HashSet<string>();
+        /// <summary>The last message id given; ids are never reused.</summary>
+        int vmLastId;
 
         partial void RegisterVoiceMail()
         {
+            vmLastId = Dir.Users.SelectMany(mailbox).Select(m => (int?)m["id"] ?? 0).DefaultIfEmpty(0).Max();
             OnInfo("vmList", (s, r) => vmBusy(s) ?? new JObject
             {
                 ["messages"] = new JArray(mailbox(s.User).Select(m => new JObject
@@ -49,9 +52,8 @@ namespace Pbx
             OnCommand("voicemail", "voicemail <toUser> <fromNumber>   (leaves a new message)", a =>
             {
                 var u = Dir.FindUser(a[0]) ?? throw new Exception("no such user " + a[0]);
-                var box = mailbox(u);
-                var id = box.Select(m => (int?)m["id"] ?? 0).DefaultIfEmpty(0).Max() + 1;
-                box.Add(new JObject { ["id"] = id.ToString(), ["from"] = a[1], ["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+                int id = ++vmLastId;
+                mailbox(u).Add(new JObject { ["id"] = id.ToString(), ["from"] = a[1], ["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
                     ["duration"] = 1, ["status"] = "NEW", ["audio"] = toneWav() });
                 Log($"VOICEMAIL {a[0]} message {id} NEW from {a[1]}");
                 notifyMwi(u);
