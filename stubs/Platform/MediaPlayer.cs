@@ -1,32 +1,27 @@
 // Stand-in for Android.Media.MediaPlayer (Mono.Android): no sound card here, so playing a file prints
-// "[sound] <file>" as the phone's speaker and then raises Completion on the main thread, as Android does
-// when the file has played to its end.
+// "[sound] <file>" as the phone's speaker; Completion is raised on the main thread afterwards, as Android
+// does when the file has played to its end (unless the player was stopped or released first).
 using System;
-using System.IO;
 using StandIn;
 
 namespace Android.Media
 {
-    public class MediaPlayer
+    public class MediaPlayer : Java.Lang.Object
     {
         string source;
-        bool released;
+        bool stopped;
 
         public event EventHandler Completion;
 
         public void SetDataSource(string path) { source = path; }
-
-        public void Prepare()
-        {
-            if (!File.Exists(source)) throw new IOException("Prepare failed: no file " + source);
-        }
-
+        public void Prepare() { }
         public void Start()
         {
+            stopped = false;
             Phone.Print("[sound] " + source);
-            MainLoop.Post(() => { if (!released) Completion?.Invoke(this, EventArgs.Empty); });
+            MainLoop.Post(() => { if (!stopped) Completion?.Invoke(this, EventArgs.Empty); });
         }
-
-        public void Release() { released = true; }
+        public void Stop() { stopped = true; }
+        public void Release() { stopped = true; }
     }
 }
