@@ -62,7 +62,7 @@ namespace LinphoneXamarin.Services
             });
         }
 
-        internal static int vmResultCode(JObject response)
+        private static int vmResultCode(JObject response)
         {
             string err = (string)response["err"];
             return err == null ? 0 : (int)Enum.Parse<InfoErr>(err) + 1;

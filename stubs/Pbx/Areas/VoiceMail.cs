@@ -38,7 +38,8 @@ namespace Pbx
                 if (vmBusy(s) is JObject busy) return busy;
                 var m = vmMessage(s, r);
                 string status = (string)r["status"];
-                if (m == null || (status != "SAVED" && status != "DELETED")) return new JObject { ["err"] = "NO_DATA" };
+                if (status != "SAVED" && status != "DELETED") return new JObject { ["err"] = "NOT_SUPPORTED" };
+                if (m == null) return new JObject { ["err"] = "NO_DATA" };
                 if (status == "DELETED") m.Remove();
                 else m["status"] = status;
                 Log($"VOICEMAIL {s.UserName} message {m["id"]} {status}");
