@@ -68,6 +68,28 @@ namespace Host
             throw new InvalidOperationException(target + " does not take a touch");
         }
 
+        // A drag: holds the view that takes a pan (found outwards as for a touch) and lets go at the screen point.
+        public void Drag(string target, double x, double y)
+        {
+            for (Element element = Find(target); element != null && !(element is Page); element = element.Parent)
+                if (element is View view && view.GestureRecognizers.OfType<PanGestureRecognizer>().FirstOrDefault() is IPanGestureController pan)
+                {
+                    for (VisualElement v = view; v != null; v = v.Parent as VisualElement) { x -= v.X; y -= v.Y; }
+                    pan.SendPanStarted(view, 1);
+                    pan.SendPan(view, x, y, 1);
+                    pan.SendPanCompleted(view, 1);
+                    return;
+                }
+            throw new InvalidOperationException(target + " does not take a drag");
+        }
+
+        // A long press: the app's LongPressedEffect runs the command of the element or of its nearest parent with one.
+        public void Press(string target)
+        {
+            if (!LinphoneXamarin.components.userControllers.LongPressedEffect.Invoke(Find(target)))
+                throw new InvalidOperationException(target + " takes no long press");
+        }
+
         public void Type(string target, string text)
         {
             if (!(Find(target) is InputView input)) throw new InvalidOperationException(target + " is not a text field");
@@ -83,6 +105,13 @@ namespace Host
                 case SearchBar searchBar: searchBar.OnSearchButtonPressed(); break;
                 default: throw new InvalidOperationException(target + " is not a text field");
             }
+        }
+
+        // A pull down on a list that allows it, as the list's renderer reports it.
+        public void Pull(string target)
+        {
+            if (!(Find(target) is ListView list) || !list.IsPullToRefreshEnabled) throw new InvalidOperationException(target + " does not refresh");
+            ((IListViewController)list).SendRefreshing();
         }
 
         public void Pick(string target, string choice)
@@ -188,7 +217,7 @@ namespace Host
             switch (element)
             {
                 case Label label: return label.FormattedText?.ToString() ?? label.Text;
-                case Button button: return button.Text;
+                case Button button: return button.Text ?? SourceOf(button.ImageSource);
                 case InputView input: return string.IsNullOrEmpty(input.Text) ? Hint(input.Placeholder) : input.Text;
                 case Picker picker: return picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : Hint(picker.Title);
                 case Switch toggle: return toggle.IsToggled ? "on" : "off";
