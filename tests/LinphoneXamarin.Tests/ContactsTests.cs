@@ -47,7 +47,7 @@ namespace LinphoneXamarin.Tests
         }
 
         [Fact]
-        public void EmptyFavouritesLeadToSearchAndTheStarTogglesOnThePbx()
+        public void EmptyFavouritesLeadToSearchTheStarTogglesOnThePbxAndPullRefreshes()
         {
             using var pbx = new PbxProcess(directory());
             using var host = login(pbx, "1003");
@@ -59,6 +59,8 @@ namespace LinphoneXamarin.Tests
             pbx.WaitFor("FAVORITE 1003 1002 on");
             host.Send("back");
             host.WaitFor("nameLbl: Bob Baker");
+            host.Send("pull favList");
+            pbx.WaitFor("INFO getPresenceList from 1003");
             host.Send("tap ★");
             pbx.WaitFor("FAVORITE 1003 1002 off");
             host.WaitFor("Start Adding to Favorites");
@@ -111,6 +113,11 @@ namespace LinphoneXamarin.Tests
             host.Send("tap Eli Electric");
             host.Send("answer WhatsApp");
             host.WaitFor("== Eli Electric(0541234567)");
+            host.Send("back");
+            host.Send("tap Keypad");
+            foreach (char digit in "1003")
+                host.Send("tap " + digit);
+            host.WaitFor("nameLbl: Carol Clark");
         }
 
         [Fact]
