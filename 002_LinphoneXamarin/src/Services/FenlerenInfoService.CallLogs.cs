@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LinphoneXamarin.Entities;
-using LinphoneXamarin.Util;
 using Newtonsoft.Json.Linq;
 
 namespace LinphoneXamarin.Services
@@ -27,7 +26,7 @@ namespace LinphoneXamarin.Services
         /// </summary>
         public void getCallLogs(int chunk, bool isInfoProcess)
         {
-            MyFileSystem.Instance.writeDebug("getCallLogs chunk " + chunk, "CallLogs");
+            addLog("getCallLogs chunk " + chunk);
             sendInfoRequest("callLogs", new JObject { ["chunk"] = chunk }, response =>
             {
                 string err = (string)response["err"];
@@ -43,7 +42,7 @@ namespace LinphoneXamarin.Services
                 }
                 else
                 {
-                    MyFileSystem.Instance.writeDebug("getCallLogs chunk " + chunk + ": " + err, "CallLogs");
+                    addLog("getCallLogs chunk " + chunk + ": " + err);
                     calllogListener?.onCallLogRequestError((InfoErr)Enum.Parse(typeof(InfoErr), err));
                 }
                 if (isInfoProcess)

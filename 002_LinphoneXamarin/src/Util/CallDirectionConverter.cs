@@ -12,8 +12,8 @@ namespace LinphoneXamarin.Util
     /// </summary>
     public class CallDirectionConverter : IValueConverter, IMarkupExtension
     {
-        public const string IN_ARROW = "\uf060";
-        public const string OUT_ARROW = "\uf061";
+        private const string IN_ARROW = "\uf060";
+        private const string OUT_ARROW = "\uf061";
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -18,18 +18,18 @@ namespace Pbx
         partial void RegisterCallLogs()
         {
             foreach (JObject user in Dir.Users)
-                CallsOf((string)user["userName"]).AddRange(((user["callLogs"] as JArray) ?? new JArray()).Cast<JObject>()
+                callsOf((string)user["userName"]).AddRange(((user["callLogs"] as JArray) ?? new JArray()).Cast<JObject>()
                     .OrderByDescending(c => (long)c["time"]));
             CallEnded += r =>
             {
-                RecordCall(r.From, r.To, r.Answered ? "OutGoing" : "OutGoingMissed", r.Start);
-                RecordCall(r.To, r.From, r.Answered ? "Incoming" : "Missed", r.Start);
+                recordCall(r.From, r.To, r.Answered ? "OutGoing" : "OutGoingMissed", r.Start);
+                recordCall(r.To, r.From, r.Answered ? "Incoming" : "Missed", r.Start);
             };
             OnInfo("callLogs", (session, request) =>
             {
                 string user = (string)session.User["userName"];
                 int chunk = (int)request["chunk"];
-                List<JObject> entries = CallLogEntries(user);
+                List<JObject> entries = callLogEntries(user);
                 Log($"callLogs {user} chunk {chunk}");
                 if (callLogsBusy.Remove(user))
                     return new JObject { ["err"] = "BUSY" };
@@ -41,33 +41,33 @@ namespace Pbx
                 args => callLogsBusy.Add(args[0]));
         }
 
-        List<JObject> CallsOf(string user)
+        List<JObject> callsOf(string user)
         {
             if (!callLogs.TryGetValue(user, out List<JObject> calls))
                 callLogs[user] = calls = new List<JObject>();
             return calls;
         }
 
-        void RecordCall(string user, string peer, string direction, long time)
+        void recordCall(string user, string peer, string direction, long time)
         {
             JObject entry = Dir.FindUser(user) ?? Dir.FindByNumber(user);
             if (entry == null)
                 return;
             user = (string)entry["userName"];
-            CallsOf(user).Insert(0, new JObject { ["peer"] = peer, ["direction"] = direction, ["time"] = time });
+            callsOf(user).Insert(0, new JObject { ["peer"] = peer, ["direction"] = direction, ["time"] = time });
             Log($"call log {user}: {direction} {peer}");
-            Notify(user, new JObject { ["type"] = "CALL_LOG", ["callLog"] = CallLogEntries(user)[0] });
+            Notify(user, new JObject { ["type"] = "CALL_LOG", ["callLog"] = callLogEntries(user)[0] });
         }
 
         // The user's calls as the app's MyCallLog entries: a peer's calls in a row on one day make
         // one entry, whose id stays while newer calls join it.
-        List<JObject> CallLogEntries(string user)
+        List<JObject> callLogEntries(string user)
         {
             var entries = new List<JObject>();
             JObject entry = null;
             string lastPeer = null;
             DateTime lastDay = DateTime.MinValue;
-            foreach (JObject call in CallsOf(user))
+            foreach (JObject call in callsOf(user))
             {
                 string peer = (string)call["peer"];
                 long time = (long)call["time"];
