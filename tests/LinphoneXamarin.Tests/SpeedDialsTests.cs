@@ -123,12 +123,15 @@ namespace LinphoneXamarin.Tests
         [Fact]
         public void PressingADialRunsItsActionAndAUrlDialOpensTheUrlActions()
         {
-            using var pbx = new PbxProcess(directory(dial(0, "Speedial", "Echo", "2000"), dial(1, "Rod", "Rec"), dial(2, "Url", "Meet")));
+            using var pbx = new PbxProcess(directory(dial(0, "Speedial", "Echo", "2000"), dial(1, "Rod", "Rec"), dial(2, "Url", "Meet"), dial(3, "VM", "Box")));
             using var host = login(pbx);
             string link = $"http://127.0.0.1:{pbx.Port + 1}/";
             host.WaitFor("Label: Meet");
             host.Send("tap Rec");
             pbx.WaitFor("FEATURE Rod from 1001 position 1");
+            host.Send("tap Box");
+            host.WaitFor("== Voicemail");
+            host.Send("back");
             foreach (var (action, shown) in new[] { ("Copy", "[clipboard] " + link + "join/1001"), ("Share", "[share]"),
                 ("Mail", "[mail]"), ("Open", "[browser] " + link + "meeting/1001") })
             {
