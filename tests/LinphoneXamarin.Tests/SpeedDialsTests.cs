@@ -77,7 +77,8 @@ namespace LinphoneXamarin.Tests
         {
             using var pbx = new PbxProcess(directory());
             using var host = login(pbx);
-            pbx.WaitFor("INFO getScheduleList");
+            // the editor takes the schedule list when it opens: wait until the info process took it in
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => host.Output.Contains("onInfoProccessFinished"), 20000));
             host.Send("tap Add Actions");
             host.WaitFor("Start Adding Quick Actions");
             host.Send("tap " + Plus);
