@@ -71,7 +71,11 @@ namespace ZXing.Net.Mobile.Forms
                 var reader = new BarcodeReaderGeneric();
                 reader.Options.PossibleFormats = new List<BarcodeFormat> { BarcodeFormat.QR_CODE };
                 reader.Options.TryHarder = true;
-                result = reader.Decode(new RGBLuminanceSource(gray, width, height, RGBLuminanceSource.BitmapFormat.Gray8));
+                var image = new RGBLuminanceSource(gray, width, height, RGBLuminanceSource.BitmapFormat.Gray8);
+                result = reader.Decode(image);
+                // A few perfect (generated) codes defeat the finder-pattern search; read those as a pure image.
+                reader.Options.PureBarcode = true;
+                result = result ?? reader.Decode(image);
             }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
             {
