@@ -466,12 +466,13 @@ namespace LinphoneXamarin.Services
         }
 
         /// <summary>
-        /// The call the user is talking in (or placing): the first one neither ringing in nor held.
+        /// The call the user is in: the first in focus order that is not ringing in. A swap makes
+        /// it current at once, before the engine has resumed it.
         /// </summary>
         private Call currentCall()
         {
             return myCalls.Select(callOf).FirstOrDefault(c => c != null && c.State != CallState.IncomingReceived
-                && c.State != CallState.IncomingEarlyMedia && c.State != CallState.Paused && c.State != CallState.Pausing);
+                && c.State != CallState.IncomingEarlyMedia);
         }
 
         private void refresh()
