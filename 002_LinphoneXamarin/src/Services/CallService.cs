@@ -323,7 +323,6 @@ namespace LinphoneXamarin.Services
                     bool video = call.CurrentParams.VideoEnabled;
                     if (video != myCall.isVideo || myCall.isPendingVideo)
                         onVideoChanged(myCall, call, video);
-                    refresh();
                     if (!connected)
                         forEachListener(l => l.onEstablished(myCalls));
                     break;
@@ -331,7 +330,6 @@ namespace LinphoneXamarin.Services
                     myCall.isHeld = true;
                     break;
                 case CallState.OutgoingRinging:
-                    refresh();
                     forEachListener(l => l.onDelivered(myCalls));
                     break;
                 case CallState.UpdatedByRemote:
