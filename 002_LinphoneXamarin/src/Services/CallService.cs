@@ -323,7 +323,6 @@ namespace LinphoneXamarin.Services
                     bool video = call.CurrentParams.VideoEnabled;
                     if (video != myCall.isVideo || myCall.isPendingVideo)
                         onVideoChanged(myCall, call, video);
-                    refresh();
                     if (!connected)
                         forEachListener(l => l.onEstablished(myCalls));
                     break;
@@ -331,7 +330,6 @@ namespace LinphoneXamarin.Services
                     myCall.isHeld = true;
                     break;
                 case CallState.OutgoingRinging:
-                    refresh();
                     forEachListener(l => l.onDelivered(myCalls));
                     break;
                 case CallState.UpdatedByRemote:
@@ -466,12 +464,13 @@ namespace LinphoneXamarin.Services
         }
 
         /// <summary>
-        /// The call the user is talking in (or placing): the first one neither ringing in nor held.
+        /// The call the user is in: the first in focus order that is not ringing in. A swap makes
+        /// it current at once, before the engine has resumed it.
         /// </summary>
         private Call currentCall()
         {
             return myCalls.Select(callOf).FirstOrDefault(c => c != null && c.State != CallState.IncomingReceived
-                && c.State != CallState.IncomingEarlyMedia && c.State != CallState.Paused && c.State != CallState.Pausing);
+                && c.State != CallState.IncomingEarlyMedia);
         }
 
         private void refresh()
