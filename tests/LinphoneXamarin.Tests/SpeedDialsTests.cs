@@ -166,7 +166,7 @@ namespace LinphoneXamarin.Tests
             host.Send("tap Answer");
             host.WaitFor("#collaboration");
             pbx.Send("collab 1002 1001");
-            host.WaitFor("Bob Best invites you to collaborate");
+            host.WaitFor("!! Collaboration | Bob Best invites you to collaborate");
             host.Send("answer No");
             pbx.WaitFor("COLLAB REJECTED by 1001");
             host.Send("tap collaboration");

@@ -603,7 +603,7 @@ namespace LinphoneXamarin.components
 
                 MyAudioManager.Instance.playFile("notification_sound.mp3");
 
-                var isOpenCollabDialog = await UserDialogs.Instance.ConfirmAsync(title, message, (string)Application.Current.Resources["yes"], (string)Application.Current.Resources["no"], cancelToken: cancelToken.Token);
+                var isOpenCollabDialog = await UserDialogs.Instance.ConfirmAsync(message, title, (string)Application.Current.Resources["yes"], (string)Application.Current.Resources["no"], cancelToken: cancelToken.Token);
                 if (isOpenCollabDialog)
                 {
                     FenlerenInfoService.Instance.sendCollaborationOfferStatus("ACCEPTED");
@@ -707,7 +707,7 @@ namespace LinphoneXamarin.components
             cancelToken = new CancellationTokenSource();
             MyAudioManager.Instance.playFile("notification_sound.mp3");
 
-            var isOpenCollabDialog = await UserDialogs.Instance.ConfirmAsync(title, message, (string)Application.Current.Resources["yes"], (string)Application.Current.Resources["no"], cancelToken: cancelToken.Token);
+            var isOpenCollabDialog = await UserDialogs.Instance.ConfirmAsync(message, title, (string)Application.Current.Resources["yes"], (string)Application.Current.Resources["no"], cancelToken: cancelToken.Token);
             FenlerenInfoService.Instance.sendCollaborationOfferStatus(isOpenCollabDialog ? "ACCEPTED" : "REJECTED");
         }
 
