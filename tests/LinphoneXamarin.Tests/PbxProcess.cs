@@ -13,7 +13,7 @@ namespace LinphoneXamarin.Tests
 {
     public sealed class PbxProcess : IDisposable
     {
-        readonly Process process;
+        Process process;
         readonly List<string> lines = new List<string>();
         int cursor;
 
@@ -26,23 +26,39 @@ namespace LinphoneXamarin.Tests
             Directory.CreateDirectory(Folder);
             string file = Path.Combine(Folder, "directory.json");
             File.WriteAllText(file, directoryJson ?? File.ReadAllText(Path.Combine(root, "stubs", "Pbx", "directory.json")));
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
             string dll = Directory.GetFiles(Path.Combine(root, "stubs", "Pbx", "bin"), "Pbx.dll", SearchOption.AllDirectories)
                 .OrderByDescending(File.GetLastWriteTimeUtc).First();
-            var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-            info.ArgumentList.Add(dll);
-            info.ArgumentList.Add(Port.ToString());
-            info.ArgumentList.Add(file);
-            process = Process.Start(info);
-            process.OutputDataReceived += (s, e) => { lock (lines) { if (e.Data != null) lines.Add(e.Data); Monitor.PulseAll(lines); } };
-            process.BeginOutputReadLine();
-            WaitFor("PBX listening", 30000);
+            // The PBX needs its port and the next one (HTTP); another test may take them first, so try again.
+            for (int attempt = 1; ; attempt++)
+            {
+                Port = freePortPair();
+                var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+                info.ArgumentList.Add(dll);
+                info.ArgumentList.Add(Port.ToString());
+                info.ArgumentList.Add(file);
+                process = Process.Start(info);
+                process.OutputDataReceived += (s, e) => { lock (lines) { if (e.Data != null) lines.Add(e.Data); Monitor.PulseAll(lines); } };
+                process.BeginOutputReadLine();
+                try { WaitFor("PBX listening", 30000); return; }
+                catch (TimeoutException) when (attempt < 3 && process.HasExited) { lock (lines) { lines.Clear(); cursor = 0; } }
+            }
         }
 
-        public int Port { get; }
+        static int freePortPair()
+        {
+            while (true)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                var next = new TcpListener(IPAddress.Loopback, port + 1);
+                try { next.Start(); next.Stop(); return port; }
+                catch (SocketException) { }
+                finally { probe.Stop(); }
+            }
+        }
+
+        public int Port { get; private set; }
         public string Folder { get; }
         public string QrPath(string user) => Path.Combine(Folder, "qr", user + ".pgm");
 
