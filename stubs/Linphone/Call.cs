@@ -10,25 +10,20 @@ namespace Linphone
         readonly Core core;
         internal Link link;
         internal string leg;
-        DateTime? connectedAt, endedAt;
-        bool declined, updateAnswered, updateDeferred;
+        bool ended, updateAnswered, updateDeferred;
 
         internal Call(Core core, CallDir dir, Address remote)
         {
-            this.core = core; Dir = dir; RemoteAddress = remote;
-            CallLog = new CallLog(this, dir);
+            this.core = core; RemoteAddress = remote;
             State = dir == CallDir.Outgoing ? CallState.OutgoingInit : CallState.Idle;
         }
 
         public CallState State { get; internal set; }
-        public CallDir Dir { get; }
         public Address RemoteAddress { get; private set; }
-        public CallLog CallLog { get; }
-        public CallParams Params { get; internal set; } = new CallParams();
+        public CallLog CallLog { get; } = new CallLog();
         public CallParams RemoteParams { get; } = new CallParams();
         public CallParams CurrentParams { get; } = new CallParams();
         public Reason Reason { get; internal set; }
-        public int Duration => connectedAt == null ? 0 : (int)((endedAt ?? DateTime.Now) - connectedAt.Value).TotalSeconds;
         public bool MicrophoneMuted { get; set; }
 
         internal JObject msg(string type) => Core.Msg(type, "call", leg);
@@ -40,10 +35,6 @@ namespace Linphone
             link?.Send(m);
         }
 
-        internal CallStatus status() => connectedAt != null ? CallStatus.Success
-            : declined || Reason == Reason.Declined ? CallStatus.Declined
-            : Dir == CallDir.Incoming ? CallStatus.Missed : CallStatus.Aborted;
-
         /// <summary>A "call" line from the PBX: the call's next state, with what changed.</summary>
         internal void onState(JObject m)
         {
@@ -51,14 +42,12 @@ namespace Linphone
             if (m["remote"] != null) RemoteAddress = Address.Parse((string)m["remote"]);
             if (m["id"] != null) CallLog.CallId = (string)m["id"];
             if (m["reason"] != null) Reason = Enum.Parse<Reason>((string)m["reason"]);
-            if (m["headers"] != null) RemoteParams.Headers = Core.headersOf(m["headers"]);
             if (m["video"] != null)
             {
                 bool video = (bool)m["video"];
                 if (s == CallState.IncomingReceived || s == CallState.UpdatedByRemote) RemoteParams.VideoEnabled = video;
                 else CurrentParams.VideoEnabled = RemoteParams.VideoEnabled = video;
             }
-            if (s == CallState.Connected) connectedAt ??= DateTime.Now;
             if (s == CallState.End || s == CallState.Error) end(s);
             else if (s == CallState.UpdatedByRemote)
             {
@@ -70,25 +59,19 @@ namespace Linphone
 
         internal void end(CallState s)
         {
-            if (endedAt != null) return;
-            endedAt = DateTime.Now;
+            if (ended) return;
+            ended = true;
             core.callState(this, s, s == CallState.Error ? "Call failed: " + Reason : "Call ended");
             core.callState(this, CallState.Released, "Call released");
         }
 
-        public void Accept() => AcceptWithParams(null);
-
         public void AcceptWithParams(CallParams p)
         {
             if (State != CallState.IncomingReceived) return;
-            Params = p?.Copy() ?? new CallParams();
-            var m = msg("accept");
-            m["video"] = Params.VideoEnabled && RemoteParams.VideoEnabled;
-            m["headers"] = JObject.FromObject(Params.Headers);
-            link?.Send(m);
+            send("accept", "video", (p?.VideoEnabled ?? false) && RemoteParams.VideoEnabled);
         }
 
-        public void Decline(Reason reason) { declined = true; send("decline", "reason", reason.ToString()); }
+        public void Decline(Reason reason) => send("decline", "reason", reason.ToString());
 
         public void Terminate()
         {
@@ -116,9 +99,8 @@ namespace Linphone
         /// <summary>Re-INVITE: the other side gets UpdatedByRemote; both end in StreamsRunning with the agreed video.</summary>
         public void Update(CallParams p)
         {
-            Params = p?.Copy() ?? Params;
             core.callState(this, CallState.Updating, "Updating call");
-            send("update", "video", Params.VideoEnabled);
+            send("update", "video", p.VideoEnabled);
         }
 
         /// <summary>Keeps a re-INVITE waiting (UpdatedByRemote) until the app calls AcceptUpdate.</summary>
@@ -134,12 +116,6 @@ namespace Linphone
 
         public InfoMessage CreateInfoMessage() => new InfoMessage();
 
-        public void SendInfoMessage(InfoMessage info)
-        {
-            var m = msg("info");
-            m["type"] = info.Content?.Type; m["subtype"] = info.Content?.Subtype; m["body"] = info.Content?.Utf8Text;
-            m["headers"] = JObject.FromObject(info.Headers);
-            link?.Send(m);
-        }
+        public void SendInfoMessage(InfoMessage info) => send("info", "body", info.Content?.Utf8Text);
     }
 }

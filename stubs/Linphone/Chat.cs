@@ -15,12 +15,11 @@ namespace Linphone
 
         public Address PeerAddress { get; }
         public Address LocalAddress { get; }
-        public int HistorySize => history.Count;
         public int UnreadMessagesCount => history.Count(m => !m.IsRead);
         public ChatMessage LastMessageInHistory => history.LastOrDefault();
 
         public ChatMessage CreateMessageFromUtf8(string message)
-            => new ChatMessage(this, message, true) { FromAddress = LocalAddress, ToAddress = PeerAddress, IsRead = true };
+            => new ChatMessage(this, message, true) { IsRead = true };
 
         /// <summary>The last <paramref name="nbMessage"/> messages, oldest first; 0 = all.</summary>
         public IEnumerable<ChatMessage> GetHistory(int nbMessage)
@@ -28,7 +27,6 @@ namespace Linphone
 
         public void MarkAsRead() { foreach (var m in history) m.IsRead = true; }
         public void DeleteMessage(ChatMessage message) => history.Remove(message);
-        public void DeleteHistory() => history.Clear();
     }
 
     public class ChatMessage
@@ -49,8 +47,6 @@ namespace Linphone
         public bool IsRead { get; internal set; }
         public long Time { get; internal set; }
         public ChatMessageState State { get; internal set; }
-        public Address FromAddress { get; internal set; }
-        public Address ToAddress { get; internal set; }
         public ChatRoom ChatRoom { get; }
 
         public void AddListener(ChatMessageListener listener) => listeners.Add(listener);

@@ -48,8 +48,6 @@ namespace Linphone
             lock (writer)
                 try { writer.WriteLine(m.ToString(Formatting.None)); } catch (Exception) { }
         }
-
-        public void Close() => tcp.Close();
     }
 
     public class Core
@@ -65,9 +63,9 @@ namespace Linphone
         readonly Dictionary<string, ChatMessage> sending = new Dictionary<string, ChatMessage>();
         readonly List<AudioDevice> devices = new List<AudioDevice>
         {
-            new AudioDevice("Earpiece", AudioDeviceType.Earpiece, AudioDeviceCapabilities.CapabilityPlay),
-            new AudioDevice("Speaker", AudioDeviceType.Speaker, AudioDeviceCapabilities.CapabilityPlay),
-            new AudioDevice("Microphone", AudioDeviceType.Microphone, AudioDeviceCapabilities.CapabilityRecord),
+            new AudioDevice(AudioDeviceType.Earpiece, AudioDeviceCapabilities.CapabilityPlay),
+            new AudioDevice(AudioDeviceType.Speaker, AudioDeviceCapabilities.CapabilityPlay),
+            new AudioDevice(AudioDeviceType.Microphone, AudioDeviceCapabilities.CapabilityRecord),
         };
         ProxyConfig defaultProxy;
         AudioDevice output;
@@ -76,7 +74,7 @@ namespace Linphone
         internal Core()
         {
             if (Environment.GetEnvironmentVariable("PHONE_BLUETOOTH") == "1")
-                devices.Add(new AudioDevice("Bluetooth", AudioDeviceType.Bluetooth, AudioDeviceCapabilities.CapabilityPlay));
+                devices.Add(new AudioDevice(AudioDeviceType.Bluetooth, AudioDeviceCapabilities.CapabilityPlay));
             DefaultOutputAudioDevice = devices[0];
         }
 
@@ -96,12 +94,6 @@ namespace Linphone
 
         public void Start() { }
 
-        public void Stop()
-        {
-            foreach (var p in proxies.Where(p => p.State == RegistrationState.Ok)) p.link?.Send(Msg("unregister", "user", p.user));
-            foreach (var l in links.Values.ToList()) l.Close();
-        }
-
         public void Iterate()
         {
             iterThread = Environment.CurrentManagedThreadId;
@@ -118,7 +110,6 @@ namespace Linphone
         }
 
         public void AddListener(CoreListener listener) => listeners.Add(listener);
-        public void RemoveListener(CoreListener listener) => listeners.Remove(listener);
 
         Link linkTo(string host, int port)
         {
@@ -165,12 +156,8 @@ namespace Linphone
                     }
                     call.onState(m);
                     break;
-                case "dtmf":
-                    if (call != null) raise(x => x.OnDtmfReceived?.Invoke(this, call, ((string)m["digit"])[0]));
-                    break;
                 case "info":
-                    var info = new InfoMessage { Content = new Content { Type = (string)m["type"], Subtype = (string)m["subtype"], Utf8Text = (string)m["body"] } };
-                    info.Headers = headersOf(m["headers"]);
+                    var info = new InfoMessage { Content = new Content { Utf8Text = (string)m["body"] } };
                     if (call != null) raise(x => x.OnInfoReceived?.Invoke(this, call, info));
                     break;
                 case "transfer":
@@ -180,7 +167,7 @@ namespace Linphone
                     if (ev != null) subState(ev, Enum.Parse<SubscriptionState>((string)m["state"]));
                     break;
                 case "notify":
-                    var body = new Content { Type = (string)m["type"], Subtype = (string)m["subtype"], Utf8Text = (string)m["body"] };
+                    var body = new Content { Utf8Text = (string)m["body"] };
                     if (ev != null) raise(x => x.OnNotifyReceived?.Invoke(this, ev, ev.Name, body));
                     break;
                 case "message":
@@ -193,8 +180,7 @@ namespace Linphone
         }
 
         // ---- accounts ----
-        public ProxyConfig CreateProxyConfig() => new ProxyConfig(this);
-        public IEnumerable<ProxyConfig> ProxyConfigList => proxies.ToList();
+        public ProxyConfig CreateProxyConfig() => new ProxyConfig();
         public ProxyConfig DefaultProxyConfig { get => defaultProxy; set => defaultProxy = value; }
         public void AddAuthInfo(AuthInfo info) { auths.RemoveAll(a => a.Username == info.Username); auths.Add(info); }
         public void ClearAllAuthInfo() => auths.Clear();
@@ -206,25 +192,25 @@ namespace Linphone
             if (proxies.Contains(config)) return;
             proxies.Add(config);
             defaultProxy ??= config;
-            if (config.RegisterEnabled) register(config, true);
+            if (config.RegisterEnabled) register(config);
         }
 
-        public void RemoveProxyConfig(ProxyConfig config)
+        public void ClearProxyConfig()
         {
-            if (!proxies.Remove(config)) return;
-            if (defaultProxy == config) defaultProxy = proxies.FirstOrDefault();
-            if (config.State != RegistrationState.Ok) return;
-            config.link?.Send(Msg("unregister", "user", config.user));
-            regState(config, RegistrationState.Cleared, "Unregistered");
+            defaultProxy = null;
+            foreach (var p in proxies.ToList())
+            {
+                proxies.Remove(p);
+                if (p.State != RegistrationState.Ok) continue;
+                p.link?.Send(Msg("unregister", "user", p.user));
+                regState(p, RegistrationState.Cleared, "Unregistered");
+            }
         }
 
-        public void ClearProxyConfig() { foreach (var p in proxies.ToList()) RemoveProxyConfig(p); }
-        public void RefreshRegisters() { foreach (var p in proxies) p.RefreshRegister(); }
-
-        internal void register(ProxyConfig p, bool on)
+        void register(ProxyConfig p)
         {
             var server = Address.Parse(p.ServerAddr);
-            regState(p, on && p.State == RegistrationState.Ok ? RegistrationState.Refreshing : RegistrationState.Progress, "Registration in progress");
+            regState(p, RegistrationState.Progress, "Registration in progress");
             p.link = server == null ? null : linkTo(server.Domain, server.Port > 0 ? server.Port : 5060);
             if (p.link == null)
             {
@@ -232,9 +218,8 @@ namespace Linphone
                 return;
             }
             p.deadline = DateTime.Now.AddSeconds(5);
-            var m = Msg(on ? "register" : "unregister", "user", p.user);
+            var m = Msg("register", "user", p.user);
             m["password"] = auths.FirstOrDefault(a => a.Username == p.user)?.Password;
-            m["expires"] = p.Expires;
             p.link.Send(m);
         }
 
@@ -251,10 +236,7 @@ namespace Linphone
         internal ProxyConfig accountOf(string user) => proxies.FirstOrDefault(p => p.user == user && p.link != null) ?? defaultProxy;
 
         // ---- calls ----
-        public IEnumerable<Call> Calls => calls.ToList();
         public int CallsNb => calls.Count;
-        public Call CurrentCall => calls.FirstOrDefault(c => c.State != CallState.IncomingReceived && c.State != CallState.Paused
-            && c.State != CallState.Pausing && c.State != CallState.End && c.State != CallState.Error && c.State != CallState.Released);
         public CallParams CreateCallParams(Call call) => call?.CurrentParams.Copy() ?? new CallParams();
 
         public Address InterpretUrl(string url)
@@ -271,15 +253,13 @@ namespace Linphone
             if (address == null) return null;
             var account = accountFor(address);
             var call = new Call(this, CallDir.Outgoing, address.Clone()) { link = account?.link, leg = nextId("e") };
-            call.Params = p?.Copy() ?? new CallParams();
             calls.Add(call);
             callState(call, CallState.OutgoingInit, "Starting outgoing call");
             if (call.link == null) { call.Reason = Reason.IOError; call.end(CallState.Error); return call; }
             var m = call.msg("invite");
             m["user"] = account.user;
             m["to"] = address.Username;
-            m["video"] = call.Params.VideoEnabled;
-            m["headers"] = JObject.FromObject(call.Params.Headers);
+            m["video"] = p?.VideoEnabled ?? false;
             call.link.Send(m);
             return call;
         }
@@ -296,12 +276,12 @@ namespace Linphone
         public Event Subscribe(Address resource, string ev, int expires, Content body)
         {
             var account = accountFor(resource);
-            var e = new Event(this, ev, resource) { link = account?.link, id = nextId("s") };
+            var e = new Event(this, ev) { link = account?.link, id = nextId("s") };
             events.Add(e);
             subState(e, SubscriptionState.OutgoingProgress);
             if (e.link == null) { subState(e, SubscriptionState.Error); return e; }
             var m = Msg("subscribe", "sub", e.id);
-            m["user"] = account.user; m["to"] = resource.Username; m["event"] = ev; m["expires"] = expires; m["body"] = body?.Utf8Text;
+            m["user"] = account.user; m["event"] = ev;
             e.link.Send(m);
             return e;
         }
@@ -333,7 +313,7 @@ namespace Linphone
             sending[msg.MessageId] = msg;
             var m = Msg("message", "id", msg.MessageId);
             m["user"] = account.user; m["to"] = msg.ChatRoom.PeerAddress.Username; m["text"] = msg.Utf8Text;
-            m["time"] = msg.Time; m["headers"] = JObject.FromObject(msg.headers);
+            m["headers"] = JObject.FromObject(msg.headers);
             account.link.Send(m);
         }
 
@@ -344,7 +324,7 @@ namespace Linphone
             var r = room(peer, local);
             var msg = new ChatMessage(r, (string)m["text"], false)
             {
-                MessageId = (string)m["id"], Time = (long)m["time"], FromAddress = peer, ToAddress = local,
+                MessageId = (string)m["id"], Time = (long)m["time"],
                 headers = headersOf(m["headers"]),
                 State = ChatMessageState.Delivered,
             };
@@ -361,6 +341,5 @@ namespace Linphone
             set { output = value; post(() => raise(x => x.OnAudioDeviceChanged?.Invoke(this, value))); }
         }
         public float MicGainDb { get; set; }
-        public bool MicEnabled { get; set; } = true;
     }
 }

@@ -1,8 +1,6 @@
 // Stand-in for the VoIP library's C# wrapper (Linphone SDK): enums and small value types with the
 // real library's names. No SIP and no media; Core.cs carries everything to the PBX stand-in.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 
 namespace Linphone
 {
@@ -15,7 +13,6 @@ namespace Linphone
         IOError, DoNotDisturb, Unauthorized, NotAcceptable, NoMatch, MovedPermanently, Gone, TemporarilyUnavailable,
         AddressIncomplete, NotImplemented, BadGateway, SessionIntervalTooSmall, ServerTimeout, Unknown, Transferred }
     public enum CallDir { Outgoing, Incoming }
-    public enum CallStatus { Success, Aborted, Missed, Declined }
     public enum ChatMessageState { Idle, InProgress, Delivered, NotDelivered, FileTransferError, FileTransferDone, DeliveredToUser, Displayed }
     public enum AudioDeviceType { Unknown, Microphone, Earpiece, Speaker, Bluetooth, BluetoothA2DP, Telephony, AuxLine,
         GenericUsb, Headset, Headphones }
@@ -29,7 +26,7 @@ namespace Linphone
         public ChatMessageListener CreateChatMessageListener() => new ChatMessageListener();
         public Address CreateAddress(string address) => Address.Parse(address);
         public AuthInfo CreateAuthInfo(string username, string userid, string passwd, string ha1, string realm, string domain)
-            => new AuthInfo { Username = username, Password = passwd, Domain = domain };
+            => new AuthInfo { Username = username, Password = passwd };
         public Content CreateContent() => new Content();
     }
 
@@ -42,7 +39,6 @@ namespace Linphone
         public Action<Core, Event, string, Content> OnNotifyReceived;
         public Action<Core, Event, SubscriptionState> OnSubscriptionStateChanged;
         public Action<Core, AudioDevice> OnAudioDeviceChanged;
-        public Action<Core, Call, int> OnDtmfReceived;
         public Action<Core, Call, CallState> OnTransferStateChanged;
     }
 
@@ -80,33 +76,25 @@ namespace Linphone
             return s.Length == 0 ? null : a;
         }
 
-        public string AsStringUriOnly() => "sip:" + (Username != null ? Username + "@" : "") + Domain + (Port > 0 ? ":" + Port : "");
-        public string AsString() => DisplayName == null ? AsStringUriOnly() : "\"" + DisplayName + "\" <" + AsStringUriOnly() + ">";
         public Address Clone() => (Address)MemberwiseClone();
-        public override string ToString() => AsString();
     }
 
     public class AuthInfo
     {
         public string Username { get; set; }
         public string Password { get; set; }
-        public string Domain { get; set; }
     }
 
     public class NatPolicy
     {
         public bool StunEnabled { get; set; }
         public bool IceEnabled { get; set; }
-        public string StunServer { get; set; }
     }
 
     public class CallParams
     {
-        internal Dictionary<string, string> Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public bool VideoEnabled { get; set; }
-        public void AddCustomHeader(string name, string value) => Headers[name] = value;
-        public string GetCustomHeader(string name) => Headers.TryGetValue(name, out string v) ? v : null;
-        internal CallParams Copy() => new CallParams { VideoEnabled = VideoEnabled, Headers = new Dictionary<string, string>(Headers, StringComparer.OrdinalIgnoreCase) };
+        internal CallParams Copy() => new CallParams { VideoEnabled = VideoEnabled };
     }
 
     public class Content
@@ -118,33 +106,19 @@ namespace Linphone
 
     public class InfoMessage
     {
-        internal Dictionary<string, string> Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public Content Content { get; set; }
-        public void AddHeader(string name, string value) => Headers[name] = value;
-        public string GetHeader(string name) => Headers.TryGetValue(name, out string v) ? v : null;
     }
 
     public class AudioDevice
     {
-        internal AudioDevice(string name, AudioDeviceType type, AudioDeviceCapabilities caps)
-        {
-            Id = name.ToLowerInvariant(); DeviceName = name; Type = type; Capabilities = caps;
-        }
-        public string Id { get; }
-        public string DeviceName { get; }
+        internal AudioDevice(AudioDeviceType type, AudioDeviceCapabilities caps) { Type = type; Capabilities = caps; }
         public AudioDeviceType Type { get; }
         public AudioDeviceCapabilities Capabilities { get; }
     }
 
     public class CallLog
     {
-        readonly Call call;
-        internal CallLog(Call call, CallDir dir) { this.call = call; Dir = dir; StartDate = DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
         public string CallId { get; internal set; }
-        public long StartDate { get; }
-        public int Duration => call.Duration;
-        public CallDir Dir { get; }
-        public CallStatus Status => call.status();
     }
 
     /// <summary>An outgoing subscription (SUBSCRIBE) and the NOTIFYs that arrive on it.</summary>
@@ -153,9 +127,8 @@ namespace Linphone
         readonly Core core;
         internal Link link;
         internal string id;
-        internal Event(Core core, string name, Address resource) { this.core = core; Name = name; Resource = resource; }
+        internal Event(Core core, string name) { this.core = core; Name = name; }
         public string Name { get; }
-        public Address Resource { get; }
         public SubscriptionState State { get; internal set; }
         public void Terminate()
         {
@@ -167,26 +140,17 @@ namespace Linphone
 
     public class ProxyConfig
     {
-        readonly Core core;
         internal Link link;
         internal DateTime? deadline;
-        internal ProxyConfig(Core core) { this.core = core; }
         public string ServerAddr { get; set; }
         public Address IdentityAddress { get; set; }
         public bool RegisterEnabled { get; set; }
-        public int Expires { get; set; } = 3600;
         public RegistrationState State { get; internal set; }
         public Reason Error { get; internal set; }
         public string Domain => IdentityAddress?.Domain ?? Address.Parse(ServerAddr)?.Domain;
         internal string user => IdentityAddress?.Username;
+        /// <summary>The app edits a config only before adding it, and AddProxyConfig registers it.</summary>
         public void Edit() { }
-        /// <summary>Applies the edit: registers when enabled and not registered, unregisters when disabled.</summary>
-        public void Done()
-        {
-            if (!core.ProxyConfigList.Contains(this)) return;
-            bool on = State == RegistrationState.Ok || State == RegistrationState.Progress || State == RegistrationState.Refreshing;
-            if (RegisterEnabled != on) core.register(this, RegisterEnabled);
-        }
-        public void RefreshRegister() { if (RegisterEnabled) core.register(this, true); }
+        public void Done() { }
     }
 }
