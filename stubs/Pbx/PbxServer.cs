@@ -28,10 +28,11 @@ namespace Pbx
         public JObject Root { get; }
         public List<JObject> Users { get; }
         public JObject FindUser(string userName) => Users.FirstOrDefault(u => (string)u["userName"] == userName);
-        public JObject FindByNumber(string alias) => Users.FirstOrDefault(u => (string)u["number"] == alias
+        /// <summary>The user with this user name, else the one with this number or alias.</summary>
+        public JObject FindByNumber(string alias) => FindUser(alias) ?? Users.FirstOrDefault(u => (string)u["number"] == alias
             || (u["aliases"] as JArray)?.Any(a => (string)a == alias) == true);
         internal JObject FindNumber(string number) => (Root["numbers"] as JArray)?.OfType<JObject>().FirstOrDefault(n => (string)n["number"] == number);
-        internal string NameOf(string party) => (string)(FindUser(party) ?? FindByNumber(party))?["displayName"] ?? (string)FindNumber(party)?["name"];
+        internal string NameOf(string party) => (string)FindByNumber(party)?["displayName"] ?? (string)FindNumber(party)?["name"];
     }
 
     /// <summary>One engine connection.</summary>
@@ -204,7 +205,7 @@ namespace Pbx
                     break;
                 case "invite": invite(conn, s, m); break;
                 default:
-                    var leg = calls.SelectMany(c => new[] { c.A, c.B }).FirstOrDefault(l => l?.S?.Conn == conn && l.Id == (string)m["call"]);
+                    var leg = legOf(conn, (string)m["call"]);
                     if (leg != null) callRequest(leg, m);
                     break;
             }
@@ -242,7 +243,7 @@ namespace Pbx
         /// <summary>Relays a chat message to the user's sessions, or stores it until the user registers.</summary>
         string relay(string from, string to, string text, JToken headers, string id = null)
         {
-            string name = (string)(Dir.FindUser(to) ?? Dir.FindByNumber(to))?["userName"];
+            string name = (string)Dir.FindByNumber(to)?["userName"];
             if (name == null) { Log($"MESSAGE from {from} to {to} not delivered (no such user)"); return "NotDelivered"; }
             var msg = new JObject { ["t"] = "message", ["user"] = name, ["id"] = id ?? Guid.NewGuid().ToString("N"), ["from"] = from,
                 ["fromName"] = Dir.NameOf(from), ["text"] = text, ["headers"] = headers, ["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
@@ -303,12 +304,7 @@ namespace Pbx
             System.IO.Directory.CreateDirectory(folder);
             foreach (var u in Dir.Users)
             {
-                string text = new JObject
-                {
-                    ["userName"] = u["userName"], ["password"] = u["password"],
-                    ["sipAdresses"] = new JArray(new JObject { ["ip"] = "127.0.0.1", ["port"] = port }),
-                    ["favoriteSipAdressIndex"] = 0,
-                }.ToString(Formatting.None);
+                string text = tr87LoginOf(u).ToString(Formatting.None);
                 var matrix = new QRCodeWriter().encode(text, BarcodeFormat.QR_CODE, 0, 0);
                 const int k = 4;
                 int w = matrix.Width * k, h = matrix.Height * k;
@@ -321,5 +317,13 @@ namespace Pbx
             }
             Log("QR codes in " + folder);
         }
+
+        /// <summary>The TR87 login details of the provisioning QR: the user's account at this PBX.</summary>
+        JObject tr87LoginOf(JObject user) => new JObject
+        {
+            ["userName"] = user["userName"], ["password"] = user["password"],
+            ["sipAdresses"] = new JArray(new JObject { ["ip"] = "127.0.0.1", ["port"] = port }),
+            ["favoriteSipAdressIndex"] = 0,
+        };
     }
 }

@@ -63,7 +63,7 @@ namespace Pbx
             calls.Add(call);
             Log($"CALL {call.Id} {a.Party} -> {to}{(video ? " video" : "")}");
             tell(a, "OutgoingProgress", new JObject { ["remote"] = $"<sip:{to}@127.0.0.1:{port}>" });
-            var user = Dir.FindUser(to) ?? Dir.FindByNumber(to);
+            var user = Dir.FindByNumber(to);
             var number = to == "tr87" ? new JObject { ["name"] = "TR87", ["behaviour"] = "answer" } : Dir.FindNumber(to);
             if (user != null)
             {
@@ -197,7 +197,7 @@ namespace Pbx
                 start(leg, to, t.Call.Video, null, t);
                 return;
             }
-            var t2 = calls.SelectMany(c => new[] { c.A, c.B }).FirstOrDefault(l => l?.S?.Conn == t.S.Conn && l.Id == replaces);
+            var t2 = legOf(t.S.Conn, replaces);
             var r2 = t2?.Other;
             if (r2 == null || t2 == t) { tellTransfer(t, "Error"); return; }
             tellTransfer(t, "Connected");
@@ -211,6 +211,9 @@ namespace Pbx
             tell(r2, "StreamsRunning", new JObject { ["remote"] = r.Address(port) });
             Log($"CALL {joined.Id} {r.Party} -> {r2.Party} connected by transfer");
         }
+
+        /// <summary>The app's leg with this id on that engine connection.</summary>
+        Leg legOf(Conn conn, string id) => calls.SelectMany(c => new[] { c.A, c.B }).FirstOrDefault(l => l?.S?.Conn == conn && l.Id == id);
 
         PbxCall findCall(string key)
         {

@@ -27,7 +27,7 @@ namespace Pbx
             };
             OnInfo("callLogs", (session, request) =>
             {
-                string user = (string)session.User["userName"];
+                string user = session.UserName;
                 int chunk = (int)request["chunk"];
                 List<JObject> entries = callLogEntries(user);
                 Log($"callLogs {user} chunk {chunk}");
@@ -50,7 +50,7 @@ namespace Pbx
 
         void recordCall(string user, string peer, string direction, long time)
         {
-            JObject entry = Dir.FindUser(user) ?? Dir.FindByNumber(user);
+            JObject entry = Dir.FindByNumber(user);
             if (entry == null)
                 return;
             user = (string)entry["userName"];
@@ -64,7 +64,7 @@ namespace Pbx
         List<JObject> callLogEntries(string user)
         {
             var entries = new List<JObject>();
-            JObject entry = null;
+            JObject me = Dir.FindUser(user), entry = null;
             string lastPeer = null;
             DateTime lastDay = DateTime.MinValue;
             foreach (JObject call in callsOf(user))
@@ -74,8 +74,8 @@ namespace Pbx
                 DateTime day = DateTimeOffset.FromUnixTimeSeconds(time).LocalDateTime.Date;
                 if (entry == null || peer != lastPeer || day != lastDay)
                 {
-                    JObject peerUser = Dir.FindUser(peer) ?? Dir.FindByNumber(peer);
-                    JObject contact = peerUser != null ? contactOf(peerUser, Dir.FindUser(user)) : groupOf(peer, Dir.FindUser(user));
+                    JObject peerUser = Dir.FindByNumber(peer);
+                    JObject contact = peerUser != null ? contactOf(peerUser, me) : groupOf(peer, me);
                     entry = new JObject
                     {
                         ["contactUserName"] = (string)peerUser?["userName"] ?? peer,

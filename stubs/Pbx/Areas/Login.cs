@@ -29,13 +29,5 @@ namespace Pbx
                 return user == null ? null : tr87LoginOf(user).ToString(Formatting.None);
             });
         }
-
-        /// <summary>The login details of the provisioning QR: the user's account at this PBX.</summary>
-        JObject tr87LoginOf(JObject user) => new JObject
-        {
-            ["userName"] = user["userName"], ["password"] = user["password"],
-            ["sipAdresses"] = new JArray(new JObject { ["ip"] = "127.0.0.1", ["port"] = port }),
-            ["favoriteSipAdressIndex"] = 0,
-        };
     }
 }
