@@ -39,9 +39,8 @@ namespace Pbx
     class Conn
     {
         readonly StreamWriter writer;
-        public readonly TcpClient Tcp;
         public readonly Dictionary<string, Session> Sessions = new Dictionary<string, Session>();
-        public Conn(TcpClient tcp) { Tcp = tcp; writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true, NewLine = "\n" }; }
+        public Conn(TcpClient tcp) { writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true, NewLine = "\n" }; }
         public void Send(JObject m) { try { writer.WriteLine(m.ToString(Formatting.None)); } catch (Exception) { } }
     }
 
@@ -60,8 +59,7 @@ namespace Pbx
     {
         public string Id, From, To;
         public long Start;
-        public int Duration;
-        public bool Answered, Video;
+        public bool Answered;
     }
 
     public partial class PbxServer
@@ -117,8 +115,7 @@ namespace Pbx
                     foreach (string sub in s.Subs)
                     {
                         n++;
-                        s.Conn.Send(new JObject { ["t"] = "notify", ["sub"] = sub, ["event"] = "tr87", ["type"] = "application",
-                            ["subtype"] = "json", ["body"] = body.ToString(Formatting.None) });
+                        s.Conn.Send(new JObject { ["t"] = "notify", ["sub"] = sub, ["body"] = body.ToString(Formatting.None) });
                     }
                 Log($"NOTIFY {body["type"]} to {userName} ({n} subscriptions)");
             }
@@ -269,8 +266,7 @@ namespace Pbx
             else
                 try { resp.Merge(handler(leg.S, req)); }
                 catch (Exception e) { Log($"FAULT {name}: {e.Message}"); resp["err"] = "NO_DATA"; }
-            leg.S.Conn.Send(new JObject { ["t"] = "info", ["call"] = leg.Id, ["user"] = leg.S.UserName, ["type"] = "application",
-                ["subtype"] = "json", ["body"] = resp.ToString(Formatting.None) });
+            leg.S.Conn.Send(new JObject { ["t"] = "info", ["call"] = leg.Id, ["body"] = resp.ToString(Formatting.None) });
         }
 
         void registerCommands()

@@ -23,7 +23,7 @@ namespace Pbx
         public string Id, To;
         public Leg A, B, Transferor;
         public bool Video, Answered;
-        public DateTime Created = DateTime.Now, AnsweredAt;
+        public DateTime Created = DateTime.Now;
     }
 
     public partial class PbxServer
@@ -34,14 +34,14 @@ namespace Pbx
         void tell(Leg l, string state, JObject extra = null)
         {
             if (l?.S == null) return;
-            var m = new JObject { ["t"] = "call", ["user"] = l.S.UserName, ["call"] = l.Id, ["id"] = l.Call.Id, ["state"] = state };
+            var m = new JObject { ["t"] = "call", ["call"] = l.Id, ["id"] = l.Call.Id, ["state"] = state };
             if (extra != null) m.Merge(extra);
             l.S.Conn.Send(m);
         }
 
         void tellTransfer(Leg l, string state)
         {
-            l?.S?.Conn.Send(new JObject { ["t"] = "transfer", ["user"] = l.S.UserName, ["call"] = l.Id, ["state"] = state });
+            l?.S?.Conn.Send(new JObject { ["t"] = "transfer", ["call"] = l.Id, ["state"] = state });
         }
 
         void invite(Conn conn, Session s, JObject m)
@@ -52,11 +52,11 @@ namespace Pbx
                 return;
             }
             var a = new Leg { S = s, Id = (string)m["call"], Party = s.UserName, Name = (string)s.User["displayName"] };
-            start(a, (string)m["to"], (bool?)m["video"] ?? false, m["headers"] as JObject, null);
+            start(a, (string)m["to"], (bool?)m["video"] ?? false, null);
         }
 
         /// <summary>Routes a new call from leg a: tr87, a registered user (by name or alias), a directory number.</summary>
-        PbxCall start(Leg a, string to, bool video, JObject headers, Leg transferor)
+        PbxCall start(Leg a, string to, bool video, Leg transferor)
         {
             var call = new PbxCall { Id = "c" + ++callSeq, A = a, To = to, Video = video, Transferor = transferor };
             a.Call = call;
@@ -73,7 +73,7 @@ namespace Pbx
                 else
                 {
                     call.B = new Leg { S = s, Id = "p" + ++legSeq, Party = s.UserName, Name = (string)user["displayName"], Call = call };
-                    tell(call.B, "IncomingReceived", new JObject { ["remote"] = a.Address(port), ["video"] = video, ["headers"] = headers });
+                    tell(call.B, "IncomingReceived", new JObject { ["remote"] = a.Address(port), ["video"] = video });
                     ring(call);
                 }
             }
@@ -101,7 +101,6 @@ namespace Pbx
         void answer(PbxCall call, bool video)
         {
             call.Answered = true;
-            call.AnsweredAt = DateTime.Now;
             call.Video = video;
             foreach (var l in new[] { call.A, call.B })
             {
@@ -126,9 +125,7 @@ namespace Pbx
                 CallEnded?.Invoke(new CallRecord
                 {
                     Id = call.Id, From = call.A.Party, To = call.B?.Party ?? call.To,
-                    Start = new DateTimeOffset(call.Created).ToUnixTimeSeconds(),
-                    Duration = call.Answered ? (int)(DateTime.Now - call.AnsweredAt).TotalSeconds : 0,
-                    Answered = call.Answered, Video = call.Video,
+                    Start = new DateTimeOffset(call.Created).ToUnixTimeSeconds(), Answered = call.Answered,
                 });
         }
 
@@ -166,20 +163,8 @@ namespace Pbx
                     else updated(call, video);
                     break;
                 case "updateok": updated(call, video); break;
-                case "dtmf":
-                    Log($"DTMF {m["digit"]} from {leg.Party} in call {call.Id}");
-                    other?.S?.Conn.Send(new JObject { ["t"] = "dtmf", ["user"] = other.S.UserName, ["call"] = other.Id, ["digit"] = m["digit"] });
-                    break;
-                case "info":
-                    if (call.To == "tr87") tr87Info(leg, m);
-                    else if (other?.S != null)
-                    {
-                        var relayed = (JObject)m.DeepClone();
-                        relayed["call"] = other.Id;
-                        relayed["user"] = other.S.UserName;
-                        other.S.Conn.Send(relayed);
-                    }
-                    break;
+                case "dtmf": Log($"DTMF {m["digit"]} from {leg.Party} in call {call.Id}"); break;
+                case "info": if (call.To == "tr87") tr87Info(leg, m); break;
                 case "refer": transfer(leg, (string)m["to"], (string)m["replaces"]); break;
             }
         }
@@ -194,14 +179,14 @@ namespace Pbx
             if (to != null)
             {
                 var leg = new Leg { S = r.S, Id = "p" + ++legSeq, Party = r.Party, Name = r.Name };
-                start(leg, to, t.Call.Video, null, t);
+                start(leg, to, t.Call.Video, t);
                 return;
             }
             var t2 = legOf(t.S.Conn, replaces);
             var r2 = t2?.Other;
             if (r2 == null || t2 == t) { tellTransfer(t, "Error"); return; }
             tellTransfer(t, "Connected");
-            var joined = new PbxCall { Id = "c" + ++callSeq, A = r, B = r2, To = r2.Party, Answered = true, AnsweredAt = DateTime.Now };
+            var joined = new PbxCall { Id = "c" + ++callSeq, A = r, B = r2, To = r2.Party, Answered = true };
             end(t.Call, t, "None", r);
             end(t2.Call, t2, "None", r2);
             r.Call = r2.Call = joined;
@@ -232,7 +217,7 @@ namespace Pbx
         void registerCallCommands()
         {
             OnCommand("call", "call <fromUserOrNumber> <toUser> [video]", a =>
-                start(new Leg { Party = a[0], Name = Dir.NameOf(a[0]) }, a[1], a.Length > 2 && a[2] == "video", null, null));
+                start(new Leg { Party = a[0], Name = Dir.NameOf(a[0]) }, a[1], a.Length > 2 && a[2] == "video", null));
             OnCommand("answer", "answer <callId|user>", a =>
             {
                 var leg = pbxLeg(a[0]);
@@ -242,18 +227,6 @@ namespace Pbx
             OnCommand("hangup", "hangup <callId|user>", a => { var c = findCall(a[0]); end(c, c.A.S == null ? c.A : c.B, "None"); });
             OnCommand("hold", "hold <callId|user>", a => hold(pbxLeg(a[0]), true));
             OnCommand("resume", "resume <callId|user>", a => hold(pbxLeg(a[0]), false));
-            OnCommand("dtmf", "dtmf <user> <digits>", a =>
-            {
-                var leg = pbxLeg(a[0]).Other;
-                foreach (char d in a[1])
-                    leg.S?.Conn.Send(new JObject { ["t"] = "dtmf", ["user"] = leg.S.UserName, ["call"] = leg.Id, ["digit"] = d.ToString() });
-            });
-            OnCommand("calls", "calls", a =>
-            {
-                foreach (var c in calls)
-                    Log($"{c.Id} {c.A.Party} -> {c.B?.Party ?? c.To} {(c.Answered ? "answered" : "ringing")}{(c.Video ? " video" : "")}"
-                        + (c.A.Held || c.B?.Held == true ? " held" : ""));
-            });
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Pbx
                 }
                 else end(leg.Call, leg, "None", party);
                 var joined = new PbxCall { Id = "c" + ++callSeq, A = party, B = new Leg { Party = "conference", Name = "Conference" },
-                    To = "conference", Video = leg.Call.Video, Answered = true, AnsweredAt = leg.Call.AnsweredAt };
+                    To = "conference", Video = leg.Call.Video, Answered = true };
                 joined.B.Call = party.Call = joined;
                 party.Held = false;
                 calls.Add(joined);

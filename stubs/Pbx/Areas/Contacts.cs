@@ -42,7 +42,7 @@ namespace Pbx
             OnInfo("getImages", (s, r) => new JObject
             {
                 ["images"] = new JArray(r["userNames"].Select(n => Dir.FindUser((string)n)).Where(u => u?["photo"] != null)
-                    .Select(u => new JObject { ["userName"] = u["userName"], ["imageSignature"] = u["imageSignature"], ["photo"] = u["photo"] })),
+                    .Select(u => new JObject { ["userName"] = u["userName"], ["photo"] = u["photo"] })),
             });
             OnInfo("uploadExternalContacts", (s, r) =>
             {

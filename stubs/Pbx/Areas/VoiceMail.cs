@@ -31,7 +31,7 @@ namespace Pbx
             {
                 var m = vmMessage(s, r);
                 return vmBusy(s) ?? (m?["audio"] == null ? new JObject { ["err"] = "NO_DATA" }
-                    : new JObject { ["messageId"] = m["id"], ["audio"] = m["audio"] });
+                    : new JObject { ["audio"] = m["audio"] });
             });
             OnInfo("vmCommand", (s, r) =>
             {
