@@ -237,11 +237,8 @@ namespace LinphoneXamarin.Services
             JObject fields = new JObject { ["callId"] = conference.callid, ["callIds"] = new JArray(callIds) };
             FenlerenInfoService.Instance.sendInfoRequest("conference", fields, response =>
             {
-                if (response["err"] != null && response["err"].Type != JTokenType.Null)
-                {
-                    addLog("conference refused: " + response["err"]);
+                if (!FenlerenInfoService.Instance.isResponseOk(response))
                     return;
-                }
                 List<string> participants = response["participants"].ToObject<List<string>>();
                 conference.isInConference = true;
                 conference.conferenceParticipates = participants;

@@ -45,10 +45,7 @@ namespace LinphoneXamarin.Services
                     addLog("getCallLogs chunk " + chunk + ": " + err);
                     calllogListener?.onCallLogRequestError((InfoErr)Enum.Parse(typeof(InfoErr), err));
                 }
-                if (isInfoProcess)
-                {
-                    infoProcess(MyInfoProcessCommands.Continue);
-                }
+                continueInfoProcess(isInfoProcess);
             });
         }
 

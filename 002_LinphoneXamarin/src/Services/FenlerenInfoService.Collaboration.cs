@@ -76,8 +76,7 @@ namespace LinphoneXamarin.Services
         /// </summary>
         public void sendCollaborationOfferStatus(string status)
         {
-            sendInfoRequest("collabOfferStatus", new JObject { ["status"] = status }, response =>
-                addCollaborationLog("collabOfferStatus " + status + ": " + response["err"]));
+            sendInfoRequest("collabOfferStatus", new JObject { ["status"] = status }, response => isResponseOk(response));
         }
 
         private bool isCollaborationAllowed()
@@ -94,18 +93,11 @@ namespace LinphoneXamarin.Services
         /// </summary>
         private bool isCollaborationResponseOk(JObject response)
         {
-            string err = (string)response["err"];
-            addCollaborationLog(response["response"] + ": " + (err ?? "ok"));
-            if (err == "NOT_SUPPORTED")
+            if ((string)response["err"] == "NOT_SUPPORTED")
             {
                 ((App)Application.Current).displayZoomAlert();
             }
-            return err == null;
-        }
-
-        private void addCollaborationLog(string s)
-        {
-            MyFileSystem.Instance.writeDebug(s, "Collaboration");
+            return isResponseOk(response);
         }
     }
 }

@@ -30,12 +30,12 @@ namespace LinphoneXamarin.Services
         {
             sendInfoRequest("getMyContact", new JObject(), r =>
             {
-                if (isContactsOk(r, "getMyContact"))
+                if (isResponseOk(r))
                 {
                     ContactService.Instance.setMyContact(r["contact"].ToObject<BaseContact>());
                     myContactListener?.onMyInfoChanged(true);
                 }
-                continueContactsStep(isInfoProcess);
+                continueInfoProcess(isInfoProcess);
             });
         }
 
@@ -46,12 +46,12 @@ namespace LinphoneXamarin.Services
         {
             sendInfoRequest("getFavorites", new JObject(), r =>
             {
-                if (isContactsOk(r, "getFavorites"))
+                if (isResponseOk(r))
                 {
                     ContactService.Instance.setFavorites(r["contacts"].ToObject<List<BaseContact>>());
                     favListener?.onFavListChanged();
                 }
-                continueContactsStep(isInfoProcess);
+                continueInfoProcess(isInfoProcess);
             });
         }
 
@@ -60,13 +60,13 @@ namespace LinphoneXamarin.Services
             TaskCompletionSource<bool> done = new TaskCompletionSource<bool>();
             sendInfoRequest("getPresenceList", new JObject(), r =>
             {
-                if (isContactsOk(r, "getPresenceList"))
+                if (isResponseOk(r))
                 {
                     foreach (JObject p in r["presence"])
                         setContactPresence((string)p["userName"], p["presence"].ToObject<Presence>());
                     favListener?.onPresenceListChanged();
                 }
-                continueContactsStep(isInfoProcess);
+                continueInfoProcess(isInfoProcess);
                 done.TrySetResult(true);
             });
             return done.Task;
@@ -76,7 +76,7 @@ namespace LinphoneXamarin.Services
         {
             sendInfoRequest("setPresence", new JObject { ["presence"] = presence.ToString() }, r =>
             {
-                if (isContactsOk(r, "setPresence"))
+                if (isResponseOk(r))
                     onMyContactPresence(new JObject { ["presence"] = presence.ToString() });
             });
         }
@@ -86,7 +86,7 @@ namespace LinphoneXamarin.Services
             JObject fields = new JObject { [isGroup ? "alias" : "userName"] = aliasOrUserName, ["fav"] = fav };
             sendInfoRequest("setFavorite", fields, r =>
             {
-                if (isContactsOk(r, "setFavorite"))
+                if (isResponseOk(r))
                     onDone();
             });
         }
@@ -99,7 +99,7 @@ namespace LinphoneXamarin.Services
             sendInfoRequest("search", new JObject { ["text"] = text }, r =>
             {
                 List<Contact> found = new List<Contact>();
-                if (isContactsOk(r, "search"))
+                if (isResponseOk(r))
                     found = r["contacts"].ToObject<List<BaseContact>>().Select(ContactService.Instance.updateContact).ToList();
                 listener.onSearchResponse(found);
             });
@@ -125,12 +125,12 @@ namespace LinphoneXamarin.Services
             JArray deleted = new JArray(last.Keys.Where(id => !now.ContainsKey(id)));
             if (!uploadAll && changed.Count == 0 && deleted.Count == 0)
             {
-                addContactsLog("external contacts: nothing changed");
+                addLog("external contacts: nothing changed");
                 return;
             }
             sendInfoRequest("uploadExternalContacts", new JObject { ["all"] = uploadAll, ["contacts"] = changed, ["deleted"] = deleted }, r =>
             {
-                if (isContactsOk(r, "uploadExternalContacts"))
+                if (isResponseOk(r))
                     MyFileSystem.Instance.saveExternalContacts(now);
             });
         }
@@ -143,7 +143,7 @@ namespace LinphoneXamarin.Services
         {
             sendInfoRequest("getSnapShotDevice", new JObject(), r =>
             {
-                if (isContactsOk(r, "getSnapShotDevice"))
+                if (isResponseOk(r))
                 {
                     foreach (JObject call in r["calls"])
                     {
@@ -177,23 +177,5 @@ namespace LinphoneXamarin.Services
                 c.presenceStatus = presence;
         }
 
-        private void continueContactsStep(bool isInfoProcess)
-        {
-            if (isInfoProcess)
-                infoProcess(MyInfoProcessCommands.Continue);
-        }
-
-        private bool isContactsOk(JObject response, string request)
-        {
-            if (response["err"] == null || response["err"].Type == JTokenType.Null)
-                return true;
-            addContactsLog(request + " failed: " + response["err"]);
-            return false;
-        }
-
-        private void addContactsLog(string message)
-        {
-            MyFileSystem.Instance.writeDebug(message, "InfoService.Contacts");
-        }
     }
 }

@@ -12,10 +12,7 @@ namespace LinphoneXamarin.Services
         internal void getMessageMedia(string name, Action<string> onContent)
         {
             sendInfoRequest("media", new JObject { ["name"] = name }, response =>
-            {
-                bool failed = response["err"] != null && response["err"].Type != JTokenType.Null;
-                onContent(failed ? null : (string)response["content"]);
-            });
+                onContent(isResponseOk(response) ? (string)response["content"] : null));
         }
     }
 }

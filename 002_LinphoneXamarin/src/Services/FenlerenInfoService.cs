@@ -66,7 +66,7 @@ namespace LinphoneXamarin.Services
             // credentials gets them too.
             infoProcessSteps.Add(() => sendInfoRequest("loginInfo", null, response =>
             {
-                if ((string)response["err"] == null)
+                if (isResponseOk(response))
                     LoginService.Instance.applyAccountSettings(response);
                 infoProcess(MyInfoProcessCommands.Continue);
             }));
@@ -162,9 +162,29 @@ namespace LinphoneXamarin.Services
             call.SendInfoMessage(infoMessage);
         }
 
+        /// <summary>
+        /// Ends a TR87 call unless it has ended already.
+        /// </summary>
+        internal static void hangUp(Call call)
+        {
+            if (call != null && call.State != CallState.End && call.State != CallState.Released && call.State != CallState.Error)
+                call.Terminate();
+        }
+
         internal static JObject readInfo(InfoMessage infoMessage)
         {
             return JObject.Parse(infoMessage.Content.Utf8Text);
+        }
+
+        /// <summary>
+        /// True when the answer has no "err"; otherwise the error is logged.
+        /// </summary>
+        internal bool isResponseOk(JObject response)
+        {
+            string err = (string)response["err"];
+            if (err != null)
+                addLog(response["response"] + " failed: " + err);
+            return err == null;
         }
 
         private static JObject busyResponse(string request, int id)
@@ -204,6 +224,15 @@ namespace LinphoneXamarin.Services
             myInfoProccessListener?.onInfoProccessFinished();
         }
 
+        /// <summary>
+        /// A request that is a step of the info process (isInfoProcess) goes on to the next step.
+        /// </summary>
+        private void continueInfoProcess(bool isInfoProcess)
+        {
+            if (isInfoProcess)
+                infoProcess(MyInfoProcessCommands.Continue);
+        }
+
         public void onTr87subscribed()
         {
             addLog("onTr87subscribed()");
@@ -222,8 +251,7 @@ namespace LinphoneXamarin.Services
             tr87Event = null;
             isSessionConnected = false;
             infoProcess(MyInfoProcessCommands.Clear);
-            if (call != null && call.State != CallState.End && call.State != CallState.Released && call.State != CallState.Error)
-                call.Terminate();
+            hangUp(call);
             if (ev != null && ev.State != SubscriptionState.Terminated && ev.State != SubscriptionState.Error)
                 ev.Terminate();
             List<KeyValuePair<int, Action<JObject>>> waiting = new List<KeyValuePair<int, Action<JObject>>>(pendingResponses);

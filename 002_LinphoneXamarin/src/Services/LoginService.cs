@@ -308,8 +308,7 @@ namespace LinphoneXamarin.Services
             proxyConfig = null;
             Call call = tr87Call;
             tr87Call = null;
-            if (call != null && call.State != CallState.End && call.State != CallState.Released && call.State != CallState.Error)
-                call.Terminate();
+            FenlerenInfoService.hangUp(call);
             Core core = LinphoneBase.Instance.linphoneCore;
             core.ClearProxyConfig();
             core.ClearAllAuthInfo();
