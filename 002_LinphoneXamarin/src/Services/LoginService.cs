@@ -112,8 +112,6 @@ namespace LinphoneXamarin.Services
                     start(MyRegistrationState.ConnectingTR87, CardentialState.TR87);
                 else if (command == RegisterCommands.StartFenleren)
                     start(MyRegistrationState.ConnectingFenleren, CardentialState.Fenleren);
-                else if (command == RegisterCommands.Continue)
-                    next();
             });
         }
 
