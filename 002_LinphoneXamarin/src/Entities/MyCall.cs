@@ -6,7 +6,8 @@ namespace LinphoneXamarin.Entities
 {
     /// <summary>
     /// One call as the pages show it. CallService keeps these in myCalls with the call in focus
-    /// first. connectedTime is in seconds since the Unix epoch, -1 until the call connects.
+    /// first. callid is empty until the PBX has named the call. connectedTime is in seconds since
+    /// the Unix epoch, -1 until the call connects.
     /// </summary>
     public class MyCall
     {

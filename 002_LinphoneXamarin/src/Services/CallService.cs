@@ -418,7 +418,7 @@ namespace LinphoneXamarin.Services
                 name = String.IsNullOrEmpty(call.RemoteAddress.DisplayName) ? alias : call.RemoteAddress.DisplayName;
             MyCall myCall = new MyCall
             {
-                callid = call.CallLog.CallId,
+                callid = call.CallLog.CallId ?? "",
                 alias = alias,
                 name = name,
                 image = contact?.image,
@@ -504,7 +504,6 @@ namespace LinphoneXamarin.Services
         private void addLog(string message)
         {
             MyFileSystem.Instance.writeDebug(message, "CallService");
-            Console.WriteLine("calls: " + message);
         }
     }
 }
