@@ -85,7 +85,7 @@ namespace LinphoneXamarin.Services
             notifyChanged();
             JObject fields = new JObject { ["speedDials"] = JArray.FromObject(SpeedDials) };
             FenlerenInfoService.Instance.sendInfoRequest("uploadSpeedDials", fields, response =>
-                addLog("uploadGrid: " + (response["err"]?.ToString() ?? "ok")));
+                addLog("uploadGrid: " + ((string)response["err"] ?? "ok")));
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace LinphoneXamarin.Services
                     id = (string)m["id"],
                     from = (string)m["from"],
                     name = (string)m["name"],
-                    time = DateTimeOffset.FromUnixTimeSeconds((long)m["time"]).LocalDateTime,
+                    time = TimeHelper.Instance.FromUnixTime((long)m["time"]),
                     duration = (int)m["duration"],
                     status = m["status"].ToObject<VmMessageStatus>(),
                 }).OrderByDescending(m => m.time).ToList();

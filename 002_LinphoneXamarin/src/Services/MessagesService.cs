@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Linphone;
 using LinphoneXamarin.Entities;
 using LinphoneXamarin.Util;
-using Xamarin.Forms;
 
 namespace LinphoneXamarin.Services
 {
@@ -254,7 +253,7 @@ namespace LinphoneXamarin.Services
         private static string formatTime(long time)
         {
             TimeHelper th = TimeHelper.Instance;
-            DateTime localTime = th.FromUnixTime(time).ToLocalTime();
+            DateTime localTime = th.FromUnixTime(time);
             string clock = localTime.ToString(th.timeFormat);
             return th.isSameDay(localTime, DateTime.Now) ? clock : localTime.ToShortDateString() + " " + clock;
         }
