@@ -4,8 +4,9 @@ using static LinphoneXamarin.Util.MySendRequestHelper;
 namespace LinphoneXamarin.Entities
 {
     /// <summary>
-    /// The stored form of a contact: what App.OnSleep writes to "my_contacts" and "my_contact" and
-    /// ContactService reads back on the next start. Contact carries the same data plus its photo.
+    /// The plain form of a contact: what the PBX's answers carry, what App.OnSleep writes to
+    /// "my_contacts" and "my_contact" and ContactService reads back on the next start. Contact
+    /// carries the same data plus its photo.
     /// </summary>
     public class BaseContact
     {
