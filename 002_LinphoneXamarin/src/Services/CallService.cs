@@ -237,11 +237,8 @@ namespace LinphoneXamarin.Services
             JObject fields = new JObject { ["callId"] = conference.callid, ["callIds"] = new JArray(callIds) };
             FenlerenInfoService.Instance.sendInfoRequest("conference", fields, response =>
             {
-                if (response["err"] != null && response["err"].Type != JTokenType.Null)
-                {
-                    addLog("conference refused: " + response["err"]);
+                if (!FenlerenInfoService.Instance.isResponseOk(response))
                     return;
-                }
                 List<string> participants = response["participants"].ToObject<List<string>>();
                 conference.isInConference = true;
                 conference.conferenceParticipates = participants;
@@ -421,7 +418,7 @@ namespace LinphoneXamarin.Services
                 name = String.IsNullOrEmpty(call.RemoteAddress.DisplayName) ? alias : call.RemoteAddress.DisplayName;
             MyCall myCall = new MyCall
             {
-                callid = call.CallLog.CallId,
+                callid = call.CallLog.CallId ?? "",
                 alias = alias,
                 name = name,
                 image = contact?.image,
@@ -507,7 +504,6 @@ namespace LinphoneXamarin.Services
         private void addLog(string message)
         {
             MyFileSystem.Instance.writeDebug(message, "CallService");
-            Console.WriteLine("calls: " + message);
         }
     }
 }

@@ -112,8 +112,6 @@ namespace LinphoneXamarin.Services
                     start(MyRegistrationState.ConnectingTR87, CardentialState.TR87);
                 else if (command == RegisterCommands.StartFenleren)
                     start(MyRegistrationState.ConnectingFenleren, CardentialState.Fenleren);
-                else if (command == RegisterCommands.Continue)
-                    next();
             });
         }
 
@@ -308,8 +306,7 @@ namespace LinphoneXamarin.Services
             proxyConfig = null;
             Call call = tr87Call;
             tr87Call = null;
-            if (call != null && call.State != CallState.End && call.State != CallState.Released && call.State != CallState.Error)
-                call.Terminate();
+            FenlerenInfoService.hangUp(call);
             Core core = LinphoneBase.Instance.linphoneCore;
             core.ClearProxyConfig();
             core.ClearAllAuthInfo();
