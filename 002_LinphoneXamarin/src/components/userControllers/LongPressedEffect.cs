@@ -4,14 +4,12 @@ using Xamarin.Forms;
 namespace LinphoneXamarin.components.userControllers
 {
     /// <summary>
-    /// Long press on a view: the view's attached Command runs with its CommandParameter. The
-    /// phone's platform part raises it through Invoke.
+    /// Long press on a view: the view's attached Command runs. The phone's platform part raises it
+    /// through Invoke.
     /// </summary>
     public class LongPressedEffect : RoutingEffect
     {
         public static readonly BindableProperty CommandProperty = BindableProperty.CreateAttached("Command", typeof(ICommand), typeof(LongPressedEffect), null);
-
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.CreateAttached("CommandParameter", typeof(object), typeof(LongPressedEffect), null);
 
         public LongPressedEffect() : base("LinphoneXamarin.LongPressedEffect")
         {
@@ -27,16 +25,6 @@ namespace LinphoneXamarin.components.userControllers
             view.SetValue(CommandProperty, value);
         }
 
-        public static object GetCommandParameter(BindableObject view)
-        {
-            return view.GetValue(CommandParameterProperty);
-        }
-
-        public static void SetCommandParameter(BindableObject view, object value)
-        {
-            view.SetValue(CommandParameterProperty, value);
-        }
-
         /// <summary>
         /// A long press on the element: runs the Command of the element or of its nearest parent
         /// that has one, as a press on a child lands on the view holding the effect. False when
@@ -49,9 +37,8 @@ namespace LinphoneXamarin.components.userControllers
                 ICommand command = GetCommand(e);
                 if (command != null)
                 {
-                    object parameter = GetCommandParameter(e);
-                    if (command.CanExecute(parameter))
-                        command.Execute(parameter);
+                    if (command.CanExecute(null))
+                        command.Execute(null);
                     return true;
                 }
             }
