@@ -12,7 +12,8 @@ namespace LinphoneXamarin.components.userControllers
     /// <summary>
     /// Contact search: its own entry (isSearchInput) or the text a dial pad gives (alias). Shows the
     /// directory's matches from the PBX and the matching address-book contacts; empty text shows
-    /// nothing. A row tap does what actionType says; each row also offers its own actions.
+    /// nothing. A row tap calls the contact when actionType is Call; each row also offers its own
+    /// actions.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MySearch : ContentView, MySearchListener
@@ -99,18 +100,8 @@ namespace LinphoneXamarin.components.userControllers
         private void onItemTapped(object sender, ItemTappedEventArgs e)
         {
             Contact c = (Contact)e.Item;
-            switch ((ContactCellAction)GetValue(actionTypeProperty))
-            {
-                case ContactCellAction.Call:
-                    CallCommand?.Execute(new[] { c.primaryAlias, c.userName ?? "", "False", c.displayName });
-                    break;
-                case ContactCellAction.Message:
-                    MessageCommand?.Execute(new[] { c.primaryAlias, c.displayName });
-                    break;
-                case ContactCellAction.Info:
-                    ContactinfoCommand?.Execute(string.IsNullOrEmpty(c.userName) ? c.primaryAlias : c.userName);
-                    break;
-            }
+            if ((ContactCellAction)GetValue(actionTypeProperty) == ContactCellAction.Call)
+                CallCommand?.Execute(new[] { c.primaryAlias, c.userName ?? "", "False", c.displayName });
         }
     }
 }
