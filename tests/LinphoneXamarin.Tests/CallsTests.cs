@@ -1,8 +1,5 @@
 // Calls (issue 4): dialling, the call screen, incoming calls, calls in progress, the call bar and Android
 // telecom, each from the Host start logged in by QR against the PBX stand-in.
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.Threading;
 using Xunit;
 
 namespace LinphoneXamarin.Tests
@@ -20,10 +17,7 @@ namespace LinphoneXamarin.Tests
 
         static HostProcess login(PbxProcess pbx, string user)
         {
-            var host = new HostProcess(new Dictionary<string, string> { ["PHONE_CAMERA"] = pbx.QrPath(user) });
-            host.WaitFor("scanBtn");
-            host.Send("tap scanBtn");
-            host.WaitFor("#dialTab");
+            var host = HostProcess.LogIn(pbx, user);
             pbx.WaitFor("SUBSCRIBE tr87 from " + user);
             return host;
         }
@@ -200,9 +194,9 @@ namespace LinphoneXamarin.Tests
             Assert.Contains("[telecom] Ringing", host.Send("telecom in"));
             host.Send("telecom answer");
             pbx.WaitFor("answered");
-            until(() => host.Output.Contains("[telecom] Active"));
+            host.WaitPrinted("[telecom] Active");
             host.Send("telecom hangup");
-            until(() => host.Output.Contains("[telecom] Disconnected (2)"));
+            host.WaitPrinted("[telecom] Disconnected (2)");
             Assert.Contains("[telecom] Dialing", host.Send("telecom out 2002"));
             pbx.WaitFor("1001 -> 2002");
             host.WaitFor("namelbl: Reception");
@@ -252,13 +246,6 @@ namespace LinphoneXamarin.Tests
             host.Send("tap conference.png");
             host.WaitFor("statelbl: Loading Conference");
             host.WaitFor("statelbl: conference Can't Initiate", 15000);
-        }
-
-        static void until(System.Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.ElapsedMilliseconds < 10000) Thread.Sleep(100);
-            Assert.True(done());
         }
     }
 }

@@ -1,7 +1,6 @@
 // The chats and messages jobs (issue 7) through the launcher against the PBX stand-in, and the media
 // file name rule.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using LinphoneXamarin.Util;
@@ -15,10 +14,7 @@ namespace LinphoneXamarin.Tests
 
         static HostProcess login(PbxProcess pbx, string user)
         {
-            var host = new HostProcess(new Dictionary<string, string> { ["PHONE_CAMERA"] = pbx.QrPath(user) });
-            host.WaitFor("scanBtn");
-            host.Send("tap scanBtn");
-            host.WaitFor("chatsTab");
+            var host = HostProcess.LogIn(pbx, user);
             host.Send("tap chatsTab");
             return host;
         }

@@ -27,11 +27,7 @@ namespace LinphoneXamarin.Tests
             string book = Path.Combine(pbx.Folder, "contacts.json");
             File.WriteAllText(book, @"[ { ""id"": ""1"", ""displayName"": ""Dana Doctor"", ""numbers"": [""+1 555-0199""] },
                 { ""id"": ""2"", ""displayName"": ""Eli Electric"", ""numbers"": [""0541234567""] } ]");
-            var host = new HostProcess(new Dictionary<string, string> { ["PHONE_CAMERA"] = pbx.QrPath(user), ["PHONE_CONTACTS"] = book });
-            host.WaitFor("scanBtn");
-            host.Send("tap scanBtn");
-            host.WaitFor("#favoritesTab");
-            return host;
+            return HostProcess.LogIn(pbx, user, new Dictionary<string, string> { ["PHONE_CONTACTS"] = book });
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Threading;
 
 namespace LinphoneXamarin.Tests
 {
@@ -26,9 +27,8 @@ namespace LinphoneXamarin.Tests
         public string Output { get { lock (output) return output.ToString(); } }
 
         /// <param name="env">extra environment variables (PHONE_CAMERA, PHONE_NETWORK, ...)</param>
-        /// <param name="args">Host arguments: --launch LaunchAction, --link uri</param>
         /// <param name="dataDir">the app's data folder to use (e.g. a kept one); a new temp folder by default</param>
-        public HostProcess(IDictionary<string, string> env = null, string[] args = null, string dataDir = null)
+        public HostProcess(IDictionary<string, string> env = null, string dataDir = null)
         {
             DataDir = dataDir ?? Directory.CreateTempSubdirectory("phone-").FullName;
             var start = new ProcessStartInfo("dotnet")
@@ -38,8 +38,7 @@ namespace LinphoneXamarin.Tests
                 RedirectStandardError = true,
                 UseShellExecute = false,
             };
-            start.ArgumentList.Add(HostDll());
-            foreach (string arg in args ?? Array.Empty<string>()) start.ArgumentList.Add(arg);
+            start.ArgumentList.Add(Stub("Host"));
             start.Environment["XDG_DATA_HOME"] = DataDir;
             start.Environment["XDG_DOWNLOAD_DIR"] = Path.Combine(DataDir, "Downloads");
             foreach (var pair in env ?? new Dictionary<string, string>()) start.Environment[pair.Key] = pair.Value;
@@ -47,7 +46,7 @@ namespace LinphoneXamarin.Tests
             process.OutputDataReceived += (sender, e) =>
             {
                 if (e.Data == null) { lines.CompleteAdding(); return; }
-                lock (output) output.AppendLine(e.Data);
+                lock (output) { output.AppendLine(e.Data); Monitor.PulseAll(output); }
                 lines.Add(e.Data);
             };
             process.ErrorDataReceived += (sender, e) => { lock (errors) errors.AppendLine(e.Data); };
@@ -90,6 +89,38 @@ namespace LinphoneXamarin.Tests
             }
         }
 
+        /// <summary>Waits until the Host has printed the text (the app's own lines and the phone's: mail, browser, ...).</summary>
+        public void WaitPrinted(string text, int timeoutMs = 20000)
+        {
+            var deadline = DateTime.Now.AddMilliseconds(timeoutMs);
+            int from = 0;
+            lock (output)
+                while (!output.ToString(from, output.Length - from).Contains(text))
+                {
+                    from = Math.Max(0, output.Length - text.Length);
+                    TimeSpan left = deadline - DateTime.Now;
+                    if (left <= TimeSpan.Zero) throw new TimeoutException("'" + text + "' was not printed in " + timeoutMs + " ms\n" + Tail());
+                    Monitor.Wait(output, left);
+                }
+        }
+
+        /// <summary>Starts the app with the image in front of the phone's camera and taps the Login page's scan button.</summary>
+        public static HostProcess Scan(string qrImage, IDictionary<string, string> env = null, string dataDir = null)
+        {
+            var host = new HostProcess(new Dictionary<string, string>(env ?? new Dictionary<string, string>()) { ["PHONE_CAMERA"] = qrImage }, dataDir);
+            host.WaitFor("scanBtn");
+            host.Send("tap scanBtn");
+            return host;
+        }
+
+        /// <summary>Logs the user in by the provisioning QR the PBX wrote; returns when the main screen shows.</summary>
+        public static HostProcess LogIn(PbxProcess pbx, string user, IDictionary<string, string> env = null, string dataDir = null)
+        {
+            HostProcess host = Scan(pbx.QrPath(user), env, dataDir);
+            host.WaitFor("CallListView");
+            return host;
+        }
+
         string Tail()
         {
             string text = Output + "\nstderr:\n" + errors;
@@ -108,13 +139,14 @@ namespace LinphoneXamarin.Tests
             if (!KeepData) Directory.Delete(DataDir, true);
         }
 
-        static string HostDll()
+        /// <summary>A file of the stub project (stubs/project/file); by default its program, built as the tests are.</summary>
+        internal static string Stub(string project, string file = null)
         {
             var build = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
             DirectoryInfo root = build;
             while (root != null && !File.Exists(Path.Combine(root.FullName, "LinphoneXamarin.sln"))) root = root.Parent;
             if (root == null) throw new InvalidOperationException("LinphoneXamarin.sln not found above " + build.FullName);
-            return Path.Combine(root.FullName, "stubs", "Host", "bin", build.Parent.Name, build.Name, "Host.dll");
+            return Path.Combine(root.FullName, "stubs", project, file ?? Path.Combine("bin", build.Parent.Name, build.Name, project + ".dll"));
         }
     }
 }

@@ -14,23 +14,6 @@ namespace LinphoneXamarin.Tests
         const string Directory = @"{ ""users"": [ { ""userName"": ""1001"", ""password"": ""pw1001"", ""displayName"": ""Ann Able"", ""number"": ""1001"" } ],
             ""numbers"": [ { ""number"": ""2000"", ""name"": ""Echo"", ""behaviour"": ""answer"" } ] }";
 
-        static HostProcess start(string camera, Dictionary<string, string> env = null, string[] args = null, string dataDir = null)
-        {
-            env ??= new Dictionary<string, string>();
-            if (camera != null)
-                env["PHONE_CAMERA"] = camera;
-            return new HostProcess(env, args, dataDir);
-        }
-
-        static HostProcess logIn(PbxProcess pbx, Dictionary<string, string> env = null)
-        {
-            var host = start(pbx.QrPath("1001"), env);
-            host.WaitFor("== Login");
-            host.Send("tap Scan QR code");
-            host.WaitFor("CallListView");
-            return host;
-        }
-
         /// <summary>A QR image (ASCII PGM) of the text, in the PBX's folder.</summary>
         static string qr(PbxProcess pbx, string text)
         {
@@ -52,7 +35,7 @@ namespace LinphoneXamarin.Tests
         {
             using var pbx = new PbxProcess(Directory);
             string data;
-            using (var host = logIn(pbx))
+            using (var host = HostProcess.LogIn(pbx, "1001"))
             {
                 host.KeepData = true;
                 data = host.DataDir;
@@ -60,7 +43,7 @@ namespace LinphoneXamarin.Tests
             Assert.True(File.Exists(Path.Combine(data, "LoginCardentialTr87.txt")));
             Assert.Contains("pw1001", File.ReadAllText(Path.Combine(data, "LoginCardentialFenleren.txt")));
             pbx.WaitFor("INFO loginInfo from 1001");
-            using var again = start(null, dataDir: data);
+            using var again = new HostProcess(dataDir: data);
             again.WaitFor("CallListView");
             Assert.DoesNotContain("== Login", again.Screen());
             pbx.WaitFor("REGISTER 1001 ok");
@@ -70,9 +53,7 @@ namespace LinphoneXamarin.Tests
         public void BadQrIsRefusedOnTheScanner()
         {
             using var pbx = new PbxProcess(Directory);
-            using var host = start(qr(pbx, "hello"));
-            host.WaitFor("== Login");
-            host.Send("tap Scan QR code");
+            using var host = HostProcess.Scan(qr(pbx, "hello"));
             string screen = host.WaitFor("The barcode is not valid!");
             Assert.Contains("Scan the QR code", screen);
         }
@@ -81,9 +62,7 @@ namespace LinphoneXamarin.Tests
         public void WrongPasswordGivesInvalidCardentials()
         {
             using var pbx = new PbxProcess(Directory);
-            using var host = start(qr(pbx, tr87(pbx, "wrong")));
-            host.WaitFor("== Login");
-            host.Send("tap Scan QR code");
+            using var host = HostProcess.Scan(qr(pbx, tr87(pbx, "wrong")));
             host.WaitFor("Login failed: InvalidCardentials");
             pbx.WaitFor("REGISTER 1001 failed (Forbidden)");
         }
@@ -92,7 +71,7 @@ namespace LinphoneXamarin.Tests
         public void TelLinkBeforeLoginIsDialledAfterIt()
         {
             using var pbx = new PbxProcess(Directory);
-            using var host = start(pbx.QrPath("1001"));
+            using var host = new HostProcess(new Dictionary<string, string> { ["PHONE_CAMERA"] = pbx.QrPath("1001") });
             host.WaitFor("== Login");
             host.Send("link tel:2000");
             host.Send("tap Scan QR code");
@@ -105,7 +84,7 @@ namespace LinphoneXamarin.Tests
         public void SignUpLinkLogsInWithThatName()
         {
             using var pbx = new PbxProcess(Directory);
-            using var host = start(null, new Dictionary<string, string> { ["PBX_HTTP_URL"] = "http://127.0.0.1:" + (pbx.Port + 1) });
+            using var host = new HostProcess(new Dictionary<string, string> { ["PBX_HTTP_URL"] = "http://127.0.0.1:" + (pbx.Port + 1) });
             host.WaitFor("== Login");
             host.Send("link https://signup.pbxhost.example/atouch-auto-register/1001");
             host.WaitFor("CallListView");
@@ -116,7 +95,7 @@ namespace LinphoneXamarin.Tests
         public void WifiAlertDontShowIsSaved()
         {
             using var pbx = new PbxProcess(Directory);
-            using var host = logIn(pbx, new Dictionary<string, string> { ["PHONE_NETWORK"] = "cellular" });
+            using var host = HostProcess.LogIn(pbx, "1001", new Dictionary<string, string> { ["PHONE_NETWORK"] = "cellular" });
             host.WaitFor("You are not connected to Wi-Fi");
             host.Send("answer Don't show again");
             host.Send("wait 300");
@@ -127,7 +106,7 @@ namespace LinphoneXamarin.Tests
         public void LostRegistrationShowsConnectingAndRegistersAgain()
         {
             using var pbx = new PbxProcess(Directory);
-            using var host = logIn(pbx);
+            using var host = HostProcess.LogIn(pbx, "1001");
             pbx.WaitFor("SUBSCRIBE tr87 from 1001 ok");
             pbx.Send("refuse 1001");
             pbx.Send("drop 1001");

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -20,20 +19,15 @@ namespace LinphoneXamarin.Tests
         /// <param name="directoryJson">The directory file's text; null = the sample stubs/Pbx/directory.json.</param>
         public PbxProcess(string directoryJson = null)
         {
-            string root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "LinphoneXamarin.sln"))) root = Path.GetDirectoryName(root.TrimEnd('/', '\\'));
-            Folder = Path.Combine(Path.GetTempPath(), "pbx-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Folder);
+            Folder = Directory.CreateTempSubdirectory("pbx-").FullName;
             string file = Path.Combine(Folder, "directory.json");
-            File.WriteAllText(file, directoryJson ?? File.ReadAllText(Path.Combine(root, "stubs", "Pbx", "directory.json")));
-            string dll = Directory.GetFiles(Path.Combine(root, "stubs", "Pbx", "bin"), "Pbx.dll", SearchOption.AllDirectories)
-                .OrderByDescending(File.GetLastWriteTimeUtc).First();
+            File.WriteAllText(file, directoryJson ?? File.ReadAllText(HostProcess.Stub("Pbx", "directory.json")));
             // The PBX needs its port and the next one (HTTP); another test may take them first, so try again.
             for (int attempt = 1; ; attempt++)
             {
                 Port = freePortPair();
                 var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-                info.ArgumentList.Add(dll);
+                info.ArgumentList.Add(HostProcess.Stub("Pbx"));
                 info.ArgumentList.Add(Port.ToString());
                 info.ArgumentList.Add(file);
                 process = Process.Start(info);

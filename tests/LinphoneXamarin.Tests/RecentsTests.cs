@@ -25,10 +25,7 @@ namespace LinphoneXamarin.Tests
 
         static HostProcess recentTab(PbxProcess pbx)
         {
-            var host = new HostProcess(new Dictionary<string, string> { ["PHONE_CAMERA"] = pbx.QrPath("1001") });
-            host.WaitFor("scanBtn");
-            host.Send("tap scanBtn");
-            host.WaitFor("recentTab");
+            var host = HostProcess.LogIn(pbx, "1001");
             pbx.WaitFor("callLogs 1001 chunk 0");
             host.Send("tap recentTab");
             return host;

@@ -2,7 +2,6 @@
 // stand-in, and the grid and editor rules they rest on. The grid page's cells on the 1080x1920
 // screen: columns end at x 243, 486, 729, 972 and rows at y 360, 720, 1080, 1440.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -23,25 +22,9 @@ namespace LinphoneXamarin.Tests
               ""speedDials"": [" + dial(0, "Url", "Meet") + @"] } ],
             ""schedules"": [""Day"", ""Night""], ""numbers"": [ { ""number"": ""2000"", ""name"": ""Echo"", ""behaviour"": ""answer"" } ] }";
 
-        static HostProcess login(PbxProcess pbx, string user = "1001")
-        {
-            var host = new HostProcess(new Dictionary<string, string> { ["PHONE_CAMERA"] = pbx.QrPath(user) });
-            host.WaitFor("scanBtn");
-            host.Send("tap scanBtn");
-            host.WaitFor("SpeedDialComponent");
-            return host;
-        }
-
-        /// <summary>Waits for a line the phone printed (clipboard, share sheet, mail, browser).</summary>
-        static void printed(HostProcess host, string text)
-        {
-            for (int i = 0; i < 50 && !host.Output.Contains(text); i++) host.Send("wait 200");
-            Assert.Contains(text, host.Output);
-        }
-
         static HostProcess openGrid(PbxProcess pbx, string firstDial)
         {
-            var host = login(pbx);
+            var host = HostProcess.LogIn(pbx, "1001");
             host.WaitFor(firstDial);
             host.Send("tap addActionBtn2");
             host.WaitFor("== Quick Actions");
@@ -52,7 +35,7 @@ namespace LinphoneXamarin.Tests
         public void MainRowShowsTheFirstFiveAndAddActionsOpensTheGrid()
         {
             using var pbx = new PbxProcess(directory(Enumerable.Range(0, 6).Select(i => dial(i, "Rod", "D" + i)).ToArray()));
-            using var host = login(pbx);
+            using var host = HostProcess.LogIn(pbx, "1001");
             Assert.DoesNotContain("D5", host.WaitFor("Label: D4"));
             host.Send("tap addActionBtn2");
             Assert.Contains("Label: D5", host.WaitFor("== Quick Actions"));
@@ -76,9 +59,9 @@ namespace LinphoneXamarin.Tests
         public void EditorValidatesAddsEditsAndDeletesAfterAsking()
         {
             using var pbx = new PbxProcess(directory());
-            using var host = login(pbx);
+            using var host = HostProcess.LogIn(pbx, "1001");
             // the editor takes the schedule list when it opens: wait until the info process took it in
-            Assert.True(System.Threading.SpinWait.SpinUntil(() => host.Output.Contains("onInfoProccessFinished"), 20000));
+            host.WaitPrinted("onInfoProccessFinished");
             host.Send("tap Add Actions");
             host.WaitFor("Start Adding Quick Actions");
             host.Send("tap " + Plus);
@@ -125,7 +108,7 @@ namespace LinphoneXamarin.Tests
         public void PressingADialRunsItsActionAndAUrlDialOpensTheUrlActions()
         {
             using var pbx = new PbxProcess(directory(dial(0, "Speedial", "Echo", "2000"), dial(1, "Rod", "Rec"), dial(2, "Url", "Meet"), dial(3, "VM", "Box")));
-            using var host = login(pbx);
+            using var host = HostProcess.LogIn(pbx, "1001");
             string link = $"http://127.0.0.1:{pbx.Port + 1}/";
             host.WaitFor("Label: Meet");
             host.Send("tap Rec");
@@ -139,7 +122,7 @@ namespace LinphoneXamarin.Tests
                 host.Send("tap Meet");
                 host.WaitFor("#copyLbl");
                 host.Send("tap " + action);
-                printed(host, shown);
+                host.WaitPrinted(shown);
             }
             host.Send("tap Echo");
             pbx.WaitFor("1001 -> 2000");
@@ -150,7 +133,7 @@ namespace LinphoneXamarin.Tests
         public void FeatureButtonStatusFromThePbxRecoloursTheDial()
         {
             using var pbx = new PbxProcess(directory(dial(0, "Acc_GroupLog", "Sales", "300")));
-            using var host = login(pbx);
+            using var host = HostProcess.LogIn(pbx, "1001");
             host.WaitFor("Label: Sales");
             pbx.Send("feature 1001 0 Busy");
             host.WaitFor("statusLbl: Busy");
@@ -160,7 +143,7 @@ namespace LinphoneXamarin.Tests
         public void InACallOffersAreAnsweredAndCollaborationStarts()
         {
             using var pbx = new PbxProcess(directory());
-            using var host = login(pbx);
+            using var host = HostProcess.LogIn(pbx, "1001");
             pbx.Send("call 1002 1001");
             host.WaitFor("#Answer");
             host.Send("tap Answer");
@@ -170,7 +153,7 @@ namespace LinphoneXamarin.Tests
             host.Send("answer No");
             pbx.WaitFor("COLLAB REJECTED by 1001");
             host.Send("tap collaboration");
-            printed(host, $"[browser] http://127.0.0.1:{pbx.Port + 1}/join/1001");
+            host.WaitPrinted($"[browser] http://127.0.0.1:{pbx.Port + 1}/join/1001");
             host.WaitFor("infoLbl: Bob Best cannot collaborate");
         }
 
@@ -178,7 +161,7 @@ namespace LinphoneXamarin.Tests
         public void UrlDialShowsTheAlertWhenCollaborationIsNotAllowed()
         {
             using var pbx = new PbxProcess(directory());
-            using var host = login(pbx, "1003");
+            using var host = HostProcess.LogIn(pbx, "1003");
             host.WaitFor("Label: Meet");
             host.Send("tap Meet");
             host.WaitFor("Please consult with system administrator");

@@ -1,11 +1,9 @@
 // The voicemail and bug-report jobs, each from the Host start with the user logged in by QR.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using Xunit;
 
 namespace LinphoneXamarin.Tests
@@ -26,17 +24,9 @@ namespace LinphoneXamarin.Tests
         {
             string data = Directory.CreateTempSubdirectory("phone-").FullName;
             prepare(data);
-            var app = new HostProcess(new Dictionary<string, string> { ["PHONE_CAMERA"] = pbx.QrPath("1001") }, dataDir: data);
-            app.WaitFor("scanBtn");
-            app.Send("tap scanBtn");
+            var app = HostProcess.LogIn(pbx, "1001", dataDir: data);
             app.WaitFor("== Alice Archer");
             return app;
-        }
-
-        static void until(Func<bool> done)
-        {
-            for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(200);
-            Assert.True(done());
         }
 
         [Fact]
@@ -67,7 +57,8 @@ namespace LinphoneXamarin.Tests
             app.Send("tap 5550123");
             app.Send("tap Delete");
             pbx.WaitFor("VOICEMAIL 1001 message 2 DELETED");
-            until(() => !app.Screen().Contains("5550123"));
+            for (int i = 0; i < 100 && app.Screen().Contains("5550123"); i++) app.Send("wait 200");
+            Assert.DoesNotContain("5550123", app.Screen());
 
             // A new message: the PBX's message-waiting NOTIFY updates the counters and the shown list.
             Assert.Equal("ok", pbx.Send("voicemail 1001 1002"));
@@ -101,11 +92,9 @@ namespace LinphoneXamarin.Tests
             app.Send("tap Send");
             Assert.Contains("Still Processing Log Files, Try Again Soon", app.Screen());
 
-            until(() =>
-            {
-                if (!app.Output.Contains("[mail]")) app.Send("tap Send");
-                return app.Output.Contains("[mail]");
-            });
+            app.WaitPrinted("logPath is: ");
+            app.Send("tap Send");
+            app.WaitPrinted("[mail]");
             string zip = Path.Combine(app.DataDir, "FenlerenTouchZip", "anxTouch.zip");
             string mail = app.Output.Split('\n').Single(l => l.StartsWith("[mail]"));
             Assert.Contains("to=support@pbx.example subject=Calls drop body=\\nDescription:\\nafter a minute", mail);
