@@ -80,9 +80,14 @@ namespace LinphoneXamarin.Tests
             using var pbx = new PbxProcess(directory());
             using var host = login(pbx, "1001");
             dial(host, "2002");
-            Assert.Contains("namelbl: Reception", host.WaitFor("statelbl: Ringing..."));
+            string ringing = host.WaitFor("statelbl: Ringing...");
+            Assert.Contains("namelbl: Reception", ringing);
+            Assert.Contains("#Terminate", ringing);
+            Assert.DoesNotContain("#hold", ringing);
             pbx.Send("answer 2002");
-            Assert.Contains("aliaslbl: 2002", host.WaitFor("statelbl: Connected"));
+            string talking = host.WaitFor("statelbl: Connected");
+            foreach (string shown in new[] { "aliaslbl: 2002", "#muteBtn", "#addCall", "#hold", "ImageButton #video:", "#dialPadBtn", "#Terminate" })
+                Assert.Contains(shown, talking);
             host.WaitFor("timeLbl: 00:00:02");
             host.Send("tap Terminate");
             pbx.WaitFor("ended (None)");
@@ -111,10 +116,13 @@ namespace LinphoneXamarin.Tests
             pbx.WaitFor("answered video");
             host.WaitFor("video: video_active.png");
             pbx.Send("call 1003 1001");
-            Assert.Contains("#AnswerAndTerminate", host.WaitFor("Answer: answerhold.png"));
+            string second = host.WaitFor("Answer: answerhold.png");
+            Assert.Contains("#AnswerAndTerminate", second);
+            Assert.DoesNotContain("#hold", second);
             host.Send("tap Answer");
             pbx.WaitFor("held by 1001");
             host.WaitFor("namelbl: Carol Clark");
+            Assert.DoesNotContain("ImageButton #video:", host.WaitFor("#moreBtn"));
         }
 
         [Fact]
@@ -200,25 +208,6 @@ namespace LinphoneXamarin.Tests
             Assert.Contains("[telecom] Dialing", host.Send("telecom out 2002"));
             pbx.WaitFor("1001 -> 2002");
             host.WaitFor("namelbl: Reception");
-        }
-
-        [Fact]
-        public void EachCallStateShowsItsOwnControls()
-        {
-            using var pbx = new PbxProcess(directory());
-            using var host = login(pbx, "1001");
-            dial(host, "2002");
-            string ringing = host.WaitFor("statelbl: Ringing...");
-            Assert.Contains("#Terminate", ringing);
-            Assert.DoesNotContain("#hold", ringing);
-            pbx.Send("answer 2002");
-            string talking = host.WaitFor("statelbl: Connected");
-            foreach (string name in new[] { "#muteBtn", "#addCall", "#hold", "ImageButton #video:", "#dialPadBtn", "#Terminate" })
-                Assert.Contains(name, talking);
-            pbx.Send("call 1003 1001");
-            Assert.DoesNotContain("#hold", host.WaitFor("#AnswerAndTerminate"));
-            host.Send("tap Answer");
-            Assert.DoesNotContain("ImageButton #video:", host.WaitFor("#moreBtn"));
         }
 
         [Fact]
