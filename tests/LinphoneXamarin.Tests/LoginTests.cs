@@ -110,7 +110,8 @@ namespace LinphoneXamarin.Tests
             pbx.WaitFor("SUBSCRIBE tr87 from 1001 ok");
             pbx.Send("refuse 1001");
             pbx.Send("drop 1001");
-            host.WaitFor("Connecting...");
+            // "Connecting..." for the lost registration; "Trying to connect..." when the refused retry is reported before the bar is drawn.
+            Assert.Matches(@"#infoLabel: (Connecting|Trying to connect)\.\.\.", host.WaitFor("#baseFrame"));
             pbx.Send("allow 1001");
             pbx.WaitFor("REGISTER 1001 ok", 20000);
             pbx.WaitFor("SUBSCRIBE tr87 from 1001 ok");

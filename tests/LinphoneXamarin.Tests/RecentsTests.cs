@@ -94,7 +94,7 @@ namespace LinphoneXamarin.Tests
             Assert.Equal("ok", pbx.Send("calllogbusy 1001"));
             host.WaitFor("5550110");
             pbx.WaitFor("callLogs 1001 chunk 1");
-            host.Send("wait 1600");
+            host.WaitPrinted("dana929: busyLbl"); // the Busy text's 1.5 s timer has run, so it hides none of the texts below
             host.WaitFor("5550112");
             pbx.WaitFor("callLogs 1001 chunk 1");
             host.WaitFor("No data");
