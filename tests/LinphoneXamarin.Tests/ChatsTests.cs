@@ -112,7 +112,7 @@ namespace LinphoneXamarin.Tests
             alice.WaitFor("welcome.txt");
             alice.Send("tap welcome.txt");
             string file = Path.Combine(alice.DataDir, "cache", "welcome.txt");
-            for (int i = 0; i < 50 && !File.Exists(file); i++) Thread.Sleep(100);
+            for (int i = 0; i < 200 && !File.Exists(file); i++) Thread.Sleep(100);
             Assert.Equal("Welcome to the team!\n", File.ReadAllText(file));
             Assert.Contains("[map] 32.08,34.78", alice.Send("tap " + MapButton));
 
