@@ -1,8 +1,5 @@
 // Calls (issue 4): dialling, the call screen, incoming calls, calls in progress, the call bar and Android
 // telecom, each from the Host start logged in by QR against the PBX stand-in.
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.Threading;
 using Xunit;
 
 namespace LinphoneXamarin.Tests
@@ -20,10 +17,7 @@ namespace LinphoneXamarin.Tests
 
         static HostProcess login(PbxProcess pbx, string user)
         {
-            var host = new HostProcess(new Dictionary<string, string> { ["PHONE_CAMERA"] = pbx.QrPath(user) });
-            host.WaitFor("scanBtn");
-            host.Send("tap scanBtn");
-            host.WaitFor("#dialTab");
+            var host = HostProcess.LogIn(pbx, user);
             pbx.WaitFor("SUBSCRIBE tr87 from " + user);
             return host;
         }
@@ -86,9 +80,14 @@ namespace LinphoneXamarin.Tests
             using var pbx = new PbxProcess(directory());
             using var host = login(pbx, "1001");
             dial(host, "2002");
-            Assert.Contains("namelbl: Reception", host.WaitFor("statelbl: Ringing..."));
+            string ringing = host.WaitFor("statelbl: Ringing...");
+            Assert.Contains("namelbl: Reception", ringing);
+            Assert.Contains("#Terminate", ringing);
+            Assert.DoesNotContain("#hold", ringing);
             pbx.Send("answer 2002");
-            Assert.Contains("aliaslbl: 2002", host.WaitFor("statelbl: Connected"));
+            string talking = host.WaitFor("statelbl: Connected");
+            foreach (string shown in new[] { "aliaslbl: 2002", "#muteBtn", "#addCall", "#hold", "ImageButton #video:", "#dialPadBtn", "#Terminate" })
+                Assert.Contains(shown, talking);
             host.WaitFor("timeLbl: 00:00:02");
             host.Send("tap Terminate");
             pbx.WaitFor("ended (None)");
@@ -117,10 +116,13 @@ namespace LinphoneXamarin.Tests
             pbx.WaitFor("answered video");
             host.WaitFor("video: video_active.png");
             pbx.Send("call 1003 1001");
-            Assert.Contains("#AnswerAndTerminate", host.WaitFor("Answer: answerhold.png"));
+            string second = host.WaitFor("Answer: answerhold.png");
+            Assert.Contains("#AnswerAndTerminate", second);
+            Assert.DoesNotContain("#hold", second);
             host.Send("tap Answer");
             pbx.WaitFor("held by 1001");
             host.WaitFor("namelbl: Carol Clark");
+            Assert.DoesNotContain("ImageButton #video:", host.WaitFor("#moreBtn"));
         }
 
         [Fact]
@@ -200,31 +202,12 @@ namespace LinphoneXamarin.Tests
             Assert.Contains("[telecom] Ringing", host.Send("telecom in"));
             host.Send("telecom answer");
             pbx.WaitFor("answered");
-            until(() => host.Output.Contains("[telecom] Active"));
+            host.WaitPrinted("[telecom] Active");
             host.Send("telecom hangup");
-            until(() => host.Output.Contains("[telecom] Disconnected (2)"));
+            host.WaitPrinted("[telecom] Disconnected (2)");
             Assert.Contains("[telecom] Dialing", host.Send("telecom out 2002"));
             pbx.WaitFor("1001 -> 2002");
             host.WaitFor("namelbl: Reception");
-        }
-
-        [Fact]
-        public void EachCallStateShowsItsOwnControls()
-        {
-            using var pbx = new PbxProcess(directory());
-            using var host = login(pbx, "1001");
-            dial(host, "2002");
-            string ringing = host.WaitFor("statelbl: Ringing...");
-            Assert.Contains("#Terminate", ringing);
-            Assert.DoesNotContain("#hold", ringing);
-            pbx.Send("answer 2002");
-            string talking = host.WaitFor("statelbl: Connected");
-            foreach (string name in new[] { "#muteBtn", "#addCall", "#hold", "ImageButton #video:", "#dialPadBtn", "#Terminate" })
-                Assert.Contains(name, talking);
-            pbx.Send("call 1003 1001");
-            Assert.DoesNotContain("#hold", host.WaitFor("#AnswerAndTerminate"));
-            host.Send("tap Answer");
-            Assert.DoesNotContain("ImageButton #video:", host.WaitFor("#moreBtn"));
         }
 
         [Fact]
@@ -252,13 +235,6 @@ namespace LinphoneXamarin.Tests
             host.Send("tap conference.png");
             host.WaitFor("statelbl: Loading Conference");
             host.WaitFor("statelbl: conference Can't Initiate", 15000);
-        }
-
-        static void until(System.Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.ElapsedMilliseconds < 10000) Thread.Sleep(100);
-            Assert.True(done());
         }
     }
 }

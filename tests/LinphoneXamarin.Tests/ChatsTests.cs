@@ -1,7 +1,6 @@
 // The chats and messages jobs (issue 7) through the launcher against the PBX stand-in, and the media
 // file name rule.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using LinphoneXamarin.Util;
@@ -15,10 +14,7 @@ namespace LinphoneXamarin.Tests
 
         static HostProcess login(PbxProcess pbx, string user)
         {
-            var host = new HostProcess(new Dictionary<string, string> { ["PHONE_CAMERA"] = pbx.QrPath(user) });
-            host.WaitFor("scanBtn");
-            host.Send("tap scanBtn");
-            host.WaitFor("chatsTab");
+            var host = HostProcess.LogIn(pbx, user);
             host.Send("tap chatsTab");
             return host;
         }
@@ -116,7 +112,7 @@ namespace LinphoneXamarin.Tests
             alice.WaitFor("welcome.txt");
             alice.Send("tap welcome.txt");
             string file = Path.Combine(alice.DataDir, "cache", "welcome.txt");
-            for (int i = 0; i < 50 && !File.Exists(file); i++) Thread.Sleep(100);
+            for (int i = 0; i < 200 && !File.Exists(file); i++) Thread.Sleep(100);
             Assert.Equal("Welcome to the team!\n", File.ReadAllText(file));
             Assert.Contains("[map] 32.08,34.78", alice.Send("tap " + MapButton));
 

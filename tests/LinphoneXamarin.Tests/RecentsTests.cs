@@ -25,10 +25,7 @@ namespace LinphoneXamarin.Tests
 
         static HostProcess recentTab(PbxProcess pbx)
         {
-            var host = new HostProcess(new Dictionary<string, string> { ["PHONE_CAMERA"] = pbx.QrPath("1001") });
-            host.WaitFor("scanBtn");
-            host.Send("tap scanBtn");
-            host.WaitFor("recentTab");
+            var host = HostProcess.LogIn(pbx, "1001");
             pbx.WaitFor("callLogs 1001 chunk 0");
             host.Send("tap recentTab");
             return host;
@@ -97,7 +94,7 @@ namespace LinphoneXamarin.Tests
             Assert.Equal("ok", pbx.Send("calllogbusy 1001"));
             host.WaitFor("5550110");
             pbx.WaitFor("callLogs 1001 chunk 1");
-            host.Send("wait 1600");
+            host.WaitPrinted("dana929: busyLbl"); // the Busy text's 1.5 s timer has run, so it hides none of the texts below
             host.WaitFor("5550112");
             pbx.WaitFor("callLogs 1001 chunk 1");
             host.WaitFor("No data");
