@@ -85,8 +85,8 @@ namespace LinphoneXamarin.Tests
             Assert.Contains("#Terminate", ringing);
             Assert.DoesNotContain("#hold", ringing);
             pbx.Send("answer 2002");
-            string talking = host.WaitFor("statelbl: Connected");
-            foreach (string shown in new[] { "aliaslbl: 2002", "#muteBtn", "#addCall", "#hold", "ImageButton #video:", "#dialPadBtn", "#Terminate" })
+            string talking = host.WaitFor("#hold");
+            foreach (string shown in new[] { "statelbl: Connected", "aliaslbl: 2002", "#muteBtn", "#addCall", "#hold", "ImageButton #video:", "#dialPadBtn", "#Terminate" })
                 Assert.Contains(shown, talking);
             host.WaitFor("timeLbl: 00:00:02");
             host.Send("tap Terminate");
