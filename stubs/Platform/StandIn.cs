@@ -24,8 +24,9 @@ namespace StandIn
         internal static void OnActivityDestroyed(Android.App.Activity activity) { ActivityDestroyed?.Invoke(activity); }
     }
 
-    // The main thread: runs posted work and timers one at a time, in order, with a SynchronizationContext
-    // so that awaits in the app resume on it.
+    // The main thread: runs posted work in order, and the timers that are due when no posted work waits, one
+    // at a time, with a SynchronizationContext so that awaits in the app resume on it. Work that throws is
+    // reported on stderr and the loop goes on; a timer whose tick throws keeps ticking.
     public static class MainLoop
     {
         class Timer { public long Due; public TimeSpan Every; public Func<bool> Tick; }
@@ -40,7 +41,7 @@ namespace StandIn
 
         public static bool IsMainThread => Thread.CurrentThread == thread;
 
-        public static void Start()
+        static void Start()
         {
             lock (gate)
             {
@@ -111,9 +112,9 @@ namespace StandIn
                         timers.Remove(first);
                         return () =>
                         {
-                            if (!first.Tick()) return;
-                            first.Due = Environment.TickCount64 + (long)first.Every.TotalMilliseconds;
-                            lock (gate) timers.Add(first);
+                            bool again = true;
+                            try { again = first.Tick(); }
+                            finally { if (again) StartTimer(first.Every, first.Tick); }
                         };
                     }
                     Monitor.Wait(gate, first == null ? Timeout.Infinite : (int)(first.Due - now));
