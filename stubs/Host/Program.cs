@@ -81,7 +81,7 @@ namespace Host
                     screen.Drag(string.Join(" ", words[..^2]), double.Parse(words[^2]), double.Parse(words[^1]));
                     break;
                 case "back": activity.OnBackPressed(); break;
-                case "link": activity.PerformNewIntent(new Intent(Intent.ActionView, Android.Net.Uri.Parse(rest))); break;
+                case "link": activity.PerformNewIntent(new Intent(Intent.ActionView).SetData(Android.Net.Uri.Parse(rest))); break;
                 case "sleep": activity.PerformStop(); break;
                 case "resume": activity.PerformResume(); break;
                 case "broadcast": Broadcast(activity, rest); break;

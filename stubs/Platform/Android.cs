@@ -15,46 +15,39 @@ namespace Android.App
 {
     public class Activity : Context
     {
-        bool started, resumed;
+        bool started, destroyed;
 
         public Intent Intent { get; set; }
         public View CurrentFocus => null;
         public IWindowManager WindowManager { get; } = new Android.Views.WindowManager();
-        public bool IsFinishing { get; private set; }
-        public bool IsDestroyed { get; private set; }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
-        protected virtual void OnResume() { }
-        protected virtual void OnPause() { }
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
         protected virtual void OnNewIntent(Intent intent) { }
 
         // Android 12 and later move a root activity to the back instead of finishing it.
-        public virtual void OnBackPressed() { PerformPause(); PerformStop(); }
+        public virtual void OnBackPressed() { PerformStop(); }
 
         // As on Android, finishing is carried out after the current work on the main thread.
         public void Finish()
         {
-            IsFinishing = true;
-            MainLoop.Post(() => { PerformPause(); PerformStop(); PerformDestroy(); });
+            MainLoop.Post(() =>
+            {
+                if (destroyed) return;
+                destroyed = true;
+                PerformStop();
+                OnDestroy();
+                Phone.OnActivityDestroyed(this);
+            });
         }
 
         // Called by the phone's OS (stubs/Host), as Android calls an activity's lifecycle.
         public void PerformCreate(Bundle savedInstanceState) { OnCreate(savedInstanceState); }
-        public void PerformStart() { if (!started) { started = true; OnStart(); } }
-        public void PerformResume() { PerformStart(); if (!resumed) { resumed = true; OnResume(); } }
-        public void PerformPause() { if (resumed) { resumed = false; OnPause(); } }
-        public void PerformStop() { PerformPause(); if (started) { started = false; OnStop(); } }
+        public void PerformResume() { if (!started) { started = true; OnStart(); } }
+        public void PerformStop() { if (started) { started = false; OnStop(); } }
         public void PerformNewIntent(Intent intent) { OnNewIntent(intent); }
-        public void PerformDestroy()
-        {
-            if (IsDestroyed) return;
-            IsDestroyed = true;
-            OnDestroy();
-            Phone.OnActivityDestroyed(this);
-        }
     }
 
     public class Application : Context
@@ -112,7 +105,6 @@ namespace Android.Content
         readonly Dictionary<string, string> extras = new Dictionary<string, string>();
 
         public Intent(string action) { Action = action; }
-        public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
 
         public string Action { get; set; }
         public Android.Net.Uri Data { get; private set; }
@@ -151,9 +143,9 @@ namespace Android.Content
 namespace Android.Content.PM
 {
     [Flags]
-    public enum ConfigChanges { Orientation = 128, ScreenSize = 1024, UiMode = 512, ScreenLayout = 256, SmallestScreenSize = 2048 }
+    public enum ConfigChanges { Orientation = 128, ScreenSize = 1024, UiMode = 512 }
 
-    public enum LaunchMode { Multiple, SingleTop, SingleTask, SingleInstance }
+    public enum LaunchMode { SingleTask }
 }
 
 namespace Android.Net
@@ -279,7 +271,7 @@ namespace Android.Views
 
 namespace Android.Views.InputMethods
 {
-    public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+    public enum HideSoftInputFlags { None = 0 }
 
     public class InputMethodManager : Java.Lang.Object
     {
@@ -318,7 +310,6 @@ namespace AndroidX.Core.App
 }
 
 // Namespaces the app names in `using` lines without using a type from them.
-namespace Android.Media { static class NamespaceOnly { } }
 namespace Android.Telephony { static class NamespaceOnly { } }
 namespace Android.Widget { static class NamespaceOnly { } }
 namespace Android.Graphics.Drawables { static class NamespaceOnly { } }

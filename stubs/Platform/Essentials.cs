@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Essentials (the members the app uses). The NuGet package throws on .NET; here the
-// phone's services print what a phone would show (browser, mail composer, share sheet, map), the clipboard
-// keeps its text, the network comes from PHONE_NETWORK (wifi | cellular) and version tracking is kept in a
+// phone's services print what a phone would show (browser, mail composer, share sheet, map, clipboard),
+// the network comes from PHONE_NETWORK (wifi | cellular) and version tracking is kept in a
 // file in the app's data folder.
 using System;
 using System.Collections.Generic;
@@ -24,16 +24,14 @@ namespace Xamarin.Essentials
 
     public static class MainThread
     {
-        public static bool IsMainThread => MainLoop.IsMainThread;
-
         public static void BeginInvokeOnMainThread(Action action)
         {
-            if (IsMainThread) action();
+            if (MainLoop.IsMainThread) action();
             else MainLoop.Post(action);
         }
     }
 
-    public enum ConnectionProfile { Unknown, Bluetooth, Cellular, Ethernet, WiFi }
+    public enum ConnectionProfile { Cellular, WiFi }
 
     public static class Connectivity
     {
@@ -74,7 +72,7 @@ namespace Xamarin.Essentials
         }
     }
 
-    public enum BrowserLaunchMode { SystemPreferred, External }
+    public enum BrowserLaunchMode { SystemPreferred }
 
     public static class Browser
     {
@@ -87,19 +85,14 @@ namespace Xamarin.Essentials
 
     public static class Clipboard
     {
-        static string text;
-
         public static Task SetTextAsync(string value)
         {
-            text = value;
             Phone.Print("[clipboard] " + value);
             return Task.CompletedTask;
         }
-
-        public static Task<string> GetTextAsync() => Task.FromResult(text);
     }
 
-    public enum EmailBodyFormat { PlainText, Html }
+    public enum EmailBodyFormat { PlainText }
 
     public class EmailAttachment
     {

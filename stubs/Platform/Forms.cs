@@ -22,12 +22,12 @@ namespace Xamarin.Forms
     {
         static readonly object subscriber = new object();
 
-        public static bool IsInitialized { get; private set; }
+        static bool initialized;
 
         public static void Init(Context activity, Bundle bundle)
         {
-            if (IsInitialized) return;
-            IsInitialized = true;
+            if (initialized) return;
+            initialized = true;
             Device.PlatformServices = new AndroidPlatformServices();
             Device.Info = new AndroidDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);

@@ -114,7 +114,7 @@ namespace Android.Runtime
         IntPtr Handle { get; }
     }
 
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1 }
 
     public class XAPeerMembers : Java.Interop.JniPeerMembers
     {

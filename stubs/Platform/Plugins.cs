@@ -2,7 +2,6 @@
 // Plugin.Vibrate (prints "[vibrate]"), Acr.UserDialogs (dialogs kept on screen until answered),
 // Microsoft.AppCenter (analytics and crash reports: nothing is sent) and Xamarin.CommunityToolkit (XCT.Init).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -70,7 +69,7 @@ namespace Plugin.Vibrate
 {
     public interface IVibrate
     {
-        void Vibration(TimeSpan? duration = null);
+        void Vibration();
     }
 
     public static class CrossVibrate
@@ -79,21 +78,17 @@ namespace Plugin.Vibrate
 
         class Vibrator : IVibrate
         {
-            public void Vibration(TimeSpan? duration = null)
-            {
-                Phone.Print("[vibrate] " + (int)(duration ?? TimeSpan.FromMilliseconds(500)).TotalMilliseconds + " ms");
-            }
+            // The plugin's default length.
+            public void Vibration() { Phone.Print("[vibrate] 500 ms"); }
         }
     }
 }
-
-namespace Plugin.Messaging { static class NamespaceOnly { } }
 
 namespace Acr.UserDialogs
 {
     public interface IUserDialogs
     {
-        IDisposable Alert(string message, string title = null, string okText = null);
+        IDisposable Alert(string message);
         Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null);
     }
 
@@ -103,8 +98,7 @@ namespace Acr.UserDialogs
 
         class ScreenDialogs : IUserDialogs
         {
-            public IDisposable Alert(string message, string title = null, string okText = null) =>
-                Dialogs.Show(title, message, new[] { okText ?? "Ok" }, index => { });
+            public IDisposable Alert(string message) => Dialogs.Show(null, message, new[] { "Ok" }, index => { });
 
             // A cancelled confirm leaves the screen and its task is cancelled, as in the library.
             public Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null)
@@ -130,7 +124,7 @@ namespace Microsoft.AppCenter.Analytics
 {
     public class Analytics
     {
-        public static void TrackEvent(string name, IDictionary<string, string> properties = null) { }
+        public static void TrackEvent(string name) { }
     }
 }
 

@@ -5,7 +5,7 @@ using StandIn;
 
 namespace Android.Telecom
 {
-    public enum ConnectionState { Initializing, New, Ringing, Dialing, Active, Holding, Disconnected }
+    public enum ConnectionState { Initializing, Ringing, Dialing, Active, Holding, Disconnected }
 
     public partial class ConnectionRequest
     {
