@@ -17,9 +17,6 @@ namespace ZXing.Net.Mobile.Forms
             BindableProperty.Create(nameof(IsScanning), typeof(bool), typeof(ZXingScannerView), false,
                 propertyChanged: (view, oldValue, newValue) => ((ZXingScannerView)view).StartCamera());
 
-        public static readonly BindableProperty IsAnalyzingProperty =
-            BindableProperty.Create(nameof(IsAnalyzing), typeof(bool), typeof(ZXingScannerView), true);
-
         public event ScanResultDelegate OnScanResult;
 
         bool cameraOn;
@@ -31,12 +28,6 @@ namespace ZXing.Net.Mobile.Forms
             set { SetValue(IsScanningProperty, value); }
         }
 
-        public bool IsAnalyzing
-        {
-            get { return (bool)GetValue(IsAnalyzingProperty); }
-            set { SetValue(IsAnalyzingProperty, value); }
-        }
-
         void StartCamera()
         {
             if (!IsScanning || cameraOn) return;
@@ -44,7 +35,7 @@ namespace ZXing.Net.Mobile.Forms
             Device.StartTimer(TimeSpan.FromMilliseconds(500), () =>
             {
                 cameraOn = IsScanning;
-                if (cameraOn && IsAnalyzing && IsOnScreen()) LookAtFrame();
+                if (cameraOn && IsOnScreen()) LookAtFrame();
                 return cameraOn;
             });
         }
