@@ -25,8 +25,6 @@ namespace LinphoneXamarin.Android
         /// </summary>
         public const string LAUNCH_ACTION_EXTRA = "launchAction";
 
-        public bool isRingSound { get; private set; }
-
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -57,7 +55,6 @@ namespace LinphoneXamarin.Android
         public void onRingSoundToggled(bool isRing)
         {
             addLog("onRingSoundToggled: " + isRing);
-            isRingSound = isRing;
         }
 
         // There is no camera view or proximity sensor on this head: the requests are logged.
