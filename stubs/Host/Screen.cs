@@ -34,13 +34,13 @@ namespace Host
         public void Show()
         {
             Page page = ShownPageOrThrow();
-            Console.WriteLine("== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title));
+            Phone.Print("== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title));
             foreach (Item item in Items(page))
-                Console.WriteLine(item.Indent + item.Element.GetType().Name + (item.Name != null ? " #" + item.Name : "")
-                    + (item.Text != null ? ": " + OneLine(item.Text) : ""));
+                Phone.Print(item.Indent + item.Element.GetType().Name + (item.Name != null ? " #" + item.Name : "")
+                    + (item.Text != null ? ": " + item.Text : ""));
             foreach (Dialog dialog in Dialogs.Pending)
-                Console.WriteLine("!! " + OneLine(dialog.Title) + " | " + OneLine(dialog.Message) + " | " + string.Join(" ", dialog.Buttons.Select(b => "[" + b + "]")));
-            Console.WriteLine("== end");
+                Phone.Print("!! " + dialog.Title + " | " + dialog.Message + " | " + string.Join(" ", dialog.Buttons.Select(b => "[" + b + "]")));
+            Phone.Print("== end");
         }
 
         // A touch: on a button, switch, toolbar item, a view with a tap gesture or a list row, going from the
@@ -56,7 +56,6 @@ namespace Host
                     case Button button: button.SendClicked(); return;
                     case ImageButton imageButton: imageButton.SendClicked(); return;
                     case Switch toggle: toggle.IsToggled = !toggle.IsToggled; return;
-                    case CheckBox box: box.IsChecked = !box.IsChecked; return;
                     case ToolbarItem toolbarItem: ((IMenuItemController)toolbarItem).Activate(); return;
                     case View view when taps.Count > 0: taps.ForEach(tap => tap.SendTapped(view)); return;
                     case Cell cell when rows.TryGetValue(cell, out Row row):
@@ -102,7 +101,6 @@ namespace Host
             {
                 case Entry entry: entry.SendCompleted(); break;
                 case Editor editor: editor.SendCompleted(); break;
-                case SearchBar searchBar: searchBar.OnSearchButtonPressed(); break;
                 default: throw new InvalidOperationException(target + " is not a text field");
             }
         }
@@ -216,17 +214,15 @@ namespace Host
         {
             switch (element)
             {
-                case Label label: return label.FormattedText?.ToString() ?? label.Text;
+                case Label label: return label.Text;
                 case Button button: return button.Text ?? SourceOf(button.ImageSource);
                 case InputView input: return string.IsNullOrEmpty(input.Text) ? Hint(input.Placeholder) : input.Text;
                 case Picker picker: return picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : Hint(picker.Title);
                 case Switch toggle: return toggle.IsToggled ? "on" : "off";
-                case CheckBox box: return box.IsChecked ? "checked" : "unchecked";
                 case ImageButton imageButton: return SourceOf(imageButton.Source);
                 case Image image: return SourceOf(image.Source);
                 case ActivityIndicator indicator: return indicator.IsRunning ? "running" : null;
                 case ZXingScannerView scanner: return scanner.IsScanning ? "scanning" : null;
-                case TextCell textCell: return string.IsNullOrEmpty(textCell.Detail) ? textCell.Text : textCell.Text + " | " + textCell.Detail;
                 default: return null;
             }
         }
@@ -239,12 +235,9 @@ namespace Host
             {
                 case FileImageSource file: return file.File;
                 case UriImageSource uri: return uri.Uri?.ToString();
-                case FontImageSource font: return font.Glyph;
                 case null: return null;
                 default: return "(image)";
             }
         }
-
-        static string OneLine(string text) => text.Replace("\r", "").Replace("\n", "\\n");
     }
 }

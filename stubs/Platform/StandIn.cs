@@ -16,7 +16,7 @@ namespace StandIn
         public static string DataDir =>
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
 
-        // What the phone shows outside the app (browser, mail composer, share sheet ...) as one line.
+        // What the phone shows, on the screen or outside the app (browser, mail composer, share sheet ...), as one line.
         public static void Print(string line) { Console.WriteLine(line.Replace("\r", "").Replace("\n", "\\n")); }
 
         public static event Action<Android.App.Activity> ActivityDestroyed;
@@ -167,8 +167,8 @@ namespace StandIn
         internal static void Remove(Dialog dialog) { lock (pending) pending.Remove(dialog); }
     }
 
-    // The page the screen shows: the top modal page, else the main page, down through navigation, tabs and
-    // flyouts to the page that is in front.
+    // The page the screen shows: the top modal page, else the main page, down through navigation to the
+    // page that is in front.
     public static class Screen
     {
         public static Page ShownPage
@@ -179,16 +179,8 @@ namespace StandIn
                 if (page == null) return null;
                 var modals = page.Navigation.ModalStack;
                 if (modals.Count > 0) page = modals[modals.Count - 1];
-                while (true)
-                {
-                    Page inner = page is NavigationPage navigation ? navigation.CurrentPage
-                        : page is TabbedPage tabbed ? tabbed.CurrentPage
-                        : page is CarouselPage carousel ? carousel.CurrentPage
-                        : page is FlyoutPage flyout ? (flyout.IsPresented ? flyout.Flyout : flyout.Detail)
-                        : null;
-                    if (inner == null) return page;
-                    page = inner;
-                }
+                while (page is NavigationPage navigation && navigation.CurrentPage != null) page = navigation.CurrentPage;
+                return page;
             }
         }
     }
