@@ -177,15 +177,12 @@ namespace Android.Preferences
             public void Apply()
             {
                 string file = Path.Combine(Phone.DataDir, "shared_prefs.json");
-                lock (changes)
-                {
-                    var all = File.Exists(file)
-                        ? JsonSerializer.Deserialize<Dictionary<string, object>>(File.ReadAllText(file))
-                        : new Dictionary<string, object>();
-                    foreach (var change in changes)
-                        all[change.Key] = change.Value;
-                    File.WriteAllText(file, JsonSerializer.Serialize(all));
-                }
+                var all = File.Exists(file)
+                    ? JsonSerializer.Deserialize<Dictionary<string, object>>(File.ReadAllText(file))
+                    : new Dictionary<string, object>();
+                foreach (var change in changes)
+                    all[change.Key] = change.Value;
+                File.WriteAllText(file, JsonSerializer.Serialize(all));
             }
         }
     }
