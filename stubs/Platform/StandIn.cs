@@ -16,7 +16,7 @@ namespace StandIn
         public static string DataDir =>
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
 
-        // What the phone shows outside the app (browser, mail composer, share sheet ...) as one line.
+        // What the phone shows, on the screen or outside the app (browser, mail composer, share sheet ...), as one line.
         public static void Print(string line) { Console.WriteLine(line.Replace("\r", "").Replace("\n", "\\n")); }
 
         public static event Action<Android.App.Activity> ActivityDestroyed;
@@ -24,8 +24,9 @@ namespace StandIn
         internal static void OnActivityDestroyed(Android.App.Activity activity) { ActivityDestroyed?.Invoke(activity); }
     }
 
-    // The main thread: runs posted work and timers one at a time, in order, with a SynchronizationContext
-    // so that awaits in the app resume on it.
+    // The main thread: runs posted work in order, and the timers that are due when no posted work waits, one
+    // at a time, with a SynchronizationContext so that awaits in the app resume on it. Work that throws is
+    // reported on stderr and the loop goes on; a timer whose tick throws keeps ticking.
     public static class MainLoop
     {
         class Timer { public long Due; public TimeSpan Every; public Func<bool> Tick; }
@@ -40,7 +41,7 @@ namespace StandIn
 
         public static bool IsMainThread => Thread.CurrentThread == thread;
 
-        public static void Start()
+        static void Start()
         {
             lock (gate)
             {
@@ -111,9 +112,9 @@ namespace StandIn
                         timers.Remove(first);
                         return () =>
                         {
-                            if (!first.Tick()) return;
-                            first.Due = Environment.TickCount64 + (long)first.Every.TotalMilliseconds;
-                            lock (gate) timers.Add(first);
+                            bool again = true;
+                            try { again = first.Tick(); }
+                            finally { if (again) StartTimer(first.Every, first.Tick); }
                         };
                     }
                     Monitor.Wait(gate, first == null ? Timeout.Infinite : (int)(first.Due - now));
@@ -166,8 +167,8 @@ namespace StandIn
         internal static void Remove(Dialog dialog) { lock (pending) pending.Remove(dialog); }
     }
 
-    // The page the screen shows: the top modal page, else the main page, down through navigation, tabs and
-    // flyouts to the page that is in front.
+    // The page the screen shows: the top modal page, else the main page, down through navigation to the
+    // page that is in front.
     public static class Screen
     {
         public static Page ShownPage
@@ -178,16 +179,8 @@ namespace StandIn
                 if (page == null) return null;
                 var modals = page.Navigation.ModalStack;
                 if (modals.Count > 0) page = modals[modals.Count - 1];
-                while (true)
-                {
-                    Page inner = page is NavigationPage navigation ? navigation.CurrentPage
-                        : page is TabbedPage tabbed ? tabbed.CurrentPage
-                        : page is CarouselPage carousel ? carousel.CurrentPage
-                        : page is FlyoutPage flyout ? (flyout.IsPresented ? flyout.Flyout : flyout.Detail)
-                        : null;
-                    if (inner == null) return page;
-                    page = inner;
-                }
+                while (page is NavigationPage navigation && navigation.CurrentPage != null) page = navigation.CurrentPage;
+                return page;
             }
         }
     }
