@@ -3,6 +3,7 @@
 // user's other legs end, and every other party stays connected to the conference bridge. The answer lists
 // the participants; a participant leaving is told to the user by NOTIFY {"type":"CONFERENCE","callId","alias"},
 // and the conference ends with its last participant. A user entry with "conference": false is refused.
+// INFO "getSnapShotDevice" lists the user's current calls: {"calls":[{"alias": the other party, "callid"}]}.
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -23,6 +24,9 @@ namespace Pbx
         partial void RegisterCalls()
         {
             OnInfo("conference", conference);
+            OnInfo("getSnapShotDevice", (s, r) => new JObject { ["calls"] = new JArray(calls.Where(c => c.To != "tr87")
+                .SelectMany(c => new[] { c.A, c.B }).Where(l => l?.S?.UserName == s.UserName)
+                .Select(l => new JObject { ["alias"] = l.Other.Party, ["callid"] = l.Call.Id })) });
             CallEnded += conferenceCallEnded;
         }
 

@@ -12,6 +12,8 @@ namespace Pbx
     {
         /// <summary>Offers waiting for an answer: the offered user -> the offering party.</summary>
         readonly Dictionary<string, string> collabOffers = new Dictionary<string, string>();
+        /// <summary>The FeatureButtonStatus names the app reads.</summary>
+        static readonly string[] featureStatuses = { "None", "Inactive", "Idle", "Busy", "IncomingA", "IncomingB", "FlashRed", "ConferenceA", "ConferenceB" };
 
         string personalLink(string user) => $"http://127.0.0.1:{port + 1}/join/{user}";
 
@@ -62,6 +64,7 @@ namespace Pbx
             {
                 var dial = (Dir.FindUser(a[0])?["speedDials"] as JArray)?.FirstOrDefault(d => (string)d["position"] == a[1])
                     ?? throw new System.Exception($"{a[0]} has no speed dial at {a[1]}");
+                if (!featureStatuses.Contains(a[2])) throw new System.Exception(a[2] + " is not a FeatureButtonStatus");
                 dial["Status"] = a[2];
                 Notify(a[0], new JObject { ["type"] = "FEATUREBUTTONS", ["buttons"] = new JArray(new JObject { ["position"] = int.Parse(a[1]), ["status"] = a[2] }) });
             });
@@ -71,10 +74,10 @@ namespace Pbx
         /// <summary>Null when the user may collaborate, else the NOT_SUPPORTED answer.</summary>
         JObject collabAllowed(Session s) => (bool?)s.User["collaborationAllowed"] ?? true ? null : new JObject { ["err"] = "NOT_SUPPORTED" };
 
-        /// <summary>Offers collaboration to a user's app; a party with no app cannot take it.</summary>
+        /// <summary>Offers collaboration to a user's app; a party with no app, or not allowed to collaborate, cannot take it.</summary>
         void offer(string from, string to)
         {
-            if (!SessionsOf(to).Any())
+            if (!SessionsOf(to).Any() || (bool?)Dir.FindUser(to)["collaborationAllowed"] == false)
             {
                 Notify(from, new JObject { ["type"] = "COLLABORATION_ERR", ["reason"] = Dir.NameOf(to) + " cannot collaborate" });
                 return;
