@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using System.Linq;
 using Xamarin.Essentials;
 using AndroidX.Core.App;
+using Contact = LinphoneXamarin.Entities.Contact;
 
 namespace LinphoneXamarin
 {

@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Essentials (the members the app uses). The NuGet package throws on .NET; here the
 // phone's services print what a phone would show (browser, mail composer, share sheet, map, clipboard),
-// the network comes from PHONE_NETWORK (wifi | cellular) and version tracking is kept in a
-// file in the app's data folder.
+// the network comes from PHONE_NETWORK (wifi | cellular), the address book from the JSON file PHONE_CONTACTS
+// names and version tracking is kept in a file in the app's data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,6 +69,51 @@ namespace Xamarin.Essentials
             if (first[1]) seen["builds"].Add(build);
             File.WriteAllText(file, JsonSerializer.Serialize(seen));
             return first;
+        }
+    }
+
+    public class ContactPhone
+    {
+        public string PhoneNumber { get; set; }
+    }
+
+    public class ContactEmail
+    {
+        public string EmailAddress { get; set; }
+    }
+
+    public class Contact
+    {
+        public string Id { get; set; }
+        public string DisplayName { get; set; }
+        public List<ContactPhone> Phones { get; set; }
+        public List<ContactEmail> Emails { get; set; }
+    }
+
+    // The address book: a JSON list of {id, displayName, numbers, email} in the file PHONE_CONTACTS
+    // names; no setting means an empty book.
+    public static class Contacts
+    {
+        class Entry
+        {
+            public string id { get; set; }
+            public string displayName { get; set; }
+            public List<string> numbers { get; set; } = new List<string>();
+            public string email { get; set; }
+        }
+
+        public static Task<IEnumerable<Contact>> GetAllAsync()
+        {
+            string path = Environment.GetEnvironmentVariable("PHONE_CONTACTS");
+            var book = string.IsNullOrEmpty(path) || !File.Exists(path) ? new List<Entry>()
+                : JsonSerializer.Deserialize<List<Entry>>(File.ReadAllText(path));
+            return Task.FromResult(book.Select(e => new Contact
+            {
+                Id = e.id,
+                DisplayName = e.displayName,
+                Phones = e.numbers.Select(n => new ContactPhone { PhoneNumber = n }).ToList(),
+                Emails = e.email == null ? new List<ContactEmail>() : new List<ContactEmail> { new ContactEmail { EmailAddress = e.email } },
+            }));
         }
     }
 

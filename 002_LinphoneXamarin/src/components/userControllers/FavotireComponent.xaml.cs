@@ -10,6 +10,7 @@ using LinphoneXamarin.Entities;
 using LinphoneXamarin.Services;
 
 using LinphoneXamarin.Util;
+using Contact = LinphoneXamarin.Entities.Contact;
 namespace LinphoneXamarin.components.userControllers
 {
 
