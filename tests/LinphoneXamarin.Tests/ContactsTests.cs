@@ -117,7 +117,7 @@ namespace LinphoneXamarin.Tests
         }
 
         [Fact]
-        public void ContactDetailsFromRecentsShowTheContactAndItsCallsAndCallIt()
+        public void ContactDetailsFromRecentsShowTheContactAndItsCalls()
         {
             using var pbx = new PbxProcess(directory());
             using var host = login(pbx, "1001");
@@ -127,11 +127,6 @@ namespace LinphoneXamarin.Tests
             string screen = host.WaitFor("== Carol Clark");
             foreach (string shown in new[] { "In a Meeting", "departmentLbl: Support", "carol@example.com", "Label: 1003", "Label: Incoming" })
                 Assert.Contains(shown, screen);
-            host.Send("tap messageBtn");
-            host.WaitFor("messageEntry");
-            host.Send("back");
-            host.Send("tap callBtn");
-            pbx.WaitFor("1001 -> 1003");
         }
 
         [Fact]

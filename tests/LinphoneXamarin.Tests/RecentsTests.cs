@@ -106,15 +106,11 @@ namespace LinphoneXamarin.Tests
         }
 
         [Fact]
-        public void RowOpensDetailsCallsBackAndTogglesFavourite()
+        public void RowCallsBackAndTogglesFavourite()
         {
             using var pbx = new PbxProcess(directory(call("1003", "OutGoing", 60)));
             using var host = recentTab(pbx);
             host.WaitFor("Carol Clark");
-            host.Send("tap Carol Clark");
-            Assert.Contains("OutGoing", host.WaitFor("== Carol Clark"));
-            host.Send("back");
-            host.WaitFor("#callsLogList");
             host.Send("tap favBtn");
             pbx.WaitFor("FAVORITE 1001 1003 on");
             host.Send("tap " + CALL);

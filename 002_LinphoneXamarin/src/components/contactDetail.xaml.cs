@@ -1,18 +1,17 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using LinphoneXamarin.Entities;
 using LinphoneXamarin.Services;
+using LinphoneXamarin.Util;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace LinphoneXamarin.components
 {
     /// <summary>
-    /// A contact's details: name, photo, presence, department, e-mail and numbers, with call and
-    /// message buttons, and the calls with the contact when recents opens it. The contact is named
-    /// by its user name (or, for an address-book contact, a number); one not known yet is looked up
-    /// in the directory.
+    /// A contact's details: name, photo, presence, department, e-mail and numbers, and the calls
+    /// with the contact when recents opens it. The contact is named by its user name (or, for an
+    /// address-book contact, a number); one not known yet is looked up in the directory.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class contactDetail : ContentPage, MySearchListener
@@ -35,7 +34,7 @@ namespace LinphoneXamarin.components
             show();
             callsTitle.IsVisible = calls != null && calls.Count > 0;
             foreach (MyCallInfo call in calls ?? new List<MyCallInfo>())
-                callsList.Children.Add(new Label { Text = call.callDirection + "  " + DateTimeOffset.FromUnixTimeSeconds(call.time).LocalDateTime.ToString("g") });
+                callsList.Children.Add(new Label { Text = call.callDirection + "  " + TimeHelper.Instance.FromUnixTime(call.time).ToString("g") });
         }
 
         public void onSearchResponse(List<Contact> contacts)
@@ -65,19 +64,6 @@ namespace LinphoneXamarin.components
                 numbersList.Children.Add(new Label { Text = alias });
             foreach (var ext in contact.allExternalAliases.Where(n => n.number != contact.primaryAlias))
                 numbersList.Children.Add(new Label { Text = ext.type + ": " + ext.number });
-            messageBtn.IsVisible = contact.type == ContactType.Fenleren;
-        }
-
-        private void onCallClicked(object sender, EventArgs e)
-        {
-            if (contact != null)
-                CallService.Instance.callAsync(contact.primaryAlias, contact.userName ?? "", false, contact.displayName, false);
-        }
-
-        private void onMessageClicked(object sender, EventArgs e)
-        {
-            if (contact != null)
-                Navigation.PushAsync(new Messages(contact.primaryAlias, contact.displayName, ChatType.IM), false);
         }
     }
 }
