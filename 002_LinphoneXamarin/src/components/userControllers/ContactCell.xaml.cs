@@ -64,7 +64,6 @@ namespace LinphoneXamarin.components.userControllers
         {
             bool isUser = contactType == ContactType.Fenleren;
             initials.IsVisible = !hasImage;
-            initialsLbl.Text = string.Concat((displayName ?? "").Split(' ').Where(w => w.Length > 0).Take(2).Select(w => w[0]));
             presenceDot.IsVisible = isUser && presence != Presence.NONE;
             presenceDot.Color = MyContanctVM.presenceColor(presence);
             presenceLbl.Text = isUser ? MyContanctVM.presenceText(presence) : "";
