@@ -107,7 +107,7 @@ namespace LinphoneXamarin.Services
                 info.sendInfoRequest("getScheduleList", new JObject(), schedules =>
                 {
                     scheduleList = schedules["schedules"]?.ToObject<List<string>>() ?? scheduleList;
-                    info.infoProcess(MyInfoProcessCommands.Continue);
+                    info.continueInfoProcess(true);
                 });
             });
         }

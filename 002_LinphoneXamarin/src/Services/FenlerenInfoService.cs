@@ -58,7 +58,6 @@ namespace LinphoneXamarin.Services
         partial void registerCallsHandlers();
         partial void registerCollaborationHandlers();
         partial void registerVoiceMailHandlers();
-        partial void registerMessagesHandlers();
 
         private FenlerenInfoService()
         {
@@ -75,7 +74,6 @@ namespace LinphoneXamarin.Services
             registerCallsHandlers();
             registerCollaborationHandlers();
             registerVoiceMailHandlers();
-            registerMessagesHandlers();
 
             CoreListener listener = Factory.Instance.CreateCoreListener();
             listener.OnCallStateChanged = onCallStateChanged;
@@ -227,7 +225,7 @@ namespace LinphoneXamarin.Services
         /// <summary>
         /// A request that is a step of the info process (isInfoProcess) goes on to the next step.
         /// </summary>
-        private void continueInfoProcess(bool isInfoProcess)
+        internal void continueInfoProcess(bool isInfoProcess)
         {
             if (isInfoProcess)
                 infoProcess(MyInfoProcessCommands.Continue);

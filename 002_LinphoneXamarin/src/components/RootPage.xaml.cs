@@ -31,7 +31,6 @@ namespace LinphoneXamarin.components
             });
             speedDials.visibiltyCommand = new Command<bool>(visible => urlActions.IsVisible = visible);
             urlActions.ActionsComponentTappedCommand = new Command<UrlAction>(a => urlActions.IsVisible = false);
-            CallService.Instance.callViewInitiater = this;
             if (!ContactService.Instance.phoneBookRequested)
                 ContactService.Instance.getPhoneBookContacts();
             showMyName();
