@@ -141,9 +141,8 @@ namespace Xamarin.Essentials
 
     public class EmailAttachment
     {
-        public EmailAttachment(string fullPath, string contentType) { FullPath = fullPath; ContentType = contentType; }
+        public EmailAttachment(string fullPath, string contentType) { FullPath = fullPath; }
         public string FullPath { get; }
-        public string ContentType { get; }
     }
 
     public class EmailMessage
@@ -168,7 +167,6 @@ namespace Xamarin.Essentials
     public class ShareTextRequest
     {
         public string Title { get; set; }
-        public string Text { get; set; }
         public string Uri { get; set; }
     }
 
@@ -176,7 +174,7 @@ namespace Xamarin.Essentials
     {
         public static Task RequestAsync(ShareTextRequest request)
         {
-            Phone.Print("[share] title=" + request.Title + " text=" + request.Text + " uri=" + request.Uri);
+            Phone.Print("[share] title=" + request.Title + " uri=" + request.Uri);
             return Task.CompletedTask;
         }
     }
