@@ -99,7 +99,7 @@ namespace Linphone
             iterThread = Environment.CurrentManagedThreadId;
             try
             {
-                while (queue.TryDequeue(out Action a)) a();
+                for (int n = queue.Count; n > 0 && queue.TryDequeue(out Action a); n--) a();
                 foreach (var p in proxies.Where(p => p.deadline < DateTime.Now).ToList())
                 {
                     p.deadline = null;
@@ -123,7 +123,7 @@ namespace Linphone
         {
             if (!links.Values.Contains(l)) return;
             links.Remove(links.First(kv => kv.Value == l).Key);
-            foreach (var p in proxies.Where(p => p.link == l))
+            foreach (var p in proxies.Where(p => p.link == l).ToList())
             {
                 p.link = null; p.deadline = null;
                 if (p.State != RegistrationState.Cleared && p.State != RegistrationState.None)

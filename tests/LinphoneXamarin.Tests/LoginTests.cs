@@ -118,6 +118,17 @@ namespace LinphoneXamarin.Tests
         }
 
         [Fact]
+        public void PbxRestartRegistersAndSubscribesAgain()
+        {
+            using var pbx = new PbxProcess(Directory);
+            using var host = HostProcess.LogIn(pbx, "1001");
+            pbx.WaitFor("SUBSCRIBE tr87 from 1001 ok");
+            pbx.Restart();
+            pbx.WaitFor("REGISTER 1001 ok", 30000);
+            pbx.WaitFor("SUBSCRIBE tr87 from 1001 ok", 30000);
+        }
+
+        [Fact]
         public void LoginDetailsNeedAnAccountAndTheFavouriteAddress()
         {
             var helper = new AppLinkHelper();

@@ -26,16 +26,29 @@ namespace LinphoneXamarin.Tests
             for (int attempt = 1; ; attempt++)
             {
                 Port = freePortPair();
-                var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-                info.ArgumentList.Add(HostProcess.Stub("Pbx"));
-                info.ArgumentList.Add(Port.ToString());
-                info.ArgumentList.Add(file);
-                process = Process.Start(info);
-                process.OutputDataReceived += (s, e) => { lock (lines) { if (e.Data != null) lines.Add(e.Data); Monitor.PulseAll(lines); } };
-                process.BeginOutputReadLine();
-                try { WaitFor("PBX listening", 30000); return; }
+                try { start(); return; }
                 catch (TimeoutException) when (attempt < 3 && process.HasExited) { lock (lines) { lines.Clear(); cursor = 0; } }
             }
+        }
+
+        void start()
+        {
+            var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+            info.ArgumentList.Add(HostProcess.Stub("Pbx"));
+            info.ArgumentList.Add(Port.ToString());
+            info.ArgumentList.Add(Path.Combine(Folder, "directory.json"));
+            process = Process.Start(info);
+            process.OutputDataReceived += (s, e) => { lock (lines) { if (e.Data != null) lines.Add(e.Data); Monitor.PulseAll(lines); } };
+            process.BeginOutputReadLine();
+            WaitFor("PBX listening", 30000);
+        }
+
+        /// <summary>Stops the PBX and starts it again on the same port and directory file.</summary>
+        public void Restart()
+        {
+            process.Kill(true);
+            process.WaitForExit();
+            start();
         }
 
         static int freePortPair()
