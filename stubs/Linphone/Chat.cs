@@ -1,5 +1,6 @@
-// Stand-in for the VoIP library's basic chat rooms and messages: history kept in memory per core,
-// messages carried to the PBX stand-in (SIP MESSAGE), delivery state raised through the listeners.
+// Stand-in for the VoIP library's basic chat rooms and messages: history kept per core (saved in the app's
+// data folder), messages carried to the PBX stand-in (SIP MESSAGE), delivery and read state (Displayed, from
+// the peer's read notices) raised through the listeners.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,8 +26,15 @@ namespace Linphone
         public IEnumerable<ChatMessage> GetHistory(int nbMessage)
             => history.Skip(nbMessage <= 0 ? 0 : Math.Max(0, history.Count - nbMessage)).ToList();
 
-        public void MarkAsRead() { foreach (var m in history) m.IsRead = true; }
-        public void DeleteMessage(ChatMessage message) => history.Remove(message);
+        public void MarkAsRead()
+        {
+            var unread = history.Where(m => !m.IsRead).Select(m => m.MessageId).ToList();
+            foreach (var m in history) m.IsRead = true;
+            core.saveChats();
+            core.sendRead(this, unread);
+        }
+
+        public void DeleteMessage(ChatMessage message) { history.Remove(message); core.saveChats(); }
     }
 
     public class ChatMessage
@@ -63,6 +71,7 @@ namespace Linphone
         internal void setState(ChatMessageState s) => ChatRoom.core.post(() =>
         {
             State = s;
+            ChatRoom.core.saveChats();
             foreach (var l in listeners.ToList()) l.OnMsgStateChanged?.Invoke(this, s);
         });
     }

@@ -67,15 +67,18 @@ namespace Linphone
             new AudioDevice(AudioDeviceType.Speaker, AudioDeviceCapabilities.CapabilityPlay),
             new AudioDevice(AudioDeviceType.Microphone, AudioDeviceCapabilities.CapabilityRecord),
         };
+        readonly string chatsFile;
         ProxyConfig defaultProxy;
         AudioDevice output;
         int seq, iterThread;
 
-        internal Core()
+        internal Core(string configPath)
         {
             if (Environment.GetEnvironmentVariable("PHONE_BLUETOOTH") == "1")
                 devices.Add(new AudioDevice(AudioDeviceType.Bluetooth, AudioDeviceCapabilities.CapabilityPlay));
             DefaultOutputAudioDevice = devices[0];
+            chatsFile = Path.Combine(Path.GetDirectoryName(configPath), "chats.json");
+            if (File.Exists(chatsFile)) loadChats();
         }
 
         // ---- plumbing ----
@@ -175,6 +178,10 @@ namespace Linphone
                     break;
                 case "msgstate":
                     if (sending.Remove((string)m["id"], out ChatMessage msg)) msg.setState(Enum.Parse<ChatMessageState>((string)m["state"]));
+                    break;
+                case "read":
+                    foreach (var sent in rooms.SelectMany(r => r.history).Where(x => x.IsOutgoing && m["ids"].Any(id => (string)id == x.MessageId)).ToList())
+                        sent.setState(ChatMessageState.Displayed);
                     break;
             }
         }
@@ -295,7 +302,7 @@ namespace Linphone
 
         // ---- chat ----
         public IEnumerable<ChatRoom> ChatRooms => rooms.ToList();
-        public void DeleteChatRoom(ChatRoom room) => rooms.Remove(room);
+        public void DeleteChatRoom(ChatRoom room) { rooms.Remove(room); saveChats(); }
 
         public ChatRoom GetChatRoom(Address peer) => room(peer, defaultProxy?.IdentityAddress);
 
@@ -329,7 +336,40 @@ namespace Linphone
                 State = ChatMessageState.Delivered,
             };
             r.history.Add(msg);
+            saveChats();
             raise(x => x.OnMessageReceived?.Invoke(this, r, msg));
+        }
+
+        /// <summary>Tells the peer's engine through the PBX that these of its messages were read.</summary>
+        internal void sendRead(ChatRoom r, List<string> ids)
+        {
+            var account = accountOf(r.LocalAddress?.Username);
+            if (ids.Count == 0 || account?.link == null) return;
+            var m = Msg("read", "user", account.user);
+            m["to"] = r.PeerAddress.Username; m["ids"] = new JArray(ids);
+            account.link.Send(m);
+        }
+
+        /// <summary>The rooms and their messages, in one file in the app's data folder as a real engine keeps them.</summary>
+        internal void saveChats() => File.WriteAllText(chatsFile, JsonConvert.SerializeObject(rooms.Select(r => new
+        {
+            peer = r.PeerAddress, local = r.LocalAddress,
+            messages = r.history.Select(m => new { id = m.MessageId, text = m.Utf8Text, outgoing = m.IsOutgoing, read = m.IsRead, time = m.Time, state = m.State, m.headers }),
+        })));
+
+        void loadChats()
+        {
+            foreach (var r in JArray.Parse(File.ReadAllText(chatsFile)))
+            {
+                var room = new ChatRoom(this, r["peer"].ToObject<Address>(), r["local"].ToObject<Address>());
+                rooms.Add(room);
+                foreach (var m in r["messages"])
+                    room.history.Add(new ChatMessage(room, (string)m["text"], (bool)m["outgoing"])
+                    {
+                        MessageId = (string)m["id"], IsRead = (bool)m["read"], Time = (long)m["time"],
+                        State = m["state"].ToObject<ChatMessageState>(), headers = headersOf(m["headers"]),
+                    });
+            }
         }
 
         // ---- audio ----

@@ -21,7 +21,7 @@ namespace Linphone
     public class Factory
     {
         public static Factory Instance { get; } = new Factory();
-        public Core CreateCore(string configPath, string factoryConfigPath, IntPtr systemContext) => new Core();
+        public Core CreateCore(string configPath, string factoryConfigPath, IntPtr systemContext) => new Core(configPath);
         public CoreListener CreateCoreListener() => new CoreListener();
         public ChatMessageListener CreateChatMessageListener() => new ChatMessageListener();
         public Address CreateAddress(string address) => Address.Parse(address);

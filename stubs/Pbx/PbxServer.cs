@@ -200,6 +200,11 @@ namespace Pbx
                         : MessageHook?.Invoke(s, m) ?? relay(user, (string)m["to"], (string)m["text"], m["headers"], (string)m["id"]);
                     conn.Send(new JObject { ["t"] = "msgstate", ["id"] = m["id"], ["state"] = state });
                     break;
+                case "read":
+                    string to = (string)m["to"];
+                    if (s?.Registered == true && Dir.FindUser(to) != null)
+                        Log($"READ from {user} to {to} {forward(to, new JObject { ["t"] = "read", ["user"] = to, ["from"] = user, ["ids"] = m["ids"] })}");
+                    break;
                 case "invite": invite(conn, s, m); break;
                 default:
                     var leg = legOf(conn, (string)m["call"]);
@@ -228,7 +233,7 @@ namespace Pbx
             Log($"REGISTER {name} ok");
             conn.Send(reg(name, "Ok", null));
             if (stored.Remove(name, out var list))
-                foreach (var msg in list) { conn.Send(msg); Log($"MESSAGE from {msg["from"]} to {name} delivered (stored)"); }
+                foreach (var msg in list) { conn.Send(msg); Log($"{((string)msg["t"]).ToUpper()} from {msg["from"]} to {name} delivered (stored)"); }
         }
 
         void endSubs(Session s)
@@ -244,15 +249,19 @@ namespace Pbx
             if (name == null) { Log($"MESSAGE from {from} to {to} not delivered (no such user)"); return "NotDelivered"; }
             var msg = new JObject { ["t"] = "message", ["user"] = name, ["id"] = id ?? Guid.NewGuid().ToString("N"), ["from"] = from,
                 ["fromName"] = Dir.NameOf(from), ["text"] = text, ["headers"] = headers, ["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+            Log($"MESSAGE from {from} to {name} {forward(name, msg)}: {text}");
+            return "Delivered";
+        }
+
+        /// <summary>Sends to the user's sessions, or stores until the user registers; says which it did.</summary>
+        string forward(string name, JObject msg)
+        {
             var sessions = SessionsOf(name).ToList();
             foreach (var s in sessions) s.Conn.Send(msg);
-            if (sessions.Count == 0)
-            {
-                if (!stored.ContainsKey(name)) stored[name] = new List<JObject>();
-                stored[name].Add(msg);
-            }
-            Log($"MESSAGE from {from} to {name} {(sessions.Count == 0 ? "stored" : "delivered")}: {text}");
-            return "Delivered";
+            if (sessions.Count > 0) return "delivered";
+            if (!stored.ContainsKey(name)) stored[name] = new List<JObject>();
+            stored[name].Add(msg);
+            return "stored";
         }
 
         /// <summary>Answers an INFO request in the tr87 session with the area handler's fields.</summary>

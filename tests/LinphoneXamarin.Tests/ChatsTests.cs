@@ -75,6 +75,39 @@ namespace LinphoneXamarin.Tests
         }
 
         [Fact]
+        public void ARestartKeepsTheChatAndItsReadMarkReachesTheSender()
+        {
+            using var pbx = new PbxProcess();
+            using var alice = login(pbx, "1001");
+            string data;
+            using (var bob = login(pbx, "1002"))
+            {
+                bob.KeepData = true;
+                data = bob.DataDir;
+                alice.Send("tap favoritesTab");
+                alice.WaitFor("Bob Baker");
+                alice.Send("tap Bob Baker");
+                alice.Send("answer Message");
+                alice.WaitFor("== Bob Baker");
+                alice.Send("type messageEntry Hello Bob");
+                alice.Send("tap sendBtn");
+                bob.WaitFor("Hello Bob");
+            }
+            using var again = new HostProcess(dataDir: data);
+            again.WaitFor("CallListView");
+            again.Send("tap chatsTab");
+            Assert.Contains("Button: 1", again.WaitFor("Hello Bob"));
+            again.Send("tap Alice Archer");
+            pbx.WaitFor("READ from 1002 to 1001 delivered");
+            again.Send("type messageEntry Yes");
+            again.Send("tap sendBtn");
+            alice.WaitFor("Label #lbl: Yes");
+            Assert.Contains("state Displayed", File.ReadAllText(Path.Combine(alice.DataDir, "FenlerenTouchLogs", "anxTouch.log")));
+            again.Send("back");
+            Assert.DoesNotContain("Button: 1", again.WaitFor("Label: Yes"));
+        }
+
+        [Fact]
         public void DeletingAMessageOrAChatAsksFirst()
         {
             using var pbx = new PbxProcess();
