@@ -162,6 +162,7 @@ namespace LinphoneXamarin.Tests
         {
             using var pbx = new PbxProcess(directory());
             using var host = login(pbx, "1001");
+            using var bob = login(pbx, "1002");
             twoCalls(host, pbx);
             host.Send("tap moreBtn");
             host.Send("tap ic_shuffle.png");
@@ -171,6 +172,17 @@ namespace LinphoneXamarin.Tests
             pbx.WaitFor("2002 -> 2000 connected by transfer");
             host.WaitFor("#dialTab");
             pbx.Send("hangup 2002");
+            dial(host, "1002");
+            bob.WaitFor("#Answer");
+            bob.Send("tap Answer");
+            host.WaitFor("statelbl: Connected");
+            host.Send("tap addCall");
+            dial(host, "2000");
+            host.WaitFor("#moreBtn");
+            host.Send("tap moreBtn");
+            host.Send("tap ic_phone_forwarded.png");
+            Assert.Contains("aliaslbl: 2000", bob.WaitFor("namelbl: Echo desk"));
+            host.WaitFor("#dialTab");
             twoCalls(host, pbx);
             host.Send("tap moreBtn");
             host.Send("tap conference.png");

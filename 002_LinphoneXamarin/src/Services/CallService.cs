@@ -293,6 +293,15 @@ namespace LinphoneXamarin.Services
             if (myCall != null)
             {
                 myCall.callid = call.CallLog.CallId ?? myCall.callid;
+                if (myCall.alias != call.RemoteAddress.Username)
+                {
+                    // Another party is on this call now (a transfer).
+                    Contact contact = ContactService.Instance.getContactByAlias(call.RemoteAddress.Username);
+                    myCall.alias = call.RemoteAddress.Username;
+                    myCall.name = contact?.displayName ?? call.RemoteAddress.DisplayName ?? myCall.alias;
+                    myCall.image = contact?.image;
+                    forEachListener(l => l.onTransfered(myCalls));
+                }
                 if (myCall.name == myCall.alias && !String.IsNullOrEmpty(call.RemoteAddress.DisplayName))
                     myCall.name = call.RemoteAddress.DisplayName;
             }
