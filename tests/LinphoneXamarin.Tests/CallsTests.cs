@@ -202,6 +202,15 @@ namespace LinphoneXamarin.Tests
             host.WaitFor("infoLabel: Tap to return to the call");
             host.Send("tap Tap to return to the call");
             host.WaitFor("namelbl: Echo desk");
+            host.Send("tap Terminate");
+            host.WaitFor("#dialTab");
+            host.Send("tap Keypad");
+            foreach (string key in new[] { "2", "0", "0", "0", "\uF095" }) host.Send("tap " + key);
+            host.WaitFor("statelbl: Connected");
+            host.Send("tap addCall");
+            host.WaitFor("infoLabel: Tap to return to the call");
+            host.Send("tap Tap to return to the call");
+            host.WaitFor("namelbl: Echo desk");
         }
 
         [Fact]

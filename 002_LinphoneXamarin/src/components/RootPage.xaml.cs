@@ -44,6 +44,10 @@ namespace LinphoneXamarin.components
             FenlerenInfoService.Instance.uIInfoListener2 = callListView;
             LoginService.Instance.loginRegistrationUiListener2 = callListView;
             CallService.Instance.callViewInitiater = this;
+            // Another page's bar may have taken the call updates meanwhile; a bar still
+            // reconnecting keeps its message.
+            if (LoginService.Instance.registrationProcess.CurrentState == MyRegistrationState.AfterFenleren)
+                callListView.onListUpdated(CallService.Instance.myCalls);
         }
 
         private void showMyName()
