@@ -418,11 +418,11 @@ namespace LinphoneXamarin
                         cls.doDestroy("destroy app because finish keep alive");
                         return;
                     case LaunchAction.INCOMING_CALL:
-                        // One-shot timer (returns false): if no call exists 6000 ms after login,
-                        // the app closes instead of staying open with no call.
+                        // One-shot timer (returns false): if the user has no call 6000 ms after
+                        // login, the app closes instead of staying open with no call.
                         Device.StartTimer(TimeSpan.FromMilliseconds(6000), () =>
                         {
-                            if (LinphoneBase.Instance.linphoneCore.CallsNb == 0)
+                            if (CallService.Instance.myCalls.Count == 0)
                             {
                                 addLog("destroy app since expecting incoming call that did not arrived!");
                                 var handler = (Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity as lifeCycleHandler);
