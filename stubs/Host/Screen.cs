@@ -44,10 +44,12 @@ namespace Host
         }
 
         // A touch: on a button, switch, toolbar item, a view with a tap gesture or a list row, going from the
-        // element found outwards as a touch would reach the view that takes it.
+        // element found outwards as a touch would reach the view that takes it; of the elements found, the first
+        // that a touch reaches such a view from.
         public void Tap(string target)
         {
-            for (Element element = Find(target); element != null && !(element is Page); element = element.Parent)
+            foreach (Element found in FindAll(target))
+            for (Element element = found; element != null && !(element is Page); element = element.Parent)
             {
                 if (element is VisualElement visual && !visual.IsEnabled) throw new InvalidOperationException(target + " is disabled");
                 var taps = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
@@ -120,10 +122,15 @@ namespace Host
             picker.SelectedIndex = index;
         }
 
-        // The first element on screen whose x:Name or text is the target.
-        Element Find(string target) =>
-            Items(ShownPageOrThrow()).FirstOrDefault(item => item.Name == target || item.Text == target)?.Element
-            ?? throw new InvalidOperationException("nothing on screen is " + target);
+        // The first element on screen whose x:Name or text (as show prints it) is the target.
+        Element Find(string target) => FindAll(target)[0];
+
+        List<Element> FindAll(string target)
+        {
+            var found = Items(ShownPageOrThrow()).Where(item => item.Name == target
+                || item.Text?.Replace("\r", "").Replace("\n", "\\n") == target).Select(item => item.Element).ToList();
+            return found.Count > 0 ? found : throw new InvalidOperationException("nothing on screen is " + target);
+        }
 
         static Page ShownPageOrThrow() => StandIn.Screen.ShownPage ?? throw new InvalidOperationException("no page is shown");
 
