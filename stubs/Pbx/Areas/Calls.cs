@@ -1,6 +1,7 @@
 // Stand-in for the PBX's conference service (calls area). INFO "conference" {callId, callIds} joins the
 // user's calls into one conference: the user keeps the leg of callId (its id is the conference id), the
-// user's other legs end, and every other party stays connected to the conference bridge. The answer lists
+// user's other legs end, and every other party stays connected to the conference bridge, which takes the user's
+// place in the party's call (so the party's call log keeps its direction and peer). The answer lists
 // the participants; a participant leaving is told to the user by NOTIFY {"type":"CONFERENCE","callId","alias"},
 // and the conference ends with its last participant. A user entry with "conference": false is refused.
 using System.Collections.Generic;
@@ -15,7 +16,7 @@ namespace Pbx
         {
             public string User;
             public PbxCall Host;
-            public readonly List<PbxCall> Joined = new List<PbxCall>();
+            public readonly List<Leg> Joined = new List<Leg>();
         }
 
         readonly List<Conference> conferences = new List<Conference>();
@@ -43,19 +44,20 @@ namespace Pbx
                     if (host.Call.A == party) host.Call.A = bridge; else host.Call.B = bridge;
                     bridge.Call = host.Call;
                 }
-                else end(leg.Call, leg, "None", party);
-                var joined = new PbxCall { Id = "c" + ++callSeq, A = party, B = new Leg { Party = "conference", Name = "Conference" },
-                    To = "conference", Video = leg.Call.Video, Answered = true };
-                joined.B.Call = party.Call = joined;
+                else if (calls.Remove(leg.Call)) tell(leg, "End", new JObject { ["reason"] = "None" });
+                var me = new Leg { Party = s.UserName, Name = "Conference" };
+                var joined = new PbxCall { Id = "c" + ++callSeq, A = leg.Call.A == leg ? me : party, B = leg.Call.A == leg ? party : me,
+                    To = "conference", Video = leg.Call.Video, Answered = true, Created = leg.Call.Created };
+                me.Call = party.Call = joined;
                 party.Held = false;
                 calls.Add(joined);
-                conf.Joined.Add(joined);
-                tell(party, "StreamsRunning", new JObject { ["remote"] = joined.B.Address(port) });
+                conf.Joined.Add(party);
+                tell(party, "StreamsRunning", new JObject { ["remote"] = me.Address(port) });
             }
             host.Held = false;
             tell(host, "StreamsRunning");
             conferences.Add(conf);
-            var participants = conf.Joined.Select(c => c.A.Party).ToList();
+            var participants = conf.Joined.Select(l => l.Party).ToList();
             Log($"CONFERENCE {conf.Host.Id} of {s.UserName} with {string.Join(", ", participants)}");
             return new JObject { ["participants"] = new JArray(participants) };
         }
@@ -67,15 +69,15 @@ namespace Pbx
             if (conf != null)
             {
                 conferences.Remove(conf);
-                foreach (var c in conf.Joined.ToList()) end(c, c.B, "None");
+                foreach (var l in conf.Joined.ToList()) end(l.Call, l.Other, "None");
                 return;
             }
-            conf = conferences.FirstOrDefault(c => c.Joined.Any(j => j.Id == record.Id));
+            conf = conferences.FirstOrDefault(c => c.Joined.Any(j => j.Call.Id == record.Id));
             if (conf == null) return;
-            var left = conf.Joined.First(j => j.Id == record.Id);
+            var left = conf.Joined.First(j => j.Call.Id == record.Id);
             conf.Joined.Remove(left);
-            Log($"CONFERENCE {conf.Host.Id}: {left.A.Party} left");
-            Notify(conf.User, new JObject { ["type"] = "CONFERENCE", ["callId"] = conf.Host.Id, ["alias"] = left.A.Party });
+            Log($"CONFERENCE {conf.Host.Id}: {left.Party} left");
+            Notify(conf.User, new JObject { ["type"] = "CONFERENCE", ["callId"] = conf.Host.Id, ["alias"] = left.Party });
             if (conf.Joined.Count == 0)
             {
                 conferences.Remove(conf);
