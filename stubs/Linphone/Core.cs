@@ -69,7 +69,6 @@ namespace Linphone
         };
         readonly string chatsFile;
         ProxyConfig defaultProxy;
-        AudioDevice output;
         int seq, iterThread;
 
         internal Core(string configPath)
@@ -377,8 +376,7 @@ namespace Linphone
         public AudioDevice DefaultOutputAudioDevice { get; set; }
         public AudioDevice OutputAudioDevice
         {
-            get => output ?? DefaultOutputAudioDevice;
-            set { output = value; post(() => raise(x => x.OnAudioDeviceChanged?.Invoke(this, value))); }
+            set => post(() => raise(x => x.OnAudioDeviceChanged?.Invoke(this, value)));
         }
         public float MicGainDb { get; set; }
     }

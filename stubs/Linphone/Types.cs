@@ -4,18 +4,14 @@ using System;
 
 namespace Linphone
 {
-    public enum CallState { Idle, IncomingReceived, PushIncomingReceived, OutgoingInit, OutgoingProgress, OutgoingRinging,
-        OutgoingEarlyMedia, Connected, StreamsRunning, Pausing, Paused, Resuming, Referred, Error, End, PausedByRemote,
-        UpdatedByRemote, IncomingEarlyMedia, Updating, Released, EarlyUpdatedByRemote, EarlyUpdating }
-    public enum RegistrationState { None, Progress, Ok, Cleared, Failed, Refreshing }
-    public enum SubscriptionState { None, OutgoingProgress, IncomingReceived, Pending, Active, Terminated, Error, Expiring }
-    public enum Reason { None, NoResponse, Forbidden, Declined, NotFound, NotAnswered, Busy, UnsupportedContent, BadEvent,
-        IOError, DoNotDisturb, Unauthorized, NotAcceptable, NoMatch, MovedPermanently, Gone, TemporarilyUnavailable,
-        AddressIncomplete, NotImplemented, BadGateway, SessionIntervalTooSmall, ServerTimeout, Unknown, Transferred }
+    public enum CallState { Idle, IncomingReceived, OutgoingInit, OutgoingProgress, OutgoingRinging, OutgoingEarlyMedia, Connected,
+        StreamsRunning, Pausing, Paused, Resuming, Error, End, PausedByRemote, UpdatedByRemote, IncomingEarlyMedia, Updating, Released }
+    public enum RegistrationState { None, Progress, Ok, Cleared, Failed }
+    public enum SubscriptionState { OutgoingProgress, Active, Terminated, Error }
+    public enum Reason { None, NoResponse, Forbidden, Declined, NotFound, Busy, IOError, Unauthorized, TemporarilyUnavailable }
     public enum CallDir { Outgoing, Incoming }
-    public enum ChatMessageState { Idle, InProgress, Delivered, NotDelivered, FileTransferError, FileTransferDone, DeliveredToUser, Displayed }
-    public enum AudioDeviceType { Unknown, Microphone, Earpiece, Speaker, Bluetooth, BluetoothA2DP, Telephony, AuxLine,
-        GenericUsb, Headset, Headphones }
+    public enum ChatMessageState { InProgress, Delivered, NotDelivered, Displayed }
+    public enum AudioDeviceType { Microphone, Earpiece, Speaker, Bluetooth, BluetoothA2DP }
     [Flags] public enum AudioDeviceCapabilities { CapabilityRecord = 1, CapabilityPlay = 2 }
 
     public class Factory
