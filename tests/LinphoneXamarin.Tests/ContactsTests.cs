@@ -27,7 +27,9 @@ namespace LinphoneXamarin.Tests
             string book = Path.Combine(pbx.Folder, "contacts.json");
             File.WriteAllText(book, @"[ { ""id"": ""1"", ""displayName"": ""Dana Doctor"", ""numbers"": [""+1 555-0199""] },
                 { ""id"": ""2"", ""displayName"": ""Eli Electric"", ""numbers"": [""0541234567""] } ]");
-            return HostProcess.LogIn(pbx, user, new Dictionary<string, string> { ["PHONE_CONTACTS"] = book });
+            var host = HostProcess.LogIn(pbx, user, new Dictionary<string, string> { ["PHONE_CONTACTS"] = book });
+            pbx.WaitFor("SUBSCRIBE tr87 from " + user);
+            return host;
         }
 
         [Fact]
