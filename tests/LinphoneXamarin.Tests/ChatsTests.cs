@@ -48,42 +48,15 @@ namespace LinphoneXamarin.Tests
         }
 
         [Fact]
-        public void SentMessageReachesTheOtherUserAndIsReadWhenShown()
-        {
-            using var pbx = new PbxProcess();
-            using var alice = login(pbx, "1001");
-            using var bob = login(pbx, "1002");
-            alice.Send("tap favoritesTab");
-            alice.WaitFor("Bob Baker");
-            alice.Send("tap Bob Baker");
-            alice.Send("answer Message");
-            alice.WaitFor("== Bob Baker");
-            alice.Send("type messageEntry Hello Bob");
-            alice.Send("tap sendBtn");
-            Assert.Contains("Button: 1", bob.WaitFor("Hello Bob"));
-
-            bob.Send("tap Alice Archer");
-            bob.WaitFor("#messageEntry");
-            alice.Send("type messageEntry Are you there?");
-            alice.Send("enter messageEntry");
-            bob.WaitFor("Label #lbl: Are you there?");
-            bob.Send("type messageEntry Yes");
-            bob.Send("tap sendBtn");
-            alice.WaitFor("Label #lbl: Yes");
-            bob.Send("back");
-            Assert.DoesNotContain("Button: 1", bob.WaitFor("Label: Yes"));
-        }
-
-        [Fact]
-        public void ARestartKeepsTheChatAndItsReadMarkReachesTheSender()
+        public void SentMessageReachesTheOtherUserIsKeptOverARestartAndIsReadWhenShown()
         {
             using var pbx = new PbxProcess();
             using var alice = login(pbx, "1001");
             string data;
-            using (var bob = login(pbx, "1002"))
+            using (var before = login(pbx, "1002"))
             {
-                bob.KeepData = true;
-                data = bob.DataDir;
+                before.KeepData = true;
+                data = before.DataDir;
                 alice.Send("tap favoritesTab");
                 alice.WaitFor("Bob Baker");
                 alice.Send("tap Bob Baker");
@@ -91,20 +64,26 @@ namespace LinphoneXamarin.Tests
                 alice.WaitFor("== Bob Baker");
                 alice.Send("type messageEntry Hello Bob");
                 alice.Send("tap sendBtn");
-                bob.WaitFor("Hello Bob");
+                Assert.Contains("Button: 1", before.WaitFor("Hello Bob"));
             }
-            using var again = new HostProcess(dataDir: data);
-            again.WaitFor("CallListView");
-            again.Send("tap chatsTab");
-            Assert.Contains("Button: 1", again.WaitFor("Hello Bob"));
-            again.Send("tap Alice Archer");
+            pbx.WaitFor("DISCONNECT 1002");
+            using var bob = new HostProcess(dataDir: data);
+            pbx.WaitFor("SUBSCRIBE tr87 from 1002");
+            bob.Send("tap chatsTab");
+            Assert.Contains("Button: 1", bob.WaitFor("Hello Bob"));
+
+            bob.Send("tap Alice Archer");
             pbx.WaitFor("READ from 1002 to 1001 delivered");
-            again.Send("type messageEntry Yes");
-            again.Send("tap sendBtn");
+            bob.WaitFor("#messageEntry");
+            alice.Send("type messageEntry Are you there?");
+            alice.Send("enter messageEntry");
+            bob.WaitFor("Label #lbl: Are you there?");
+            bob.Send("type messageEntry Yes");
+            bob.Send("tap sendBtn");
             alice.WaitFor("Label #lbl: Yes");
             Assert.Contains("state Displayed", File.ReadAllText(Path.Combine(alice.DataDir, "FenlerenTouchLogs", "anxTouch.log")));
-            again.Send("back");
-            Assert.DoesNotContain("Button: 1", again.WaitFor("Label: Yes"));
+            bob.Send("back");
+            Assert.DoesNotContain("Button: 1", bob.WaitFor("Label: Yes"));
         }
 
         [Fact]
