@@ -435,7 +435,9 @@ namespace LinphoneXamarin
                     default:
                         if (!isWifiNetwork() && MyFileSystem.Instance.loadSettings().showWIFIAlert)
                         {
-                            displayWifiAlertAsync();
+                            // The login callback can come on a registration thread: the alert goes
+                            // to the UI thread and is awaited there.
+                            Device.BeginInvokeOnMainThread(async () => await displayWifiAlertAsync());
                         }
                         break;
                 }

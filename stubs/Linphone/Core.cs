@@ -74,7 +74,7 @@ namespace Linphone
         internal Core(string configPath)
         {
             if (Environment.GetEnvironmentVariable("PHONE_BLUETOOTH") == "1")
-                devices.Add(new AudioDevice(AudioDeviceType.Bluetooth, AudioDeviceCapabilities.CapabilityPlay));
+                devices.Add(new AudioDevice(AudioDeviceType.Bluetooth, AudioDeviceCapabilities.CapabilityPlay | AudioDeviceCapabilities.CapabilityRecord));
             DefaultOutputAudioDevice = devices[0];
             chatsFile = Path.Combine(Path.GetDirectoryName(configPath), "chats.json");
             if (File.Exists(chatsFile)) loadChats();

@@ -1,5 +1,6 @@
 // Calls (issue 4): dialling, the call screen, incoming calls, calls in progress, the call bar and Android
 // telecom, each from the Host start logged in by QR against the PBX stand-in.
+using System.Collections.Generic;
 using Xunit;
 
 namespace LinphoneXamarin.Tests
@@ -15,9 +16,9 @@ namespace LinphoneXamarin.Tests
     { ""number"": ""2001"", ""name"": ""Busy line"", ""behaviour"": ""busy"" },
     { ""number"": ""2002"", ""name"": ""Reception"", ""behaviour"": ""ring"", ""group"": true } ] }";
 
-        static HostProcess login(PbxProcess pbx, string user)
+        static HostProcess login(PbxProcess pbx, string user, IDictionary<string, string> env = null)
         {
-            var host = HostProcess.LogIn(pbx, user);
+            var host = HostProcess.LogIn(pbx, user, env);
             pbx.WaitFor("SUBSCRIBE tr87 from " + user);
             return host;
         }
@@ -129,7 +130,7 @@ namespace LinphoneXamarin.Tests
         public void DuringACallHoldMuteRoutesKeysAndVideoWork()
         {
             using var pbx = new PbxProcess(directory());
-            using var alice = login(pbx, "1001");
+            using var alice = login(pbx, "1001", new Dictionary<string, string> { ["PHONE_BLUETOOTH"] = "1" });
             using var bob = login(pbx, "1002");
             dial(alice, "1002");
             bob.WaitFor("#Answer");
@@ -143,7 +144,7 @@ namespace LinphoneXamarin.Tests
             alice.Send("tap muteBtn");
             alice.WaitFor("muteBtn: mute_active.png");
             alice.Send("tap speakerBtn");
-            alice.WaitFor("Label: Earpiece");
+            Assert.Contains("Label: Bluetooth", alice.WaitFor("Label: Earpiece"));
             alice.Send("tap Speaker");
             alice.WaitFor("speakerBtn: speaker.png");
             alice.Send("tap dialPadBtn");

@@ -1,6 +1,7 @@
 // The chats and messages jobs (issue 7) through the launcher against the PBX stand-in, and the media
 // file name rule.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using LinphoneXamarin.Util;
@@ -12,9 +13,9 @@ namespace LinphoneXamarin.Tests
     {
         const string MapButton = "\uf59f", DeleteLabel = "\uf1f8";
 
-        static HostProcess login(PbxProcess pbx, string user)
+        static HostProcess login(PbxProcess pbx, string user, IDictionary<string, string> env = null)
         {
-            var host = HostProcess.LogIn(pbx, user);
+            var host = HostProcess.LogIn(pbx, user, env);
             host.Send("tap chatsTab");
             return host;
         }
@@ -114,7 +115,8 @@ namespace LinphoneXamarin.Tests
         public void MediaDownloadsOnTapAndLocationOpensTheMap()
         {
             using var pbx = new PbxProcess();
-            using var alice = login(pbx, "1001");
+            // a phone in German writes decimals with a comma; the location's numbers still have a point
+            using var alice = login(pbx, "1001", new Dictionary<string, string> { ["LC_ALL"] = "de_DE.UTF-8" });
             pbx.Send("media 1002 1001 docs/welcome.txt");
             pbx.Send("location 1002 1001 lat:32.08,lng:34.78");
             pbx.Send("media 1003 1001 docs/missing.pdf");

@@ -72,6 +72,11 @@ namespace LinphoneXamarin.Tests
             host.WaitFor("ErrLbl: Please select a sub type");
             host.Send("pick typePickerAcc Release Resume With Code");
             host.WaitFor("numberLbl: Code");
+            // back to the group after another type: the sub-type still shown is the type
+            host.Send("pick typePicker Speed Dial");
+            host.WaitFor("numberLbl: Number");
+            host.Send("pick typePicker Contact Center");
+            host.WaitFor("numberLbl: Code");
             host.Send("pick typePicker Force Schedule");
             Assert.DoesNotContain("numberEntry", host.WaitFor("numberLbl: Schedule"));
             host.Send("pick numberPicker Night");
@@ -127,6 +132,15 @@ namespace LinphoneXamarin.Tests
             host.Send("tap Echo");
             pbx.WaitFor("1001 -> 2000");
             host.WaitFor("== MainPage");
+            // with the PBX's web service gone, Open opens the link itself
+            host.WaitFor("#Terminate");
+            host.Send("tap Terminate");
+            host.WaitFor("Label: Meet");
+            host.Send("tap Meet");
+            host.WaitFor("#copyLbl");
+            pbx.Dispose();
+            host.Send("tap Open");
+            host.WaitPrinted("[browser] " + link + "join/1001");
         }
 
         [Fact]

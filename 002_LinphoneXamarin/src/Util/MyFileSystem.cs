@@ -156,17 +156,20 @@ namespace LinphoneXamarin.Util
                 string logMsg = logLevel.ToUpper() + " | " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss,fff") +
                     " | " + threadName + " |  |  | " + message + (exception != null ? exception : String.Empty);
 
-                // Writes are not taken under fileLock. Only zipping holds it, so a line can still
-                // be appended while CompressATouchLogs is reading the folder.
-                if (File.Exists(filePath))
+                // Writes are taken under fileLock, as zipping is, so two threads never open the
+                // file at once and no line is appended while CompressATouchLogs reads the folder.
+                lock (fileLock)
                 {
-                    // Every entry ends in "\n\r" (line feed then carriage return), not the usual
-                    // CRLF order.
-                    File.AppendAllText(filePath, logMsg + "\n\r");
-                }
-                else
-                {
-                    File.WriteAllText(filePath, logMsg + "\n\r");
+                    if (File.Exists(filePath))
+                    {
+                        // Every entry ends in "\n\r" (line feed then carriage return), not the usual
+                        // CRLF order.
+                        File.AppendAllText(filePath, logMsg + "\n\r");
+                    }
+                    else
+                    {
+                        File.WriteAllText(filePath, logMsg + "\n\r");
+                    }
                 }
             }
             catch (Exception e)

@@ -46,14 +46,14 @@ namespace LinphoneXamarin.components
                             Device.BeginInvokeOnMainThread(() =>
                             {
                                 // Rechecked on the UI thread because calls may have dropped during
-                                // the wait. With one call left, the flag stays set and later
-                                // conference taps return early.
+                                // the wait. The flag is cleared either way, so a later conference
+                                // tap tries again.
+                                isLoadingConference = false;
                                 if (callsList.Count > 1)
                                 {
                                     statelbl.Text = "conference Can't Initiate";
 
                                     callsList[0].isInConference = false;
-                                    isLoadingConference = false;
                                     componentVisibiltyHandler(ActionBarComponent.Default);
                                 }
                             });
@@ -111,10 +111,10 @@ namespace LinphoneXamarin.components
             }
             else
             {
-                // Without active video, each tap flips the pending request. The service is still
-                // asked for video every time.
+                // Without active video, each tap flips the pending request, and the service is
+                // asked for video when one is now pending and for none when it was cancelled.
                 callsList[0].isPendingVideo = !callsList[0].isPendingVideo;
-                callService.OnVideoClicked(true);
+                callService.OnVideoClicked(callsList[0].isPendingVideo);
             }
             setVideoColor();
         }
@@ -144,9 +144,8 @@ namespace LinphoneXamarin.components
 
         void setVideoColor()
         {
-            // Reading callsList[0] throws on an empty list. The null check covers only a null
-            // element.
-            if (callsList != null && callsList[0] != null)
+            // A change that comes after the last call is gone finds an empty list and does nothing.
+            if (callsList != null && callsList.Count > 0 && callsList[0] != null)
             {
                 if (callsList[0].isVideo)
                 {

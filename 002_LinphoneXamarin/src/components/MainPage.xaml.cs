@@ -139,9 +139,8 @@ namespace LinphoneXamarin.components
             List<string> src = new List<string>();
             foreach (AudioDevice audioDevice in linphonecore.AudioDevices)
             {
-                // The comparison needs an exact match, so only devices whose capability is play
-                // alone are listed. A device with both play and record is left out.
-                if (audioDevice.Capabilities == AudioDeviceCapabilities.CapabilityPlay)
+                // Every device that can play is listed, also one that records too (a headset).
+                if ((audioDevice.Capabilities & AudioDeviceCapabilities.CapabilityPlay) != 0)
                 {
                     src.Add(MyEnumHelper.getAudioDeviceTypeAsString(audioDevice.Type));
                 }
@@ -194,10 +193,13 @@ namespace LinphoneXamarin.components
 
         public void onDelivered(List<MyCall> list)
         {
-            addLog("onDelivered");
-            // Unlike the other callbacks, this one updates the labels on the calling thread.
-            this.callsList = list;
-            this.updateInfoLbls();
+            // Like the other callbacks, this one can come from an SDK thread.
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                addLog("onDelivered");
+                this.callsList = list;
+                this.updateInfoLbls();
+            });
         }
 
         public void onCurrentCallChanged(List<MyCall> list)

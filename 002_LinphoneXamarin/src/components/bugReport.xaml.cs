@@ -74,11 +74,15 @@ namespace LinphoneXamarin.components
             errLbl.Text = "";
             titleEnrty.Focus();
             // Compression runs off the UI thread, so the page opens without waiting. Once it ends,
-            // logPath is set and the path is appended to description.
+            // logPath is set and the path is appended to description on the UI thread, where
+            // sendReport reads them.
             new Task(() => {
-                logPath = fs.CompressATouchLogs();
-                addLog("logPath is: " + logPath);
-				description += "\nLog path: " + logPath;
+                string path = fs.CompressATouchLogs();
+                Device.BeginInvokeOnMainThread(() => {
+                    logPath = path;
+                    addLog("logPath is: " + logPath);
+                    description += "\nLog path: " + logPath;
+                });
             }).Start();
             
         }
@@ -117,7 +121,7 @@ namespace LinphoneXamarin.components
 		}
 
 
-		void sendReport(object sender, EventArgs e)
+		async void sendReport(object sender, EventArgs e)
         {
             try
             {
@@ -141,9 +145,9 @@ namespace LinphoneXamarin.components
                             
                         }
                     };
-                    // Not awaited: the page is popped right after the mail composer is asked to
-                    // open.
-                    Email.ComposeAsync(msg);
+                    // The page is popped once the mail composer has opened; if it fails, the catch
+                    // below shows why and the page stays.
+                    await Email.ComposeAsync(msg);
                     Navigation.PopAsync();
                 }
                 else

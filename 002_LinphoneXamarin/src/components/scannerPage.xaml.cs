@@ -29,9 +29,11 @@ namespace LinphoneXamarin.components
         /// </summary>
         public void scanView_OnScanResult(Result result)
         {
-            // Every decoded code is handled here, so while the view keeps scanning, repeated
-            // results can each run this block.
+            // Every decoded code is posted here; once a valid one has stopped the scanning, the
+            // repeats of it that were already posted do nothing.
             Device.BeginInvokeOnMainThread(async () => {
+                if (!scanView.IsScanning)
+                    return;
                 var _loginService = LoginService.Instance;
                 try
                 {
@@ -39,6 +41,7 @@ namespace LinphoneXamarin.components
                     var loginInfo = appLinkHelper.onScan(result.Text);
                     if (appLinkHelper.isValid(loginInfo))
                     {
+                        scanView.IsScanning = false;
                         // Auto registration is enabled before the login details are saved.
                         _loginService.autoRegister = true;
                         _loginService.saveTr87Cardential(loginInfo);

@@ -139,6 +139,10 @@ namespace LinphoneXamarin.components
 		private void onTypeSelected(object sender, EventArgs e){  // event for speedDialType
             Picker picker = sender as Picker;
 			SpeedDialType type = (SpeedDialType)picker.SelectedItem;
+			// Acc chosen again while the sub-type picker still shows a choice takes that choice,
+			// since picking it again fires no event.
+			if (type == SpeedDialType.Acc && typePickerAcc.SelectedItem != null)
+				type = (SpeedDialType)typePickerAcc.SelectedItem;
 			this.tempSpeedDial.Type = type;
 			// The number row is refreshed after the sub-type row, for the type just chosen.
 			subTypeVisiblityHandler (type);

@@ -249,6 +249,11 @@ namespace LinphoneXamarin.components
 
                 }
             }
+            else
+            {
+                // Dropped outside the grid: only the highlight is cleared.
+                this.speedDialGrid.Children[overlaycellPos].BackgroundColor = Application.Current.RequestedTheme == OSAppTheme.Dark ? Color.FromHex("#27262c") : Color.White;
+            }
         }
 
         private void onShortPressed(int pos)

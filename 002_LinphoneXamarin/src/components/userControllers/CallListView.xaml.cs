@@ -103,16 +103,15 @@ namespace LinphoneXamarin.components.userControllers
         public void onCallFailed(string reason)
         {
             addLog("onCallFailed "+ reason);
-            labelTag = new Random().Next();
             Device.BeginInvokeOnMainThread(() =>
             {
                 tempFrame.BackgroundColor = Color.Red;
                 tempLabel.Text = getErrReason(reason);
                 tempFrame.IsVisible = true;
                 MyAudioManager.Instance.playErrorNotification();
-                // The tag is read when this main-thread action runs, not when the method was
-                // entered.
-                var tag = labelTag;
+                // The tag is drawn on the main thread when this action runs, so each message's
+                // timer keeps its own tag.
+                var tag = labelTag = new Random().Next();
                 Device.StartTimer(TimeSpan.FromSeconds(4), () =>
                 {
                     MyAudioManager.Instance.stopPlayer();
@@ -196,13 +195,12 @@ namespace LinphoneXamarin.components.userControllers
         {
             try
             {
-                labelTag = new Random().Next();
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     tempLabel.Text = title + " " + body;
                     tempFrame.BackgroundColor = Color.DarkBlue;
                     tempFrame.IsVisible = true;
-                    var tag = labelTag;
+                    var tag = labelTag = new Random().Next();
                     Device.StartTimer(TimeSpan.FromSeconds(duration), () =>
                     {
                         if (tag == labelTag)

@@ -111,7 +111,7 @@ namespace LinphoneXamarin.components.userControllers
             try
             {
                 Analytics.TrackEvent("start collaboration");
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.Timeout = TimeSpan.FromSeconds(6);
                 try
                 {
@@ -129,7 +129,7 @@ namespace LinphoneXamarin.components.userControllers
                 HttpContent content = new StringContent(nUrl[nUrl.Length - 1]);
                 addLog("newUrl: " + newUrl);
                 addLog("content: " + nUrl[nUrl.Length - 1]);
-                HttpResponseMessage response = await client.PostAsync(newUrl, content);
+                using HttpResponseMessage response = await client.PostAsync(newUrl, content);
                 
                 String responseString = await response.Content.ReadAsStringAsync();
                 addLog("response content is: " + responseString);
@@ -144,7 +144,9 @@ namespace LinphoneXamarin.components.userControllers
             }
             catch (Exception ex)
             {
+                // A timeout or a network failure opens the link itself, as a refused request does.
                 addLog(ex.ToString());
+                await Browser.OpenAsync(new Uri(url), BrowserLaunchMode.SystemPreferred);
             }
         }
 

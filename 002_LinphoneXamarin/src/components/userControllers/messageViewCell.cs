@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
@@ -33,10 +34,9 @@ namespace LinphoneXamarin.components.userControllers
         public static readonly BindableProperty isRedMessageProperty = BindableProperty.Create("isRedMessage", typeof(bool), typeof(MessageViewCell), true, BindingMode.OneWay);
 
         /// <summary>
-        /// With a non-empty default, a cell with no bound search text still highlights any message
-        /// containing that default.
+        /// Empty by default, so a cell with no bound search text highlights nothing.
         /// </summary>
-        public static readonly BindableProperty searchResultTextProperty = BindableProperty.Create("searchResultText", typeof(string), typeof(MessageViewCell), "bbb", BindingMode.OneWay);
+        public static readonly BindableProperty searchResultTextProperty = BindableProperty.Create("searchResultText", typeof(string), typeof(MessageViewCell), "", BindingMode.OneWay);
 
         public ICommand longPressCommand { get; private set; }
         private bool isPendingDelete;
@@ -82,9 +82,10 @@ namespace LinphoneXamarin.components.userControllers
                     // Splits on both ':' and ',' and reads fields counted from the end, so any
                     // prefix before the coordinates is skipped. For "loc:12.5,lng:44.1" the parts
                     // are loc, 12.5, lng, 44.1, giving latitude 12.5 and longitude 44.1. Fewer
-                    // than three parts or a non-numeric field throws and ends in the map alert.
+                    // than three parts or a non-numeric field throws and ends in the map alert. The
+                    // numbers always use a point, whatever the phone's language.
                     string[] locationData = this.messageText.Split(new[] { ':', ',' });
-                    var location = new Location(Double.Parse(locationData[locationData.Length - 3]), Double.Parse(locationData[locationData.Length - 1]));
+                    var location = new Location(Double.Parse(locationData[locationData.Length - 3], CultureInfo.InvariantCulture), Double.Parse(locationData[locationData.Length - 1], CultureInfo.InvariantCulture));
                     await Map.OpenAsync(location);
                 }
                 catch (Exception)
