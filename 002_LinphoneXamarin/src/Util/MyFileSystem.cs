@@ -36,6 +36,8 @@ namespace LinphoneXamarin.Util
         private static readonly object padlock = new object();
         // Define a file lock object for safe access to the log file
         private object fileLock = new object();
+        // One log writer at a time
+        private object writeLock = new object();
 
         /// <summary>
         /// Rotation threshold for the current log, in characters as counted by ReadAllText rather
@@ -156,9 +158,10 @@ namespace LinphoneXamarin.Util
                 string logMsg = logLevel.ToUpper() + " | " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss,fff") +
                     " | " + threadName + " |  |  | " + message + (exception != null ? exception : String.Empty);
 
-                // Writes are taken under fileLock, as zipping is, so two threads never open the
-                // file at once and no line is appended while CompressATouchLogs reads the folder.
-                lock (fileLock)
+                // Writes take writeLock, so two threads never open the file at once. Only zipping
+                // holds fileLock, so a line can still be appended while CompressATouchLogs is
+                // reading the folder.
+                lock (writeLock)
                 {
                     if (File.Exists(filePath))
                     {
