@@ -64,7 +64,7 @@ namespace LinphoneXamarin.EsfUtil
                 if (isValid(loginInfo))
                     loginService.requestAutoLogin(loginInfo);
                 else
-                    loginService.loginRegistrationUiListener2?.onLoginFailedAsync(LoginError.InvalidCardentials);
+                    loginService.loginRegistrationUiListener?.onLoginFailedAsync(LoginError.InvalidCardentials);
             });
         }
 

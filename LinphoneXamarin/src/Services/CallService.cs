@@ -23,7 +23,7 @@ namespace LinphoneXamarin.Services
         private static readonly object padlock = new object();
 
         public List<MyCall> myCalls = new List<MyCall>();
-        public CallsListener componentCallsListener2;
+        public CallsListener componentCallsListener;
         public MYAudioListener myAudioListener;
         public MyConferenceCallListener myConferenceCallListener;
         public UIVideoListener uIVideoListener;
@@ -32,7 +32,7 @@ namespace LinphoneXamarin.Services
         /// Set by answer-and-end: the call in progress is about to be ended, so answering does not
         /// put it on hold first. answerCall clears it.
         /// </summary>
-        public bool _shouldUpdateIOSCall;
+        public bool isAnswerAndEnd;
         private CallsListener callsListener;
         private Core core;
         private readonly Dictionary<MyCall, Call> engineCalls = new Dictionary<MyCall, Call>();
@@ -79,7 +79,7 @@ namespace LinphoneXamarin.Services
                 : core.InterpretUrl("sip:" + number + "@" + account.Domain);
             if (address == null)
             {
-                FenlerenInfoService.Instance.uIInfoListener2?.onCallFailed("invalidNumberFormat");
+                FenlerenInfoService.Instance.uIInfoListener?.onCallFailed("invalidNumberFormat");
                 return Task.CompletedTask;
             }
             holdCurrentCall(null);
@@ -88,7 +88,7 @@ namespace LinphoneXamarin.Services
             Call call = core.InviteAddressWithParams(address, callParams);
             if (call == null)
             {
-                FenlerenInfoService.Instance.uIInfoListener2?.onCallFailed("");
+                FenlerenInfoService.Instance.uIInfoListener?.onCallFailed("");
                 return Task.CompletedTask;
             }
             MyCall myCall = findMyCall(call) ?? addMyCall(call);
@@ -111,9 +111,9 @@ namespace LinphoneXamarin.Services
             Call call = callOf(ringing);
             if (call == null)
                 return;
-            if (!_shouldUpdateIOSCall)
+            if (!isAnswerAndEnd)
                 holdCurrentCall(call);
-            _shouldUpdateIOSCall = false;
+            isAnswerAndEnd = false;
             CallParams callParams = core.CreateCallParams(call);
             callParams.VideoEnabled = video;
             call.AcceptWithParams(callParams);
@@ -389,7 +389,7 @@ namespace LinphoneXamarin.Services
             forEachListener(l => l.onCallReleased());
             notifyCallsChanged();
             if (reason != null)
-                FenlerenInfoService.Instance.uIInfoListener2?.onCallFailed(reason);
+                FenlerenInfoService.Instance.uIInfoListener?.onCallFailed(reason);
             if (myCalls.Count > 0)
                 return;
             if (reason == null)
@@ -401,7 +401,7 @@ namespace LinphoneXamarin.Services
             {
                 if (myCalls.Count == 0)
                     callViewInitiater?.onDestroyCallView();
-                (componentCallsListener2 as UIMessageListener)?.onCallFailed(reason);
+                (componentCallsListener as UIMessageListener)?.onCallFailed(reason);
                 return false;
             });
         }
@@ -496,8 +496,8 @@ namespace LinphoneXamarin.Services
         {
             if (callsListener != null)
                 action(callsListener);
-            if (componentCallsListener2 != null && componentCallsListener2 != callsListener)
-                action(componentCallsListener2);
+            if (componentCallsListener != null && componentCallsListener != callsListener)
+                action(componentCallsListener);
         }
 
         private Call callOf(MyCall myCall)

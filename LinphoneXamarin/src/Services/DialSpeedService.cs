@@ -11,8 +11,8 @@ namespace LinphoneXamarin.Services
     /// Keeps the user's speed-dial grid (SPEED_DIALS_ROWS x SPEED_DIALS_COLUMS cells, a dial's
     /// position is its row-major cell index). The grid is saved in the app's files and on the PBX,
     /// downloaded after every login, and its feature-button statuses follow the PBX's
-    /// FEATUREBUTTONS events. speedDialListeners1 is the main screen's row, speedDialListeners2 the
-    /// grid page while it is shown.
+    /// FEATUREBUTTONS events. speedDialComponentListener is the main screen's row,
+    /// speedDialPageListener the grid page while it is shown.
     /// </summary>
     public sealed class DialSpeedService
     {
@@ -24,8 +24,8 @@ namespace LinphoneXamarin.Services
 
         public List<SpeedDial> SpeedDials;
         public List<string> scheduleList = new List<string>();
-        public SpeedDialListener speedDialListeners1;
-        public SpeedDialListener speedDialListeners2;
+        public SpeedDialListener speedDialComponentListener;
+        public SpeedDialListener speedDialPageListener;
 
         private DialSpeedService()
         {
@@ -129,8 +129,8 @@ namespace LinphoneXamarin.Services
                 }
             }
             MyFileSystem.Instance.saveSpeedials(SpeedDials);
-            speedDialListeners1?.onSpeedDialStatusChanged(changed);
-            speedDialListeners2?.onSpeedDialStatusChanged(changed);
+            speedDialComponentListener?.onSpeedDialStatusChanged(changed);
+            speedDialPageListener?.onSpeedDialStatusChanged(changed);
         }
 
         /// <summary>
@@ -139,8 +139,8 @@ namespace LinphoneXamarin.Services
         private void notifyChanged()
         {
             SpeedDials.Sort((a, b) => a.position.CompareTo(b.position));
-            speedDialListeners1?.onSpeedDialChanged(SpeedDials);
-            speedDialListeners2?.onSpeedDialChanged(SpeedDials);
+            speedDialComponentListener?.onSpeedDialChanged(SpeedDials);
+            speedDialPageListener?.onSpeedDialChanged(SpeedDials);
         }
 
         private void addLog(string s)

@@ -24,10 +24,10 @@ namespace LinphoneXamarin.Services
             eventHandlers[InfoRecivedType.OFFER_COLLAB_REQUEST.ToString()] = body =>
                 collabAlertListener?.DisplayCollabAlert("Collaboration", body["from"] + " invites you to collaborate");
             eventHandlers[InfoRecivedType.OFFER_COLLAB_STATUS.ToString()] = body =>
-                uIInfoListener2?.setCollaborationMessage("Collaboration " + body["status"] + " by " + body["from"]);
+                uIInfoListener?.setCollaborationMessage("Collaboration " + body["status"] + " by " + body["from"]);
             eventHandlers[InfoRecivedType.COLLAB_CANCELD.ToString()] = body => collabAlertListener?.CancelCollabAlert();
             eventHandlers[InfoRecivedType.COLLABORATION_ERR.ToString()] = body =>
-                uIInfoListener2?.setCollaborationMessage((string)body["reason"]);
+                uIInfoListener?.setCollaborationMessage((string)body["reason"]);
             infoProcessSteps.Add(() => DialSpeedService.Instance.downloadGrid());
         }
 

@@ -40,7 +40,7 @@ namespace LinphoneXamarin.Services
 
         public MyInfoProccessListener myInfoProccessListener;
         // The shown page's bar for messages from the PBX side (failed calls, info events).
-        public UIMessageListener uIInfoListener2;
+        public UIMessageListener uIInfoListener;
         internal readonly Dictionary<string, Action<JObject>> eventHandlers = new Dictionary<string, Action<JObject>>();
         internal readonly List<Action> infoProcessSteps = new List<Action>();
 

@@ -48,7 +48,7 @@ namespace LinphoneXamarin.Services
 
         public RegistrationProcess registrationProcess = new RegistrationProcess();
         public LoginRegistrationListener loginRegistrationListener;
-        public LoginRegistrationListener loginRegistrationUiListener2;
+        public LoginRegistrationListener loginRegistrationUiListener;
         // Set when login details were just provided (scan or sign-up link): the Login page then
         // starts the login by itself.
         public bool autoRegister;
@@ -186,7 +186,7 @@ namespace LinphoneXamarin.Services
                 if (state == RegistrationState.Failed || state == RegistrationState.Cleared || state == RegistrationState.None)
                 {
                     addLog("registration lost, registering again");
-                    loginRegistrationUiListener2?.onLoginFailedAsync(LoginError.Reconnect);
+                    loginRegistrationUiListener?.onLoginFailedAsync(LoginError.Reconnect);
                     start(MyRegistrationState.ConnectingFenleren, CardentialState.Fenleren);
                 }
             }
@@ -318,7 +318,7 @@ namespace LinphoneXamarin.Services
         /// </summary>
         private void notifyListeners(Action<LoginRegistrationListener> action)
         {
-            LoginRegistrationListener ui = loginRegistrationUiListener2;
+            LoginRegistrationListener ui = loginRegistrationUiListener;
             LoginRegistrationListener app = loginRegistrationListener;
             foreach (LoginRegistrationListener listener in new[] { ui, app == ui ? null : app })
             {

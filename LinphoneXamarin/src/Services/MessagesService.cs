@@ -29,11 +29,11 @@ namespace LinphoneXamarin.Services
         /// <summary>
         /// The chat list.
         /// </summary>
-        public MYImMessagesListener mYImMessagesListener1;
+        public MYImMessagesListener chatListListener;
         /// <summary>
         /// The conversation on screen, if any.
         /// </summary>
-        public MYImMessagesListener mYImMessagesListener2;
+        public MYImMessagesListener conversationListener;
 
         private readonly CoreListener coreListener;
         private readonly ChatMessageListener stateListener;
@@ -109,8 +109,8 @@ namespace LinphoneXamarin.Services
             }
             message.AddListener(stateListener);
             message.Send();
-            mYImMessagesListener2?.onMessageIdRecieved(message.MessageId);
-            mYImMessagesListener1?.onMessageIdRecieved(message.MessageId);
+            conversationListener?.onMessageIdRecieved(message.MessageId);
+            chatListListener?.onMessageIdRecieved(message.MessageId);
         }
 
         public void markAsRead(string destination)
@@ -119,7 +119,7 @@ namespace LinphoneXamarin.Services
             if (room != null && room.UnreadMessagesCount > 0)
             {
                 room.MarkAsRead();
-                mYImMessagesListener1?.onMessagesRead();
+                chatListListener?.onMessagesRead();
             }
         }
 
@@ -130,7 +130,7 @@ namespace LinphoneXamarin.Services
             if (room != null)
             {
                 core.DeleteChatRoom(room);
-                mYImMessagesListener1?.onMessageDeleted();
+                chatListListener?.onMessageDeleted();
             }
         }
 
@@ -145,8 +145,8 @@ namespace LinphoneXamarin.Services
             {
                 room.DeleteMessage(message);
             }
-            mYImMessagesListener2?.onMessageDeleted();
-            mYImMessagesListener1?.onMessageDeleted();
+            conversationListener?.onMessageDeleted();
+            chatListListener?.onMessageDeleted();
         }
 
         /// <summary>
@@ -186,8 +186,8 @@ namespace LinphoneXamarin.Services
             MyMessage myMessage = toMyMessage(message);
             // The open conversation goes first, so it can mark the message read before the list
             // counts it.
-            mYImMessagesListener2?.onMessageRecieved(myMessage, destination);
-            mYImMessagesListener1?.onMessageRecieved(myMessage, destination);
+            conversationListener?.onMessageRecieved(myMessage, destination);
+            chatListListener?.onMessageRecieved(myMessage, destination);
         }
 
         private void onMessageStateChanged(ChatMessage message, ChatMessageState state)
@@ -195,10 +195,10 @@ namespace LinphoneXamarin.Services
             addLog("message " + message.MessageId + " state " + state);
             if (state == ChatMessageState.NotDelivered)
             {
-                mYImMessagesListener2?.onMessageSendErr(InfoErr.NOT_SUPPORTED);
+                conversationListener?.onMessageSendErr(InfoErr.NOT_SUPPORTED);
             }
-            mYImMessagesListener2?.onMessageChanged(message.MessageId, state == ChatMessageState.Displayed, null);
-            mYImMessagesListener1?.onMessageChanged(message.MessageId, state == ChatMessageState.Displayed, null);
+            conversationListener?.onMessageChanged(message.MessageId, state == ChatMessageState.Displayed, null);
+            chatListListener?.onMessageChanged(message.MessageId, state == ChatMessageState.Displayed, null);
         }
 
         private ChatRoom findRoom(string destination)

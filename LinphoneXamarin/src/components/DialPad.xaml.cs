@@ -24,9 +24,9 @@ namespace LinphoneXamarin.components
             InitializeComponent();
             // The page's own list view is registered as the second listener on each service, so
             // call, info and registration updates reach it while this page exists.
-            CallService.Instance.componentCallsListener2 = _CallListView;
-            FenlerenInfoService.Instance.uIInfoListener2 = _CallListView;
-            LoginService.Instance.loginRegistrationUiListener2 = _CallListView;
+            CallService.Instance.componentCallsListener = _CallListView;
+            FenlerenInfoService.Instance.uIInfoListener = _CallListView;
+            LoginService.Instance.loginRegistrationUiListener = _CallListView;
 
             NavigationPage.SetHasNavigationBar(this, false);
 
@@ -85,7 +85,7 @@ namespace LinphoneXamarin.components
         {
             // names holds address, user name, video flag as the text "True" or other, and display
             // name, in that order.
-            CallService.Instance.callAsync(names[0], names[1], names[2].Equals("True") ? true : false, names[3], false);
+            CallService.Instance.callAsync(names[0], names[1], names[2].Equals("True"), names[3], false);
         }
         private void onScrolled(bool val)
         {

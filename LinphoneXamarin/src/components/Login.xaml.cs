@@ -24,7 +24,7 @@ namespace LinphoneXamarin.components
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            LoginService.Instance.loginRegistrationUiListener2 = this;
+            LoginService.Instance.loginRegistrationUiListener = this;
             onAutoLoginRequest();
         }
 
@@ -60,7 +60,7 @@ namespace LinphoneXamarin.components
 
         public void onLoginSuccsses()
         {
-            LoginService.Instance.loginRegistrationUiListener2 = null;
+            LoginService.Instance.loginRegistrationUiListener = null;
             ((App)Application.Current).goToRootPage();
         }
     }

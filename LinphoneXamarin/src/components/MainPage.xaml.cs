@@ -55,7 +55,7 @@ namespace LinphoneXamarin.components
             addLog("OnAppearing callview page");
             FenlerenInfoService infoService = FenlerenInfoService.Instance;
             LoginService loginService = LoginService.Instance;
-            loginService.loginRegistrationUiListener2 = this;
+            loginService.loginRegistrationUiListener = this;
 
             // Any registration state other than AfterFenleren is treated as a lost login, and a
             // reconnect is started before the listeners are attached.
@@ -81,7 +81,7 @@ namespace LinphoneXamarin.components
             this.updateInfoLbls();
             this.updateImagesPanel();
 
-            infoService.uIInfoListener2 = this;
+            infoService.uIInfoListener = this;
             // The alert listener is taken only when no other listener holds it, so an existing one
             // is kept.
             if (infoService.collabAlertListener == null)
@@ -96,7 +96,7 @@ namespace LinphoneXamarin.components
             BindingContext = null;
             FenlerenInfoService infoService = FenlerenInfoService.Instance;
             LoginService loginService = LoginService.Instance;
-            infoService.uIInfoListener2 = null;
+            infoService.uIInfoListener = null;
             callService.uIVideoListener = null;
             callService.myAudioListener = null;
             SharedData.Instance.isCallView=false;
@@ -557,7 +557,7 @@ namespace LinphoneXamarin.components
                 addLog("OnAnswerTerminateClicked");
                 // This flag is set before answering so the call service can act on it while it
                 // answers and ends the other call.
-                callService._shouldUpdateIOSCall = true;
+                callService.isAnswerAndEnd = true;
                 callService.answerCall(false);
                 // After answering, the call at index 1 is ended. With only one call, nothing is
                 // ended.

@@ -36,7 +36,7 @@ namespace LinphoneXamarin.components
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            MessagesService.Instance.mYImMessagesListener2 = this;
+            MessagesService.Instance.conversationListener = this;
             MessagesService.Instance.markAsRead(destination);
             updateMessages();
         }
@@ -44,8 +44,8 @@ namespace LinphoneXamarin.components
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            if (MessagesService.Instance.mYImMessagesListener2 == this)
-                MessagesService.Instance.mYImMessagesListener2 = null;
+            if (MessagesService.Instance.conversationListener == this)
+                MessagesService.Instance.conversationListener = null;
         }
 
         private void updateMessages()

@@ -39,9 +39,9 @@ namespace LinphoneXamarin.components
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            CallService.Instance.componentCallsListener2 = callListView;
-            FenlerenInfoService.Instance.uIInfoListener2 = callListView;
-            LoginService.Instance.loginRegistrationUiListener2 = callListView;
+            CallService.Instance.componentCallsListener = callListView;
+            FenlerenInfoService.Instance.uIInfoListener = callListView;
+            LoginService.Instance.loginRegistrationUiListener = callListView;
             CallService.Instance.callViewInitiater = this;
             // Another page's bar may have taken the call updates meanwhile; a bar still
             // reconnecting keeps its message.

@@ -89,7 +89,7 @@ namespace LinphoneXamarin.components
             // This page is removed before the call starts; names[2] must be the text "True" to
             // pass true, and names holds at least four entries.
             Navigation.RemovePage(this);
-            CallService.Instance.callAsync(names[0], names[1], names[2].Equals("True") ? true : false, names[3]);
+            CallService.Instance.callAsync(names[0], names[1], names[2].Equals("True"), names[3]);
         }
     }
 }

@@ -95,14 +95,14 @@ namespace LinphoneXamarin.components
             populateGrid();
             // The page listens for updates only while it is visible. OnDisappearing clears the
             // listener so a hidden page is not rebuilt.
-            this.dialSpeedService.speedDialListeners2 = this;
+            this.dialSpeedService.speedDialPageListener = this;
         }
 
 
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            this.dialSpeedService.speedDialListeners2 = null;
+            this.dialSpeedService.speedDialPageListener = null;
         }
 
 

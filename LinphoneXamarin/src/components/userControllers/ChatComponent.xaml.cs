@@ -31,9 +31,9 @@ namespace LinphoneXamarin.components.userControllers
             InitializeComponent();
        
             searchFieldNotEmptyCommand = new Command<bool>(onSearchFieldChanged);
-            // Registers this view as the single message listener on the shared service, so every
+            // Registers this view as the chat-list listener on the shared service, so every
             // incoming, changed, read or deleted message triggers updateChatList.
-            MessagesService.Instance.mYImMessagesListener1 = this;
+            MessagesService.Instance.chatListListener = this;
             chatType = ChatType.All;
             // Binding to itself lets the header icon bind to chatType through the converter; the
             // list later gets its own BindingContext, the chat collection.

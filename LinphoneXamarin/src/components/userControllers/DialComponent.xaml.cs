@@ -96,7 +96,7 @@ namespace LinphoneXamarin.components.userControllers
         {
             // names holds number, user name, the video flag as text, and display name; only the
             // exact string "True" starts a video call.
-            CallService.Instance.callAsync(names[0], names[1], (names[2].Equals("True") ? true : false) ,names[3], false);
+            CallService.Instance.callAsync(names[0], names[1], names[2].Equals("True") ,names[3], false);
         }
         /// <summary>
         /// Collapses the keypad the first time the results scroll and hands the whole stack height

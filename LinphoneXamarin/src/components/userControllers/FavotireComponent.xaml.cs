@@ -149,7 +149,7 @@ namespace LinphoneXamarin.components.userControllers
         {
             // Expects at least four entries; the third is compared to the string "True" to get the
             // boolean flag.
-            CallService.Instance.callAsync(names[0], names[1], names[2].Equals("True") ? true : false, names[3], false);
+            CallService.Instance.callAsync(names[0], names[1], names[2].Equals("True"), names[3], false);
         }
 
         private void onAddFavClicked(object sender, EventArgs e)

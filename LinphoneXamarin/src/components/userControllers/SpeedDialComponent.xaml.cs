@@ -17,7 +17,7 @@ namespace LinphoneXamarin.components.userControllers
             InitializeComponent();
             // This registers the component as the service's single listener, so a later instance
             // replaces an earlier one.
-            DialSpeedService.Instance.speedDialListeners1 = this;
+            DialSpeedService.Instance.speedDialComponentListener = this;
             populateComponent(DialSpeedService.Instance.SpeedDials);
         }
         public void populateComponent(List<SpeedDial> speedDials)
