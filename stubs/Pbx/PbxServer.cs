@@ -193,7 +193,7 @@ namespace Pbx
                     conn.Send(new JObject { ["t"] = "sub", ["sub"] = sub, ["state"] = ok ? "Active" : "Error" });
                     break;
                 case "unsubscribe":
-                    foreach (var y in conn.Sessions.Values) y.Subs.Remove((string)m["sub"]);
+                    foreach (var session in conn.Sessions.Values) session.Subs.Remove((string)m["sub"]);
                     break;
                 case "message":
                     string state = s?.Registered != true ? "NotDelivered"

@@ -71,7 +71,7 @@ namespace Xamarin.Forms
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Task.FromResult<Stream>(null);
             public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
-            public void QuitApplication() { (Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity)?.Finish(); }
+            public void QuitApplication() { Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity?.Finish(); }
 
             // Android's named font sizes in scaled pixels.
             public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)

@@ -1,4 +1,4 @@
-// Calls (issue 4): dialling, the call screen, incoming calls, calls in progress, the call bar and Android
+// Calls: dialling, the call screen, incoming calls, calls in progress, the call bar and Android
 // telecom, each from the Host start logged in by QR against the PBX stand-in.
 using System.Collections.Generic;
 using Xunit;

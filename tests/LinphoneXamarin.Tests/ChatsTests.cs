@@ -1,4 +1,4 @@
-// The chats and messages jobs (issue 7) through the launcher against the PBX stand-in, and the media
+// The chats and messages jobs through the launcher against the PBX stand-in, and the media
 // file name rule.
 using System;
 using System.Collections.Generic;

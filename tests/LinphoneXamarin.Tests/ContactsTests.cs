@@ -1,4 +1,4 @@
-// The main screen and contacts (issue 5): the app on the Host, logged in by QR against the PBX stand-in.
+// The main screen and contacts: the app on the Host, logged in by QR against the PBX stand-in.
 using System.Collections.Generic;
 using System.IO;
 using LinphoneXamarin.Entities;

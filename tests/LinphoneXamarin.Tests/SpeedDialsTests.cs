@@ -1,4 +1,4 @@
-// The speed-dial, URL-action and collaboration jobs (issue 8) through the launcher against the PBX
+// The speed-dial, URL-action and collaboration jobs through the launcher against the PBX
 // stand-in, and the grid and editor rules they rest on. The grid page's cells on the 1080x1920
 // screen: columns end at x 243, 486, 729, 972 and rows at y 360, 720, 1080, 1440.
 using System;

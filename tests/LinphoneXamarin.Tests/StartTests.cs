@@ -1,5 +1,6 @@
 // The start on the phone stand-in: the Host launches MainActivity as Android would.
 using System.IO;
+using LinphoneXamarin.Entities;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -15,7 +16,7 @@ namespace LinphoneXamarin.Tests
             using var host = new HostProcess();
             Assert.Contains("Scan QR code", host.WaitFor("== Login"));
             JObject saved = settings(host.DataDir);
-            Assert.Equal(1, (int)saved["lang"]);
+            Assert.Equal((int)Language.ENGLISH, (int)saved["lang"]);
             Assert.True((bool)saved["showWIFIAlert"]);
         }
 
