@@ -40,18 +40,18 @@ namespace LinphoneXamarin.components
             search.ContactinfoCommand = new Command<string>(onContactInfoPressed);
             search.MessageCommand = new Command<string[]>(onMessagePressed);
 
-            var fajr = new RowDefinition() { Height = 30 };
-            var sabah = new RowDefinition() { Height = 55 };
+            var smallRow = new RowDefinition() { Height = 30 };
+            var bigRow = new RowDefinition() { Height = 55 };
             // The same RowDefinition instance is added several times; changing its height changes
             // every row using it.
-            bigRowDefinitions = new RowDefinitionCollection() { sabah, sabah, sabah, sabah, sabah };
+            bigRowDefinitions = new RowDefinitionCollection() { bigRow, bigRow, bigRow, bigRow, bigRow };
             smallRowDefinitions = new RowDefinitionCollection();
-            bigRowDefinitions.Add(fajr);
-            bigRowDefinitions.Add(fajr);
-            bigRowDefinitions.Add(fajr);
-            bigRowDefinitions.Add(fajr);
-            bigRowDefinitions.Add(fajr);
-            bigRowDefinitions.Add(fajr);
+            bigRowDefinitions.Add(smallRow);
+            bigRowDefinitions.Add(smallRow);
+            bigRowDefinitions.Add(smallRow);
+            bigRowDefinitions.Add(smallRow);
+            bigRowDefinitions.Add(smallRow);
+            bigRowDefinitions.Add(smallRow);
 
         }
         protected override void OnAppearing()

@@ -32,7 +32,7 @@ namespace LinphoneXamarin.components
         {
 			base.OnAppearing();
 			MyFileSystem fs = MyFileSystem.Instance;
-			LoginInfo ti87 = fs.loadLoginCardential(CardentialState.TR87),
+			LoginInfo tr87 = fs.loadLoginCardential(CardentialState.TR87),
 				aeonix = fs.loadLoginCardential(CardentialState.Fenleren);
 			// With no Aeonix login, only version and device lines are gathered. If Aeonix exists
 			// but TR87 has no SIP addresses, neither branch runs and description keeps its earlier
@@ -43,7 +43,7 @@ namespace LinphoneXamarin.components
 					"Device ID: " + CrossDeviceInfo.Current.Id + "\n" +
 					"Phone manufacturer: " + CrossDeviceInfo.Current.Manufacturer + " , " + CrossDeviceInfo.Current.Model + "\n" +
 					"OS version : " + CrossDeviceInfo.Current.Version + "\n";
-			else if (ti87 != null && ti87.sipAdresses != null && ti87.sipAdresses.Count > 0)
+			else if (tr87 != null && tr87.sipAdresses != null && tr87.sipAdresses.Count > 0)
 			{
 				description = "A-touch Version: " + SharedData.Instance.TouchVersion + "\n" +
 
@@ -59,7 +59,7 @@ namespace LinphoneXamarin.components
 				try
 				{
 					description +=
-						"Login sip Address: " + ti87.sipAdresses.ElementAt(0).ip + ":" + ti87.sipAdresses.ElementAt(0).port.ToString() + "\n" +
+						"Login sip Address: " + tr87.sipAdresses.ElementAt(0).ip + ":" + tr87.sipAdresses.ElementAt(0).port.ToString() + "\n" +
 						"EP sip Address: " + aeonix.sipAdresses.ElementAt(aeonix.favoriteSipAdressIndex).ip + ":" + aeonix.sipAdresses.ElementAt(aeonix.favoriteSipAdressIndex).port.ToString()
 						+ "\n" +
 						"Aeonix version: " + aeonix.fenlerenVersion;

@@ -34,7 +34,7 @@ namespace LinphoneXamarin.components
             Device.BeginInvokeOnMainThread(async () => {
                 if (!scanView.IsScanning)
                     return;
-                var _loginService = LoginService.Instance;
+                var loginService = LoginService.Instance;
                 try
                 {
                     AppLinkHelper appLinkHelper = new AppLinkHelper();
@@ -43,8 +43,8 @@ namespace LinphoneXamarin.components
                     {
                         scanView.IsScanning = false;
                         // Auto registration is enabled before the login details are saved.
-                        _loginService.autoRegister = true;
-                        _loginService.saveTr87Cardential(loginInfo);
+                        loginService.autoRegister = true;
+                        loginService.saveTr87Cardential(loginInfo);
                         // The page is popped only for a valid code, so the caller returns with
                         // saved login details; otherwise the user stays here to rescan.
                         Navigation.PopAsync(false);

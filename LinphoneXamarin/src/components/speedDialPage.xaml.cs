@@ -20,10 +20,10 @@ namespace LinphoneXamarin.components
         /// boundaries. position is the grid index the dragged dial started from.
         /// </summary>
         public struct DragObj {
-            public DragObj(float[] p, int position)
+            public DragObj(float[] coords, int position)
             {
                 this.position = position;
-                coords = p;
+                this.coords = coords;
             }
 
             public float[] coords;
@@ -130,26 +130,26 @@ namespace LinphoneXamarin.components
                 {
                     row++;
                 }
-                var r = new BoxView()
+                var cell = new BoxView()
                 {
                 };
 
                 if (Application.Current.RequestedTheme == OSAppTheme.Dark)
                 {
-                    r.BackgroundColor = Color.FromHex("#27262c");
+                    cell.BackgroundColor = Color.FromHex("#27262c");
                 }
                 else
                 {
-                    r.BackgroundColor = Color.White;
+                    cell.BackgroundColor = Color.White;
                 }
 
                 if(row == 0)
                 {
                     // The first row gets a bottom margin that sets it apart from the rows below.
-                    r.Margin = new Thickness(0, 0, 0, 15);
+                    cell.Margin = new Thickness(0, 0, 0, 15);
                 }
 
-                this.speedDialGrid.Children.Add(r, i % cols.Length, row);
+                this.speedDialGrid.Children.Add(cell, i % cols.Length, row);
             }
 
             foreach (SpeedDial sp in SpeedDials)
@@ -203,29 +203,29 @@ namespace LinphoneXamarin.components
             int pos = (col < 0 || row < 0) ? -1 : col + (row * rows.Length);
             if(pos > -1)
             {
-                SpeedDial sourceSp = null;
-                SpeedDial targetSp = null;
-                // targetSp is the dial being dragged, found by its start position. sourceSp is
+                SpeedDial droppedOnSp = null;
+                SpeedDial draggedSp = null;
+                // draggedSp is the dial being dragged, found by its start position. droppedOnSp is
                 // whichever dial already occupies the drop cell, if any.
                 foreach (SpeedDial sp in SpeedDials)
                 {
                     if (sp.position == dragObj.position)
                     {
-                        targetSp = sp;
+                        draggedSp = sp;
                     }
                     if (sp.position.Equals(pos))
                     {
-                        sourceSp = sp;
+                        droppedOnSp = sp;
                     }
                 }
-                if (targetSp != null)
+                if (draggedSp != null)
                 {
                     
-                    if (sourceSp != null)
+                    if (droppedOnSp != null)
                     {
                         // Dropped back on its own cell. Only the highlight is cleared, and nothing
                         // is uploaded.
-                        if (targetSp.Equals(sourceSp))
+                        if (draggedSp.Equals(droppedOnSp))
                         {
                             if (Application.Current.RequestedTheme == OSAppTheme.Dark)
                             {
@@ -238,13 +238,13 @@ namespace LinphoneXamarin.components
                             return;
                         }
                         // Occupied cell: the two dials swap positions before the grid is uploaded.
-                        sourceSp.position = targetSp.position;
-                        targetSp.position = pos;
+                        droppedOnSp.position = draggedSp.position;
+                        draggedSp.position = pos;
                         this.dialSpeedService.uploadGrid();
                         return;
                     }
                     // Empty cell: the dragged dial simply moves there.
-                    targetSp.position = pos;
+                    draggedSp.position = pos;
                     this.dialSpeedService.uploadGrid();
 
                 }
