@@ -215,8 +215,6 @@ namespace LinphoneXamarin.components
 				| SpeedDialType.Acc_WrapUpWithcode | SpeedDialType.Acc_Greeting
 				;
 
-			bool f = speedDialType.HasFlag(typeFlags);
-
 			// Visible for Acc itself and for every Acc sub-type, so an edited sub-type keeps its
 			// sub-type row.
 			subTypeLayout.IsVisible = ((speedDialType & typeFlags) != 0);
@@ -278,13 +276,12 @@ namespace LinphoneXamarin.components
 		}
 
 		private async void alertDeleteMessage(){
-			bool answer;
-			answer = await DisplayAlert("", (string)Application.Current.Resources["want_to_delete"], (string)Application.Current.Resources["yes"], (string)Application.Current.Resources["no"]);
+			bool answer = await DisplayAlert("", (string)Application.Current.Resources["want_to_delete"], (string)Application.Current.Resources["yes"], (string)Application.Current.Resources["no"]);
 
 			addLog ("alertDeleteMessage: " + answer.ToString());
 
 			// Only a confirmed answer deletes; declining leaves the page open.
-			if (answer == true) {
+			if (answer) {
 				// yes
 				dialSpeedService.removeSpeedDial (OrigSpeedDial);
 				dialSpeedService.uploadGrid();

@@ -266,7 +266,7 @@ namespace LinphoneXamarin.components
                 {
                     // Url dials do not fire directly. The popup opens through the urlActionTapped
                     // callback.
-                    bool hasLink = FenlerenInfoService.Instance.getPersonalCollabLink(new CollaborationHandler(new Command<SpeedDial>(urlActionTapped), sp));
+                    FenlerenInfoService.Instance.getPersonalCollabLink(new CollaborationHandler(new Command<SpeedDial>(urlActionTapped), sp));
                 }
                 else
                 {
