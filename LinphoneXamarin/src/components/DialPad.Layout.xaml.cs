@@ -284,7 +284,7 @@ namespace LinphoneXamarin.components {
 
         /// <summary>
         /// Static so other screens can reopen the pad without holding this page; it hides the
-        /// reopen button again, reversing onBackClicked.
+        /// reopen button again.
         /// </summary>
         public static void Show() {
             dialPadBtn.IsVisible = false;
