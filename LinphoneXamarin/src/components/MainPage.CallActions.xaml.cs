@@ -357,11 +357,11 @@ namespace LinphoneXamarin.components
                                         // empty between the tick and this callback.
                                         if (callsList.Count > 0)
                                         {
-                                            // Elapsed seconds since connection: seconds since dt
+                                            // Elapsed seconds since connection: seconds since unixEpoch
                                             // minus connectedTime, so connectedTime is on the same
-                                            // clock as dt. A zero or negative result blanks the
+                                            // clock as unixEpoch. A zero or negative result blanks the
                                             // label instead of showing 00:00:00.
-                                            long time = (long)(DateTime.UtcNow - dt).TotalSeconds - callsList[0].connectedTime;
+                                            long time = (long)(DateTime.UtcNow - unixEpoch).TotalSeconds - callsList[0].connectedTime;
                                             if (time > 0)
                                             {
                                                 string timeString = GetTime(time);
@@ -467,16 +467,16 @@ namespace LinphoneXamarin.components
             addLog("onParticipateDroped, alias is " + alias + ", callId is " + callId);
             // A drop only counts for the conference call with this call id. Other call ids are
             // ignored.
-            var res = callsList.Find(c => c.isInConference && c.callid == callId);
-            if (res != null && res.conferenceParticipates != null)
+            var conferenceCall = callsList.Find(c => c.isInConference && c.callid == callId);
+            if (conferenceCall != null && conferenceCall.conferenceParticipates != null)
             {
                 addLog("remove " + alias + " from participate list");
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     // The alias is removed on the UI thread, so the list is changed there and then
                     // redrawn.
-                    res.conferenceParticipates.Remove(alias);
-                    populateConferenceParticipates(res.conferenceParticipates);
+                    conferenceCall.conferenceParticipates.Remove(alias);
+                    populateConferenceParticipates(conferenceCall.conferenceParticipates);
                 });
             }
         }
@@ -549,10 +549,10 @@ namespace LinphoneXamarin.components
             setVideoColor();
         }
 
-        public void onAudioChanged(AudioDeviceType state)
+        public void onAudioChanged(AudioDeviceType audioDeviceType)
         {
-            addLog("onAudioChanged: " + state.ToString());
-            switch (state)
+            addLog("onAudioChanged: " + audioDeviceType.ToString());
+            switch (audioDeviceType)
             {
                 // Unknown routes fall to the earpiece case. The proximity sensor runs only while
                 // the earpiece is in use.

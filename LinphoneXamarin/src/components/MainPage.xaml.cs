@@ -27,7 +27,7 @@ namespace LinphoneXamarin.components
         private CallService callService;
         private List<MyCall> callsList;
         private List<Contact> conferenceParticipates;
-        private DateTime dt;
+        private DateTime unixEpoch;
         private bool isLoadingConference = false;
         private CancellationTokenSource cancelToken;
         private string phoneNumber = "";
@@ -36,8 +36,7 @@ namespace LinphoneXamarin.components
         {
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
-            // dt is set to the Unix epoch, 1970-01-01.
-            dt = new DateTime(1970, 1, 1);
+            unixEpoch = new DateTime(1970, 1, 1);
             callService = CallService.Instance;
             // The page starts from the service's own list and later replaces it with the lists
             // passed to the callbacks.
@@ -136,17 +135,17 @@ namespace LinphoneXamarin.components
         {
             Core linphonecore = LinphoneBase.Instance.linphoneCore;
             addLog("populateMediaDevice()");
-            List<string> src = new List<string>();
+            List<string> deviceNames = new List<string>();
             foreach (AudioDevice audioDevice in linphonecore.AudioDevices)
             {
                 // Every device that can play is listed, also one that records too (a headset).
                 if ((audioDevice.Capabilities & AudioDeviceCapabilities.CapabilityPlay) != 0)
                 {
-                    src.Add(MyEnumHelper.getAudioDeviceTypeAsString(audioDevice.Type));
+                    deviceNames.Add(MyEnumHelper.getAudioDeviceTypeAsString(audioDevice.Type));
                 }
             }
 
-            audioDevicesList.ItemsSource = src;
+            audioDevicesList.ItemsSource = deviceNames;
             // The default output device is passed through onAudioChanged so the shown selection
             // matches the device in use when the page opens.
             this.onAudioChanged(linphonecore.DefaultOutputAudioDevice.Type);
@@ -282,7 +281,7 @@ namespace LinphoneXamarin.components
 
                         imagesPanel.Children.Add(contacImage, i, i + 2, 0, 1);
                     
-                        var mainRectBtn1 = new Label
+                        var nameLabel = new Label
                         {
                             Text = conferenceParticipates[i].displayName.Length > 6
                                 ? conferenceParticipates[i].displayName.Substring(0, 6) + ".."
@@ -292,14 +291,14 @@ namespace LinphoneXamarin.components
                             VerticalOptions = LayoutOptions.End,
                             HorizontalOptions = LayoutOptions.Center
                         };
-                        imagesPanel.Children.Add(mainRectBtn1, i, i + 2, 0, 1);
+                        imagesPanel.Children.Add(nameLabel, i, i + 2, 0, 1);
                     }
                 }
 
                 return;
             }
             
-            var rectangle2 = new Image
+            var summaryFrame = new Image
             {
                 HeightRequest = 100,
                 WidthRequest = 100,
@@ -308,7 +307,7 @@ namespace LinphoneXamarin.components
             };
 
 
-            var mainRectBtn2 = new Label
+            var summaryLabel = new Label
             {
                 Text = callsList[0].conferenceParticipates!=null?$"{(string)Application.Current.Resources["conference"]}\n{callsList[0].conferenceParticipates.Count}":"",
                 FontSize = 14,
@@ -319,12 +318,12 @@ namespace LinphoneXamarin.components
             };
 
 
-            mainRectBtn2.GestureRecognizers.Add(new TapGestureRecognizer()
+            summaryLabel.GestureRecognizers.Add(new TapGestureRecognizer()
             {
                 Command = new Command(() => onConfPanelToggled(null, null)),
             });
-            imagesPanel.Children.Add(rectangle2, 0,0);
-            imagesPanel.Children.Add(mainRectBtn2, 0,0);
+            imagesPanel.Children.Add(summaryFrame, 0,0);
+            imagesPanel.Children.Add(summaryLabel, 0,0);
 
         }
         
@@ -389,32 +388,32 @@ namespace LinphoneXamarin.components
 
                 imagesPanel.Children.Add(contacImage, i, i + 2, 0, 1);
 
-                var state = new Image();
+                var stateIcon = new Image();
                 // Running and resuming calls share the active icon and paused calls get the hold
                 // icon. Any other state gets an empty source, so no badge is shown.
                 switch (callsList[i].state)
                 {
                     case Linphone.CallState.StreamsRunning:
-                        state.Source = "current_call.png";
+                        stateIcon.Source = "current_call.png";
                         break;
                     case Linphone.CallState.Paused:
-                        state.Source = "hold_dark.png";
+                        stateIcon.Source = "hold_dark.png";
                         break;
                     case Linphone.CallState.Resuming:
-                        state.Source = "current_call.png";
+                        stateIcon.Source = "current_call.png";
                         break;
                     default:
-                        state.Source = "";
+                        stateIcon.Source = "";
                         break;
                 }
 
-                state.HeightRequest = 20;
-                state.WidthRequest = 20;
-                state.VerticalOptions = LayoutOptions.Start;
-                state.HorizontalOptions = LayoutOptions.Center;
-                imagesPanel.Children.Add(state, i, i + 2, 0, 1);
+                stateIcon.HeightRequest = 20;
+                stateIcon.WidthRequest = 20;
+                stateIcon.VerticalOptions = LayoutOptions.Start;
+                stateIcon.HorizontalOptions = LayoutOptions.Center;
+                imagesPanel.Children.Add(stateIcon, i, i + 2, 0, 1);
 
-                var text1 = new Label
+                var nameLabel = new Label
                 {
                     Text = callsList[i].isInConference
                         ? (string)Application.Current.Resources["conference"]
@@ -426,7 +425,7 @@ namespace LinphoneXamarin.components
                     VerticalOptions = LayoutOptions.End,
                     HorizontalOptions = LayoutOptions.Center,
                 };
-                imagesPanel.Children.Add(text1, i, i + 2, 0, 1);
+                imagesPanel.Children.Add(nameLabel, i, i + 2, 0, 1);
             }
         }
         private void updateImagesPanel()
