@@ -364,8 +364,7 @@ namespace LinphoneXamarin.components
                                             long time = (long)(DateTime.UtcNow - unixEpoch).TotalSeconds - callsList[0].connectedTime;
                                             if (time > 0)
                                             {
-                                                string timeString = GetTime(time);
-                                                timeLbl.Text = timeString;
+                                                timeLbl.Text = GetTime(time);
                                             }
                                             else
                                             {

@@ -94,7 +94,6 @@ namespace LinphoneXamarin.components
             // Clearing the binding stops the page from holding the last call after it is hidden.
             BindingContext = null;
             FenlerenInfoService infoService = FenlerenInfoService.Instance;
-            LoginService loginService = LoginService.Instance;
             infoService.uIInfoListener = null;
             callService.uIVideoListener = null;
             callService.myAudioListener = null;
@@ -515,9 +514,8 @@ namespace LinphoneXamarin.components
                 // The page binds to the first call in the list, so bound controls follow that
                 // call.
                 this.BindingContext = callsList[0];
-                var currentState = callsList[0].state;
                 // States not listed here leave the action buttons as they were.
-                switch (currentState)
+                switch (callsList[0].state)
                 {
                     case Linphone.CallState.StreamsRunning:
                     case Linphone.CallState.Paused:
