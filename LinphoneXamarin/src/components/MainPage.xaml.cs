@@ -22,7 +22,7 @@ namespace LinphoneXamarin.components
     UIVideoListener,
         MYAudioListener,
     ICollabAlertListener,
-    LoginRegistrationListener,LinphoneXamarin.Entities.UIMessageListener
+    LoginRegistrationListener, UIMessageListener
     {
         private CallService callService;
         private List<MyCall> callsList;
