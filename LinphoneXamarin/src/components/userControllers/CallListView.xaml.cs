@@ -149,7 +149,7 @@ namespace LinphoneXamarin.components.userControllers
         {
             // A visible bar, whether showing calls or an earlier connection state, is not replaced
             // by a connection message.
-            if (baseFrame.IsVisible == true) return;
+            if (baseFrame.IsVisible) return;
             Device.BeginInvokeOnMainThread(() =>
             {
                 if (loginError == LoginError.Reconnect)

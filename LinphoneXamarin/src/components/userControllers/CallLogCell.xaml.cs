@@ -77,7 +77,7 @@ namespace LinphoneXamarin.components.userControllers
 			 BindableProperty.Create("contactType", typeof(ContactType), typeof(CallLogCell), ContactType.Unknown);
 		public ContactType contactType
 		{
-			get { ContactType val = (ContactType)GetValue(contactTypeProperty); return val; }
+			get { return (ContactType)GetValue(contactTypeProperty); }
 			set { SetValue(contactTypeProperty, value); }
 		}
 
@@ -85,7 +85,7 @@ namespace LinphoneXamarin.components.userControllers
 				BindableProperty.Create("presence", typeof(Presence), typeof(CallLogCell), Presence.NONE);
 		public Presence presence
 		{
-			get { Presence val = (Presence)GetValue(presenceProperty); return val; }
+			get { return (Presence)GetValue(presenceProperty); }
 			set { SetValue(presenceProperty, value); }
 		}
 
@@ -101,7 +101,7 @@ namespace LinphoneXamarin.components.userControllers
 				BindableProperty.Create("isFav", typeof(bool), typeof(CallLogCell), false);
 		public bool isFav
 		{
-			get { bool val = (bool)GetValue(isFavProperty); return val; }
+			get { return (bool)GetValue(isFavProperty); }
 			set { SetValue(isFavProperty, value); }
 		}
 

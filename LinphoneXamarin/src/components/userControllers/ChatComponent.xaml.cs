@@ -107,7 +107,6 @@ namespace LinphoneXamarin.components.userControllers
                 case ChatType.IM:
                     {
                         selectedChatTypeLbl.Text = (string)Application.Current.Resources["chat"];
-                        var icon = MyEnumHelper.Instance.getIconFromChatType(chatType);
                         selectedChatTypeIcon.Source = MyEnumHelper.Instance.getIconFromChatType(chatType);
                         im.FontAttributes = FontAttributes.Bold;
                         break;
@@ -115,7 +114,6 @@ namespace LinphoneXamarin.components.userControllers
                 case ChatType.WEB:
                     {
                         selectedChatTypeLbl.Text = (string)Application.Current.Resources["webchat"];
-                      var  icon = MyEnumHelper.Instance.getIconFromChatType(chatType);
                         selectedChatTypeIcon.Source = MyEnumHelper.Instance.getIconFromChatType(chatType);
                         web.FontAttributes = FontAttributes.Bold;
                         break;
@@ -189,14 +187,13 @@ namespace LinphoneXamarin.components.userControllers
         /// th.timeFormat, while older messages show the short date.
         /// </summary>
         private string getChatFormattedDate(TimeHelper th, long lastMessageTime) {
-            DateTime tmp = th.FromUnixTime(lastMessageTime);
-            DateTime localTime = tmp.ToLocalTime();
+            DateTime localTime = th.FromUnixTime(lastMessageTime).ToLocalTime();
             if (th.isSameDay(localTime, DateTime.Now))
             {
                 return localTime.ToString(th.timeFormat);
             }
             else {
-                return localTime.ToLocalTime().ToShortDateString();
+                return localTime.ToShortDateString();
             }      
         }
         private void enterChat(object sender, ItemTappedEventArgs e)
@@ -204,8 +201,7 @@ namespace LinphoneXamarin.components.userControllers
                 // Tapping an item opens its conversation page using the chat's remote destination,
                 // name and type; the push is not animated.
                 MyChat chat =  e.Item as MyChat;
-                Page pg= new Messages(chat.chatRemoteDestination,  chat.chatName, chat.chatType);
-             Navigation.PushAsync(pg,false);
+             Navigation.PushAsync(new Messages(chat.chatRemoteDestination, chat.chatName, chat.chatType), false);
         }
         private async void OnDeleteClicked(object sender, EventArgs e)
         {

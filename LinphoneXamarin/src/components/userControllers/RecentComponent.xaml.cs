@@ -265,8 +265,7 @@ namespace LinphoneXamarin.components.userControllers
             // the last item don't request the same page twice.
             isMoreDataEnabled = false;
             loadMore.IsVisible = false;
-            System.Threading.Thread g = new System.Threading.Thread(new System.Threading.ThreadStart(this.refresherGurd));
-            g.Start();
+            new System.Threading.Thread(this.refresherGurd).Start();
         }
 
         private void addLog(string message)
@@ -277,8 +276,7 @@ namespace LinphoneXamarin.components.userControllers
 
         private void onItemTapped(object sender, ItemTappedEventArgs e)
         {
-            MyCallLog c = (e.Item as MyCallLog);
-            onContactInfoPressed(c);
+            onContactInfoPressed(e.Item as MyCallLog);
         }
 
 

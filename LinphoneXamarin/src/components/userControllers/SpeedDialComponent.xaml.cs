@@ -110,7 +110,7 @@ namespace LinphoneXamarin.components.userControllers
                 {
                     // Link shortcuts do not run their own action; the collaboration handler
                     // receives ToggleActionsComponentCommand and the item.
-                    var res = FenlerenInfoService.Instance.getPersonalCollabLink(
+                    FenlerenInfoService.Instance.getPersonalCollabLink(
                         new CollaborationHandler(ToggleActionsComponentCommand, item));
                 }
                 else

@@ -96,8 +96,7 @@ namespace LinphoneXamarin.components.userControllers
             else if (!string.IsNullOrEmpty(this.messageMedia) && !activityIndicator.IsRunning)
             {
                 activityIndicator.IsRunning = true;
-                Task<bool> loadMediaTask = MessagesService.Instance.getMediaAsync(this.messageMedia);
-                bool isOk = await loadMediaTask;
+                bool isOk = await MessagesService.Instance.getMediaAsync(this.messageMedia);
                 // This line is reached only when getMediaAsync returns. If the task throws, the
                 // indicator keeps running and later taps are ignored.
                 activityIndicator.IsRunning = false;
@@ -118,7 +117,7 @@ namespace LinphoneXamarin.components.userControllers
             // raised on both presses with the same messageId.
             isPendingDelete = !isPendingDelete;
             setMessageColor();
-            Execute(longActionPressedCommand, (string)this.messageId);
+            Execute(longActionPressedCommand, this.messageId);
         }
 
         public bool isLocation
@@ -142,8 +141,7 @@ namespace LinphoneXamarin.components.userControllers
         {
             get
             {
-                string msgTxt = (string)GetValue(messageTextProperty);
-                return msgTxt;
+                return (string)GetValue(messageTextProperty);
             }
             set { SetValue(messageTextProperty, value); }
         }
@@ -158,8 +156,7 @@ namespace LinphoneXamarin.components.userControllers
         {
             get
             {
-                string messageId = (string)GetValue(messageIdProperty);
-                return messageId;
+                return (string)GetValue(messageIdProperty);
             }
             set { SetValue(messageIdProperty, value); }
         }
@@ -167,8 +164,7 @@ namespace LinphoneXamarin.components.userControllers
         {
             get
             {
-                string formattedTime = (string)GetValue(formattedTimeProperty);
-                return formattedTime;
+                return (string)GetValue(formattedTimeProperty);
             }
             set { SetValue(formattedTimeProperty, value); }
         }
@@ -176,8 +172,7 @@ namespace LinphoneXamarin.components.userControllers
         {
             get
             {
-                bool isTemp = (bool)GetValue(isTempProperty);
-                return isTemp;
+                return (bool)GetValue(isTempProperty);
             }
             set { SetValue(isTempProperty, value); }
         }
@@ -186,8 +181,7 @@ namespace LinphoneXamarin.components.userControllers
         {
             get
             {
-                bool isMine = (bool)GetValue(isMineProperty);
-                return isMine;
+                return (bool)GetValue(isMineProperty);
             }
             set { SetValue(isMineProperty, value); }
         }
@@ -196,8 +190,7 @@ namespace LinphoneXamarin.components.userControllers
         {
             get
             {
-                bool isRedMessage = (bool)GetValue(isRedMessageProperty);
-                return isRedMessage;
+                return (bool)GetValue(isRedMessageProperty);
             }
             set { SetValue(isRedMessageProperty, value); }
         }
@@ -206,8 +199,7 @@ namespace LinphoneXamarin.components.userControllers
         {
             get
             {
-                string searchResultText = (string)GetValue(searchResultTextProperty);
-                return searchResultText;
+                return (string)GetValue(searchResultTextProperty);
             }
             set { SetValue(searchResultTextProperty, value); }
         }
