@@ -24,14 +24,14 @@ namespace LinphoneXamarin.components.userControllers
 			set { SetValue(ContactInfoCommandProperty, value); }
 		}
 
-		public static void Execute(ICommand ContactInfoCommand, string val)
+		public static void Execute(ICommand command, string val)
 		{
-			if (ContactInfoCommand == null)
+			if (command == null)
 				return;
 
 			// CanExecute is asked with null, not with val.
-			if (ContactInfoCommand.CanExecute(null))
-				ContactInfoCommand.Execute(val);
+			if (command.CanExecute(null))
+				command.Execute(val);
 		}
 
 		public CallLogCell()

@@ -233,10 +233,10 @@ namespace LinphoneXamarin.components.userControllers
         {
             if (isMoreDataEnabled)
             {
-                MyCallLog p = (e.Item as MyCallLog);
+                MyCallLog callLog = e.Item as MyCallLog;
                 // Paging triggers only when the last loaded entry scrolls into view, matched by
                 // id; entries without an id never trigger it.
-                if (p != null && p.id != null && allCallsLog.Count > 0 && p.id.Equals(allCallsLog[allCallsLog.Count - 1].id))
+                if (callLog != null && callLog.id != null && allCallsLog.Count > 0 && callLog.id.Equals(allCallsLog[allCallsLog.Count - 1].id))
                 {
                     System.Console.WriteLine("dana458: last item");
                     getCallLogs(false);

@@ -88,21 +88,21 @@ namespace LinphoneXamarin.components.userControllers
         }
         void onUrlActionSelected(UrlAction urlAction)
         {
-            string number = urlSpeedDial.Number;
+            string link = urlSpeedDial.Number;
             switch (urlAction)
             {
                 case UrlAction.COPY:
-                    Xamarin.Essentials.Clipboard.SetTextAsync(number);
+                    Xamarin.Essentials.Clipboard.SetTextAsync(link);
                     break;
                 case UrlAction.MAIL:
-                    sendMail("Fenleren Collaboration Ad-Hoc meeting is starting now", ContactService.Instance.myContact.displayName + " is inviting you to a scheduled Zoom meeting\n\nJoin Zoom Meeting\n " + number);
+                    sendMail("Fenleren Collaboration Ad-Hoc meeting is starting now", ContactService.Instance.myContact.displayName + " is inviting you to a scheduled Zoom meeting\n\nJoin Zoom Meeting\n " + link);
                     break;
                 case UrlAction.OPEN:
-                    getJoinUrl(number);
+                    getJoinUrl(link);
                     break;
                 case UrlAction.SHARE:
 
-                    ShareUri(number);
+                    ShareUri(link);
                     break;
             }
         }
@@ -124,11 +124,11 @@ namespace LinphoneXamarin.components.userControllers
                     await Browser.OpenAsync(new Uri(url), BrowserLaunchMode.SystemPreferred);
                     return;
                 }
-                string[] nUrl = url.Split("join/", StringSplitOptions.None);
-                string newUrl = nUrl[0] + "join/";
-                HttpContent content = new StringContent(nUrl[nUrl.Length - 1]);
+                string[] urlParts = url.Split("join/", StringSplitOptions.None);
+                string newUrl = urlParts[0] + "join/";
+                HttpContent content = new StringContent(urlParts[urlParts.Length - 1]);
                 addLog("newUrl: " + newUrl);
-                addLog("content: " + nUrl[nUrl.Length - 1]);
+                addLog("content: " + urlParts[urlParts.Length - 1]);
                 using HttpResponseMessage response = await client.PostAsync(newUrl, content);
                 
                 String responseString = await response.Content.ReadAsStringAsync();

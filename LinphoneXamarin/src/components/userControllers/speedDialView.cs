@@ -28,17 +28,17 @@ namespace LinphoneXamarin.components.userControllers
             this.position = position;
             this.dragEnd = dragEnd;
             this.dragInProgress = dragInProgress;
-            var text = new StackLayout { Spacing = 0, VerticalOptions = LayoutOptions.Center };
-            text.Children.Add(new Label { Text = label, FontSize = isRow ? 12 : 16, HorizontalTextAlignment = TextAlignment.Center, LineBreakMode = LineBreakMode.TailTruncation });
+            var textColumn = new StackLayout { Spacing = 0, VerticalOptions = LayoutOptions.Center };
+            textColumn.Children.Add(new Label { Text = label, FontSize = isRow ? 12 : 16, HorizontalTextAlignment = TextAlignment.Center, LineBreakMode = LineBreakMode.TailTruncation });
             if (!isRow)
             {
-                text.Children.Add(new Label { Text = (string)new SpeedDialTextConverter().Convert(type, null, null, null), FontSize = 10, TextColor = Color.Gray, HorizontalTextAlignment = TextAlignment.Center });
+                textColumn.Children.Add(new Label { Text = (string)new SpeedDialTextConverter().Convert(type, null, null, null), FontSize = 10, TextColor = Color.Gray, HorizontalTextAlignment = TextAlignment.Center });
             }
             statusLbl = new Label { FontSize = 10, HorizontalTextAlignment = TextAlignment.Center };
-            text.Children.Add(statusLbl);
+            textColumn.Children.Add(statusLbl);
             editBtn = new Button { Text = "Edit", IsVisible = false, FontSize = 10, Padding = 0, HeightRequest = 28, Command = edit, CommandParameter = position };
-            text.Children.Add(editBtn);
-            frame = new Frame { Content = text, Padding = 4, Margin = 3, CornerRadius = 10, HasShadow = false };
+            textColumn.Children.Add(editBtn);
+            frame = new Frame { Content = textColumn, Padding = 4, Margin = 3, CornerRadius = 10, HasShadow = false };
             frame.GestureRecognizers.Add(new TapGestureRecognizer { Command = shortPress, CommandParameter = position });
             frame.Effects.Add(new LongPressedEffect());
             LongPressedEffect.SetCommand(frame, new Command(() => Edit = DragMode != DragMode.None));
