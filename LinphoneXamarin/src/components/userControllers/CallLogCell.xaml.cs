@@ -50,9 +50,10 @@ namespace LinphoneXamarin.components.userControllers
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
-			// The flags are tested bitwise, so any contact type that carries Fenleren, Unknown or
-			// External shows the star, and others such as Group hide it. This runs only when the
-			// cell appears, so a later change to contactType takes effect on the next appearance.
+			// The flags are tested bitwise; Unknown is 0 and adds no bit, so only Fenleren and
+			// External contacts show the star, and Unknown, PhoneBook, Group and None hide it. This
+			// runs only when the cell appears, so a later change to contactType takes effect on the
+			// next appearance.
 			this.favBtn.IsVisible = (this.contactType & (ContactType.Fenleren | ContactType.Unknown | ContactType.External)) != 0;
 		}
 
