@@ -75,7 +75,7 @@ namespace LinphoneXamarin.components.userControllers
         public static readonly BindableProperty ToggleActionsComponentCommandProperty =
             BindableProperty.Create(propertyName: "ToggleActionsComponentCommand",
             returnType: typeof(System.Windows.Input.ICommand),
-            declaringType: typeof(UrlActionsComponent),
+            declaringType: typeof(SpeedDialComponent),
             defaultValue: null,
             defaultBindingMode: BindingMode.TwoWay);
 
