@@ -24,14 +24,14 @@ namespace LinphoneXamarin.components.userControllers
 			set { SetValue(ContactInfoCommandProperty, value); }
 		}
 
-		public static void Execute(ICommand ContactInfoCommand, string val)
+		public static void Execute(ICommand command, string val)
 		{
-			if (ContactInfoCommand == null)
+			if (command == null)
 				return;
 
 			// CanExecute is asked with null, not with val.
-			if (ContactInfoCommand.CanExecute(null))
-				ContactInfoCommand.Execute(val);
+			if (command.CanExecute(null))
+				command.Execute(val);
 		}
 
 		public CallLogCell()
@@ -50,9 +50,10 @@ namespace LinphoneXamarin.components.userControllers
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
-			// The flags are tested bitwise, so any contact type that carries Fenleren, Unknown or
-			// External shows the star, and others such as Group hide it. This runs only when the
-			// cell appears, so a later change to contactType takes effect on the next appearance.
+			// The flags are tested bitwise; Unknown is 0 and adds no bit, so only Fenleren and
+			// External contacts show the star, and Unknown, PhoneBook, Group and None hide it. This
+			// runs only when the cell appears, so a later change to contactType takes effect on the
+			// next appearance.
 			this.favBtn.IsVisible = (this.contactType & (ContactType.Fenleren | ContactType.Unknown | ContactType.External)) != 0;
 		}
 
@@ -77,7 +78,7 @@ namespace LinphoneXamarin.components.userControllers
 			 BindableProperty.Create("contactType", typeof(ContactType), typeof(CallLogCell), ContactType.Unknown);
 		public ContactType contactType
 		{
-			get { ContactType val = (ContactType)GetValue(contactTypeProperty); return val; }
+			get { return (ContactType)GetValue(contactTypeProperty); }
 			set { SetValue(contactTypeProperty, value); }
 		}
 
@@ -85,7 +86,7 @@ namespace LinphoneXamarin.components.userControllers
 				BindableProperty.Create("presence", typeof(Presence), typeof(CallLogCell), Presence.NONE);
 		public Presence presence
 		{
-			get { Presence val = (Presence)GetValue(presenceProperty); return val; }
+			get { return (Presence)GetValue(presenceProperty); }
 			set { SetValue(presenceProperty, value); }
 		}
 
@@ -101,7 +102,7 @@ namespace LinphoneXamarin.components.userControllers
 				BindableProperty.Create("isFav", typeof(bool), typeof(CallLogCell), false);
 		public bool isFav
 		{
-			get { bool val = (bool)GetValue(isFavProperty); return val; }
+			get { return (bool)GetValue(isFavProperty); }
 			set { SetValue(isFavProperty, value); }
 		}
 

@@ -233,10 +233,10 @@ namespace LinphoneXamarin.components.userControllers
         {
             if (isMoreDataEnabled)
             {
-                MyCallLog p = (e.Item as MyCallLog);
+                MyCallLog callLog = e.Item as MyCallLog;
                 // Paging triggers only when the last loaded entry scrolls into view, matched by
                 // id; entries without an id never trigger it.
-                if (p != null && p.id != null && allCallsLog.Count > 0 && p.id.Equals(allCallsLog[allCallsLog.Count - 1].id))
+                if (callLog != null && callLog.id != null && allCallsLog.Count > 0 && callLog.id.Equals(allCallsLog[allCallsLog.Count - 1].id))
                 {
                     System.Console.WriteLine("dana458: last item");
                     getCallLogs(false);
@@ -265,8 +265,7 @@ namespace LinphoneXamarin.components.userControllers
             // the last item don't request the same page twice.
             isMoreDataEnabled = false;
             loadMore.IsVisible = false;
-            System.Threading.Thread g = new System.Threading.Thread(new System.Threading.ThreadStart(this.refresherGurd));
-            g.Start();
+            new System.Threading.Thread(this.refresherGurd).Start();
         }
 
         private void addLog(string message)
@@ -277,8 +276,7 @@ namespace LinphoneXamarin.components.userControllers
 
         private void onItemTapped(object sender, ItemTappedEventArgs e)
         {
-            MyCallLog c = (e.Item as MyCallLog);
-            onContactInfoPressed(c);
+            onContactInfoPressed(e.Item as MyCallLog);
         }
 
 

@@ -75,7 +75,7 @@ namespace LinphoneXamarin.components.userControllers
         public static readonly BindableProperty ToggleActionsComponentCommandProperty =
             BindableProperty.Create(propertyName: "ToggleActionsComponentCommand",
             returnType: typeof(System.Windows.Input.ICommand),
-            declaringType: typeof(UrlActionsComponent),
+            declaringType: typeof(SpeedDialComponent),
             defaultValue: null,
             defaultBindingMode: BindingMode.TwoWay);
 
@@ -110,7 +110,7 @@ namespace LinphoneXamarin.components.userControllers
                 {
                     // Link shortcuts do not run their own action; the collaboration handler
                     // receives ToggleActionsComponentCommand and the item.
-                    var res = FenlerenInfoService.Instance.getPersonalCollabLink(
+                    FenlerenInfoService.Instance.getPersonalCollabLink(
                         new CollaborationHandler(ToggleActionsComponentCommand, item));
                 }
                 else
