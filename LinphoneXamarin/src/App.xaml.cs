@@ -100,7 +100,6 @@ namespace LinphoneXamarin
         protected override void OnAppLinkRequestReceived(Uri uri)
         {
             addLog("OnAppLinkRequestReceived " + uri.OriginalString);
-            string scheme = uri.Scheme;
             if(uri.Scheme == "tel")
             {
                 try
