@@ -224,11 +224,11 @@ namespace LinphoneXamarin
         /// </summary>
         private void loadData()
         {
-            ContactService contact = ContactService.Instance;
-            contact.resetMyContact();
-            contact.loadContact();
-            contact.setMyVoiceMailGroup();
-            contact.getPhoneBookContacts();
+            ContactService contactService = ContactService.Instance;
+            contactService.resetMyContact();
+            contactService.loadContact();
+            contactService.setMyVoiceMailGroup();
+            contactService.getPhoneBookContacts();
         }
 
 
@@ -254,7 +254,7 @@ namespace LinphoneXamarin
                 addLog(String.Format("IsFirstLaunchForCurrentVersion: {0}", VersionTracking.IsFirstLaunchForCurrentVersion));
                 addLog(String.Format("IsFirstLaunchForCurrentBuild: {0}", VersionTracking.IsFirstLaunchForCurrentBuild));
 
-                SharedData app = SharedData.Instance;
+                SharedData sharedData = SharedData.Instance;
                 // Saved settings are replaced by defaults on the first launch of every new version
                 // or build, so user choices do not survive an update.
                 if (settings == null || VersionTracking.IsFirstLaunchForCurrentVersion || VersionTracking.IsFirstLaunchForCurrentBuild)
@@ -265,7 +265,7 @@ namespace LinphoneXamarin
                 settings.loadlangResources();
                 LinphoneBase.Instance.linphoneCore.MicGainDb = settings.micGain;
                 LinphoneBase.Instance.setNatSettings(true);
-                app.isCollaborateAllowed = MyFileSystem.Instance.loadIsCollaborateAllowed();
+                sharedData.isCollaborateAllowed = MyFileSystem.Instance.loadIsCollaborateAllowed();
                 if (settings.displayMode != DISPLAY_MODE.DEFAULT)
                 {
                     if (settings.displayMode == DISPLAY_MODE.DARK)
@@ -327,25 +327,25 @@ namespace LinphoneXamarin
                     }
                 }   
                 fs.saveContacts(contactList);
-                Contact conC = cs.myContact;
+                Contact myContact = cs.myContact;
                 // Unlike the list entries, isFav is not copied for the user's own contact.
-                BaseContact con = new BaseContact();
-                con.imageSignature = conC.imageSignature;
-                con.presenceStatus = conC.presenceStatus;
-                con.primaryAlias = conC.primaryAlias;
-                con.type = conC.type;
-                con.userName = conC.userName;
-                con.allAliases = conC.allAliases;
-                con.allExternalAliases = conC.allExternalAliases;
-                con.displayName = conC.displayName;
-                con.description = conC.description;
-                con.department = conC.department;
-                con.company = conC.company;
-                con.homeAddress = conC.homeAddress;
-                con.phonebook = conC.phonebook;
-                con.email = conC.email;
+                BaseContact myBaseContact = new BaseContact();
+                myBaseContact.imageSignature = myContact.imageSignature;
+                myBaseContact.presenceStatus = myContact.presenceStatus;
+                myBaseContact.primaryAlias = myContact.primaryAlias;
+                myBaseContact.type = myContact.type;
+                myBaseContact.userName = myContact.userName;
+                myBaseContact.allAliases = myContact.allAliases;
+                myBaseContact.allExternalAliases = myContact.allExternalAliases;
+                myBaseContact.displayName = myContact.displayName;
+                myBaseContact.description = myContact.description;
+                myBaseContact.department = myContact.department;
+                myBaseContact.company = myContact.company;
+                myBaseContact.homeAddress = myContact.homeAddress;
+                myBaseContact.phonebook = myContact.phonebook;
+                myBaseContact.email = myContact.email;
 
-                fs.saveMyContact(con);
+                fs.saveMyContact(myBaseContact);
             } catch (Exception exc) {
                 System.Console.WriteLine(exc);
             }
@@ -365,8 +365,8 @@ namespace LinphoneXamarin
             if(SharedData.Instance.launchAction == LaunchAction.INCOMING_CALL || SharedData.Instance.launchAction == LaunchAction.REGISTRATION_LOST)
             {
                 addLog("onLoginFailedAsync(): do destroyApp");
-                var cls = (Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity as lifeCycleHandler);
-                cls.doDestroy("destroy app because Login Failed");
+                var handler = (Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity as lifeCycleHandler);
+                handler.doDestroy("destroy app because Login Failed");
             }
             else if (loginError == LoginError.ForcedStop) {
                 MyFileSystem.Instance.saveLoginCardential(null, CardentialState.Fenleren);
@@ -378,7 +378,7 @@ namespace LinphoneXamarin
             else {
                 // The 10-second wait runs on a worker thread so the UI is not blocked. The
                 // credential check skips the retry if the user logged out during the wait.
-                Task t1 = new Task(() =>
+                Task reRegisterTask = new Task(() =>
                 {
                     addLog("onLoginFailed will ReRegister in 10 seconds");
                     System.Threading.Thread.Sleep(10000);
@@ -388,7 +388,7 @@ namespace LinphoneXamarin
                         LoginService.Instance.register(RegisterCommands.StartFenleren);
                     }
                 });
-                t1.Start();
+                reRegisterTask.Start();
             }
         }
 
@@ -414,8 +414,8 @@ namespace LinphoneXamarin
                         NotificationManagerCompat notificationManager = NotificationManagerCompat.From(context);
                         notificationManager.CancelAll();
 
-                        var cls = (Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity as lifeCycleHandler);
-                        cls.doDestroy("destroy app because finish keep alive");
+                        var handler = (Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity as lifeCycleHandler);
+                        handler.doDestroy("destroy app because finish keep alive");
                         return;
                     case LaunchAction.INCOMING_CALL:
                         // One-shot timer (returns false): if the user has no call 6000 ms after
@@ -459,9 +459,9 @@ namespace LinphoneXamarin
 
         private bool isWifiNetwork()
         {
-            var networkAccess = Connectivity.ConnectionProfiles;
+            var profiles = Connectivity.ConnectionProfiles;
             // True whenever any active profile is Wi-Fi, even if cellular is also up.
-            return networkAccess.Contains(ConnectionProfile.WiFi);
+            return profiles.Contains(ConnectionProfile.WiFi);
         }
 
         private async Task displayWifiAlertAsync()
@@ -515,17 +515,17 @@ namespace LinphoneXamarin
 
             if(myCallList != null)
             {
-                bool isPresenceRequired = false;
+                bool isSnapshotRequired = false;
                 foreach(MyCall call in myCallList)
                 {
                     // A call with an empty callid needs a device snapshot first. Image processing
                     // is then skipped for this round.
                     if((call != null) && call.callid.Equals(""))
                     {
-                        isPresenceRequired = true;
+                        isSnapshotRequired = true;
                     }
                 }
-                if(isPresenceRequired)
+                if(isSnapshotRequired)
                 {
                     FenlerenInfoService.Instance.getSnapShotDeviceRequest();
                     return;
