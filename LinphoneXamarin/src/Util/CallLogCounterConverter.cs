@@ -10,12 +10,12 @@ namespace LinphoneXamarin.Util
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Unboxing cast; a null or non-int value throws.
-            var result = (int)value;
+            var count = (int)value;
             // A single call shows no badge; any other count, including 0, shows as "(3)" for 3.
-            if (result == 1)
+            if (count == 1)
                 return string.Empty;
             else
-                return $"({result})";
+                return $"({count})";
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

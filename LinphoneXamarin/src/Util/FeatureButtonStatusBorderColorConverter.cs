@@ -11,8 +11,8 @@ namespace LinphoneXamarin.Util
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Unboxing cast; a null or non-FeatureButtonStatus value throws.
-            var myVal = (FeatureButtonStatus)value;
-            switch (myVal)
+            var status = (FeatureButtonStatus)value;
+            switch (status)
             {
                 case FeatureButtonStatus.Idle:
                     return Color.White;
