@@ -249,8 +249,7 @@ namespace LinphoneXamarin.Util
                 return false;
             }
             var value = File.ReadAllText(collaborateAllowedFile);
-            bool result, outputValue;
-            result = Boolean.TryParse(value, out outputValue);
+            Boolean.TryParse(value, out bool outputValue);
             Console.WriteLine(String.Format("loadIsCollaborateAllowed: {0}", outputValue));
             return outputValue;
         }
@@ -274,8 +273,7 @@ namespace LinphoneXamarin.Util
                 {
                     return null;
                 }
-                var value = File.ReadAllText(VMIdFile);
-                return value;
+                return File.ReadAllText(VMIdFile);
             }
             catch (Exception e)
             {
@@ -301,8 +299,7 @@ namespace LinphoneXamarin.Util
             {
                 return 0;
             }
-            var value = File.ReadAllText(VMCounterFile);
-            return int.Parse(value);
+            return int.Parse(File.ReadAllText(VMCounterFile));
         }
 
         /// <summary>
@@ -339,8 +336,7 @@ namespace LinphoneXamarin.Util
                 var settingsData = File.ReadAllText(filePath);
                 if (settingsData != null && settingsData != "")
                 {
-                    NotificationTokens result = jsonToObj<NotificationTokens>(settingsData);
-                    return result;
+                    return jsonToObj<NotificationTokens>(settingsData);
                 }
                 return null;
             }
@@ -391,8 +387,7 @@ namespace LinphoneXamarin.Util
                 var settingsData = File.ReadAllText(filePath);
                 if (settingsData != null && settingsData != "")
                 {
-                    MySettings result = jsonToObj<MySettings>(settingsData);
-                    return result;
+                    return jsonToObj<MySettings>(settingsData);
                 }
                 return null;
             }
@@ -426,8 +421,7 @@ namespace LinphoneXamarin.Util
             var callLogsData = File.ReadAllText(filePath);
             if (callLogsData != null && callLogsData != "")
             {
-                List<BaseContact> result = jsonToObj<List<BaseContact>>(callLogsData);
-                return result;
+                return jsonToObj<List<BaseContact>>(callLogsData);
             }
             return null;
         }
@@ -453,8 +447,7 @@ namespace LinphoneXamarin.Util
             var speedDialsData = File.ReadAllText(filePath);
             if (speedDialsData != null && speedDialsData != "")
             {
-                List<SpeedDial> result = jsonToObj<List<SpeedDial>>(speedDialsData);
-                return result;
+                return jsonToObj<List<SpeedDial>>(speedDialsData);
             }
             return null;
         }
@@ -487,8 +480,7 @@ namespace LinphoneXamarin.Util
                 var contactsData = File.ReadAllText(filePath);
                 if (contactsData != null && contactsData != "")
                 {
-                    List<BaseContact> result = jsonToObj<List<BaseContact>>(contactsData);
-                    return result;
+                    return jsonToObj<List<BaseContact>>(contactsData);
                 }
                 return null;
             }
@@ -527,8 +519,7 @@ namespace LinphoneXamarin.Util
                 var contactsData = File.ReadAllText(filePath);
                 if (contactsData != null && contactsData != "")
                 {
-                    Dictionary<string, string> result = jsonToObj<Dictionary<string, string>>(contactsData);
-                    return result;
+                    return jsonToObj<Dictionary<string, string>>(contactsData);
                 }
                 return null;
             }
@@ -570,8 +561,7 @@ namespace LinphoneXamarin.Util
             var contactData = File.ReadAllText(filePath);
             if (contactData != null && contactData != "")
             {
-                BaseContact result = jsonToObj<BaseContact>(contactData);
-                return result;
+                return jsonToObj<BaseContact>(contactData);
             }
             return null;
         }
@@ -605,8 +595,7 @@ namespace LinphoneXamarin.Util
                 var loginInfoData = File.ReadAllText(loginCardentialFile);
                 if (loginInfoData != null && loginInfoData != "")
                 {
-                    LoginInfo result = jsonToObj<LoginInfo>(loginInfoData);
-                    return result;
+                    return jsonToObj<LoginInfo>(loginInfoData);
                 }
                 return null;
             }
@@ -769,7 +758,7 @@ namespace LinphoneXamarin.Util
 
         public String getMessageMediaFilePath(string fileName)
         {
-            String cachePath = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.CacheDirectory);
+            String cachePath = Xamarin.Essentials.FileSystem.CacheDirectory;
             return combineInsideFolder(cachePath, fileName);
         }
 
@@ -817,14 +806,12 @@ namespace LinphoneXamarin.Util
         /// </summary>
         public T jsonToObj<T>(String val)
         {
-            T jsonRes = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(val);
-            return jsonRes;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(val);
         }
 
         public String objToJson<T>(T obj)
         {
-            String jsonRes = Newtonsoft.Json.JsonConvert.SerializeObject(obj);
-            return jsonRes;
+            return Newtonsoft.Json.JsonConvert.SerializeObject(obj);
         }
 
         /// <summary>
@@ -869,9 +856,7 @@ namespace LinphoneXamarin.Util
         {
             try
             {
-                String extDirPath = ANX_ZIP_PATH;
-
-                String filePath = Path.Combine(extDirPath, ZIP_ANX_FILE_NAME);
+                String filePath = Path.Combine(ANX_ZIP_PATH, ZIP_ANX_FILE_NAME);
 
                 // Lock the file while compressing it
                 lock (fileLock)
@@ -889,7 +874,7 @@ namespace LinphoneXamarin.Util
             }
             catch (Exception e)
             {
-                System.Console.WriteLine("" + e.ToString());
+                System.Console.WriteLine(e.ToString());
                 writeDebug(e.ToString(), "File_System");
                 return null;
             }
@@ -908,7 +893,7 @@ namespace LinphoneXamarin.Util
             }
             catch (Exception e)
             {
-                System.Console.WriteLine("" + e.ToString());
+                System.Console.WriteLine(e.ToString());
                 writeDebug(e.ToString(), "File_System");
             }
         }
