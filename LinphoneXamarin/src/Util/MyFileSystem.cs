@@ -34,7 +34,7 @@ namespace LinphoneXamarin.Util
     {
         private static MyFileSystem instance = null;
         private static readonly object padlock = new object();
-        // Define a file lock object for safe access to the log file
+        // Held while the log folder is zipped (CompressATouchLogs)
         private object fileLock = new object();
         // One log writer at a time
         private object writeLock = new object();
@@ -668,7 +668,7 @@ namespace LinphoneXamarin.Util
             clearRedundancyAudioVmMessages();
 
             String localPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
-            //if content image in local file is exist, delete this file for update
+            //if content audio in local file is exist, delete this file for update
             string filePath = System.IO.Path.Combine(localPath, "VMAudio" + vmID + ".wav");
             if (File.Exists(filePath))
             {
@@ -714,7 +714,7 @@ namespace LinphoneXamarin.Util
         {
             Console.WriteLine("trace444: deleteAudioVmMessage(): " + vmID);
             String localPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
-            //if content image in local file is exist, delete this file for update
+            // delete the voice-mail audio file if it exists
             string filePath = System.IO.Path.Combine(localPath, "VMAudio" + vmID + ".wav");
             if (File.Exists(filePath))
             {
@@ -747,7 +747,7 @@ namespace LinphoneXamarin.Util
         {
             Console.WriteLine("trace444: saveMessageMedia(): " + fileName);
             String cachePath = Xamarin.Essentials.FileSystem.CacheDirectory;
-            //if content image in local file is exist, delete this file for update
+            //if content media in local file is exist, delete this file for update
             string filePath = combineInsideFolder(cachePath, fileName);
             if (File.Exists(filePath))
             {
